@@ -1,0 +1,63 @@
+using UnityEngine;
+
+namespace myNameSpace {
+    /// <summary>
+    /// Each _Late entry is declared directly after its base entry. Values follow declaration order,
+    /// so new entries belong at the end if the numbers are stored anywhere. The upgrades window
+    /// reacts to First_Tick and ResourcesChanged.
+    /// </summary>
+    public enum Event_Trigger {
+        First_Tick,
+        First_Tick_Late,
+        Time_Tick,
+        Time_Tick_Late,
+        Time_Tick_2,
+        Time_Tick_2_Late,
+        Time_Tick_5,
+        Time_Tick_5_Late,
+        Time_Tick_10,
+        Time_Tick_10_Late,
+        Time_Tick_30FPS,
+        Time_Tick_30FPS_Late,
+        Time_10FPS_Unscaled,
+        Time_1FPS_Unscaled,
+        SquadReinforcementsSpawn,
+        SquadReinforcementsSpawn_Late,
+        CapturePointDefendersSpawn,
+        CapturePointDefendersSpawn_Late,
+        CapturePointTaken,
+        UnitDied,
+        UnitDied_ByPlayer,
+        UnitDied_ByHero,
+        UnitDied_By,
+        ResourcesChanged,
+        Resources_Harvested,
+        Resources_Building_Depleted,
+        Building_Demolished,
+        Building_DamagedToDeath,
+        ExtraCapturePoint_Destroyed,
+        Hero_Died,
+        Hero_Duel_Started,
+        Hero_Duel_Ended,
+        Army_Depleted,
+        Map_Time_Over,
+        Combo_Complete,
+        SquadSetMoveTo,
+        GameState_GoldChanged,
+        Overmap_RoamerDiedInOvermapBattle,
+        Overmap_RoamerReinforcedNode,
+        Overmap_RoamerSpawned,
+        Overmap_ConvoyDiedInOvermapBattle,
+        Overmap_ConvoyReachedDestination,
+        Overmap_ConvoySpawned,
+        Overmap_HeroReinforcedNode,
+        Overmap_HeroSpawned,
+        Overmap_NodeUpgraded,
+        Overmap_NodeDead,
+        OvermapNodeReinforcementsIncoming,
+        OvermapNodeReinforcementsDied,
+        OvermapHero_ChangedTarget,
+        Window_HeroOrders_OrderingHero,
+        HasIncomingReinforcements
+    }
+}
