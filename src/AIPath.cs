@@ -3,6 +3,7 @@ using UnityEngine;
 /** Number of threads to use for pathfinding.
  * This determines how many threads will be spawned to handle pathfinding.
  */
+namespace Pathfinding {
 public enum ThreadCount
 {
 	/// <summary>
@@ -13,6 +14,7 @@ public enum ThreadCount
 	AutomaticHighLoad = -2,
 	None = 0,
 	One, Two, Three, Four, Five, Six, Seven, Eight
+}
 }
 
 /** Mode which determines how logs are created */

@@ -143,7 +143,7 @@ public class Enemy_Trapper : Enemy {
 				state = State.LookingForTarget;
 			} else {
 				// Still has target alive
-				unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), unitWalker.IsWalking() ? UnitAnimType.Trapper_WalkWeapon : UnitAnimType.Trapper_IdleWeapon);
+				unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), unitWalker.IsWalking() ? UnitAnimType.Trapper_Walk : UnitAnimType.Trapper_Idle);
 				// A trap is only placed once the timer has expired and the walker manages to stop;
 				// otherwise the unit relocates around the target.
 				if (trapPlaceTimer <= 0f) {

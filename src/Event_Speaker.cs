@@ -21,6 +21,10 @@ public static class Event_Speaker {
 		Callbacks(trigger, obj);
 	}
 
+	public static void Broadcast(myNameSpace.Event_Trigger trigger, object a, object b) {
+		Broadcast(trigger, new object[] { a, b });
+	}
+
 	// to add listeners for all the events
 	public static void Add_Listener(EventCallback callback, string name) {
 		Callbacks += callback;

@@ -233,7 +233,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
         return false;
     }
 
-    public static void Spawn(Unit from, ITargetable target, bool leadTarget) {
+    public static void Spawn(Unit from, ITargetable target, bool leadTarget = false) {
         Transform pfArrow = ((Transform)Object.Instantiate(GameHandler.pfObject_Arrow)).transform;
         pfArrow.GetComponent<Object_Arrow>().Setup(from, target, leadTarget);
     }

@@ -63,7 +63,7 @@ public class OvermapNode {
 
 
 	public enum Type {
-		Hideout, Castle, Village, Outpost, Wilderness, Convoy, Tutorial
+		Hideout, Castle, Village, Outpost, Wilderness, Convoy, Tutorial, None, Neutral
 	}
 
 	public enum NodeMap {
@@ -1058,7 +1058,7 @@ public class OvermapNode {
 			// HQs, start positions and map bounds. The child names here must exist in the prefab,
 			// or Find returns null.
 			case NodeMap.Village_1: case NodeMap.Outpost_1: case NodeMap.Village_Tutorial:
-				mapPrefab = Resource_Loader.Load("Maps/pfMap_" + map);
+				mapPrefab = Resource_Loader.Load("Maps/pfMap_" + map, null);
 
 				Transform pfInfoInMap = mapPrefab.Find("Info");
 				Transform pftCapturePointInfoList = pfInfoInMap.Find("CapturePoints");
@@ -1076,7 +1076,7 @@ public class OvermapNode {
 			break;
 			case NodeMap.Castle_1: case NodeMap.Castle_Small: case NodeMap.Convoy_1: case NodeMap.Wilderness_1: case NodeMap.Wilderness_Small: 
 			case NodeMap.Wilderness_Medium: case NodeMap.Wilderness_Large: case NodeMap.Tutorial: 
-				mapPrefab = Resource_Loader.Load("Maps/pfMap_" + map);
+				mapPrefab = Resource_Loader.Load("Maps/pfMap_" + map, null);
 
 				pfInfoInMap = mapPrefab.Find("Info");
 				hqInfoAttacker = new Headquarters.Info(pfInfoInMap.Find("HQ_Attacker").localPosition);

@@ -147,7 +147,7 @@ public class Window_Map : MonoBehaviour {
     void RefreshReinforcementsTimer() {
         Overmap_Roamer overmap_Roamer;
 
-        if(GameHandler.overmapNode.HasRequestedReinforcements(out overmap_Roamer, isTargetNodeEnemy: true)) {
+        if(GameHandler.overmapNode.HasRequestedReinforcements(out overmap_Roamer, teamIsEnemy: true)) {
             int secondsToArrive = overmap_Roamer.GetSecondsToArriveAtReinforceNode();
             if(secondsToArrive < 10) {
                 // Under 10 seconds the text alternates white and red each second: even seconds
@@ -161,7 +161,7 @@ public class Window_Map : MonoBehaviour {
             enemyReinforcementsText.text = string.Empty;
         }
 
-        if(GameHandler.overmapNode.HasRequestedReinforcements(out overmap_Roamer, isTargetNodeEnemy: false)) {
+        if(GameHandler.overmapNode.HasRequestedReinforcements(out overmap_Roamer, teamIsEnemy: false)) {
             int secondsToArrive = overmap_Roamer.GetSecondsToArriveAtReinforceNode();
             if(secondsToArrive < 10) {
                 friendlyReinforcementsText.color = (secondsToArrive % 2 == 0) ? new Color(1,1,1) : new Color(1,0,0);

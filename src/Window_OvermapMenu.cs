@@ -64,7 +64,7 @@ public class Window_OvermapMenu : MonoBehaviour {
 	private void Click_Save() {
 		Hide_Instance();
 		SaveLoad.Save();
-		Window_InfoDialog.Show("Saved...", delegate () {
+		Window_Message.Show("Saved...", delegate () {
 			OvermapControls.isEnabled = true;
 		});
 	}

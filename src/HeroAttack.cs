@@ -1,0 +1,32 @@
+using System;
+using myNameSpace;
+
+/// <summary>
+/// One attack of a knight's duel pattern: the button that answers it (A = dash out of a wedge of
+/// dodgeAngle degrees), the animation and its speed.
+/// </summary>
+public class HeroAttack {
+
+    public Player.GamepadButton gamepadButton;
+    public UnitAnimType unitAnimType;
+    public float animSpeed;
+    public int dodgeAngle;
+
+    public HeroAttack(Player.GamepadButton gamepadButton, UnitAnimType unitAnimType, float animSpeed, int dodgeAngle) {
+        this.gamepadButton = gamepadButton;
+        this.unitAnimType = unitAnimType;
+        this.animSpeed = animSpeed;
+        this.dodgeAngle = dodgeAngle;
+    }
+
+    public HeroAttack Clone() {
+        return new HeroAttack(gamepadButton, unitAnimType, animSpeed, dodgeAngle);
+    }
+
+    /// <summary>
+    /// True while the player may still answer the attack before it hits.
+    /// </summary>
+    public bool IsStatePreAttack() {
+        throw new NotImplementedException();
+    }
+}
