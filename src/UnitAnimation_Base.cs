@@ -5,13 +5,21 @@ using myNameSpace;
 /// <summary>
 /// Turns an animation type and a facing into a skeleton clip. Facings are angles 0 to 8 in steps
 /// of 45 degrees, counter-clockwise from right: 0 right, 2 up, 4 left, 6 down, and 8 right again.
-/// Each subclass keeps the active type and angle and implements the int-angle forms; the other
-/// overloads here convert a direction to an angle and hand on to them. The frameRateMod overloads
-/// drop the rate: units always play at rate 1.
+/// The int-angle forms here keep the active type and angle and play at rate 1; the other overloads
+/// convert a direction to an angle and hand on to them, dropping any frameRateMod.
 /// </summary>
 public abstract class UnitAnimation_Base : MonoBehaviour {
 
     protected UnitSkeleton skeleton;
+
+    protected UnitAnimType activeAnim;
+    protected int activeAngle;
+    /// <summary>
+    /// The one-shot attack, restarted on every play, and the idle played once it completes; set by
+    /// each subclass in Awake.
+    /// </summary>
+    protected UnitAnimType attackAnimType;
+    protected UnitAnimType idleAfterAttackAnimType;
 
     /// <summary>
     /// Clips per type, indexed by angle 0 to 7.
@@ -27,6 +35,16 @@ public abstract class UnitAnimation_Base : MonoBehaviour {
 
     public abstract void OnAnimTrigger(string trigger);
 
+    /// <summary>
+    /// Call from OnAnimComplete. PlayAnim, so an idle already active at this angle is not
+    /// restarted.
+    /// </summary>
+    protected void PlayIdleAfterAttack(UnitAnimType animType) {
+        if (animType == attackAnimType) {
+            PlayAnim(idleAfterAttackAnimType, activeAngle);
+        }
+    }
+
     public virtual void MovementDir(Vector3 dir) {
         throw new System.NotImplementedException();
     }
@@ -35,9 +53,21 @@ public abstract class UnitAnimation_Base : MonoBehaviour {
         PlayAnim(animType, GetAngleFromVector(dir));
     }
 
-    public abstract void PlayAnim(UnitAnimType animType);
+    public virtual void PlayAnim(UnitAnimType animType) {
+        PlayAnim(animType, activeAngle);
+    }
 
-    public abstract void PlayAnim(UnitAnimType animType, int angle);
+    /// <summary>
+    /// Skips when both type and angle are unchanged, so it can be called every frame without
+    /// restarting the clip.
+    /// </summary>
+    public virtual void PlayAnim(UnitAnimType animType, int angle) {
+        if (animType == activeAnim && activeAngle == angle) {
+            return;
+        }
+
+        PlayAnimForced(animType, angle);
+    }
 
     public virtual void PlayAnim(UnitAnimType animType, int angle, float frameRateMod) {
         PlayAnim(animType, angle);
@@ -55,7 +85,17 @@ public abstract class UnitAnimation_Base : MonoBehaviour {
         PlayAnim(animType, GetAngleFromVector(dir), frameRateMod);
     }
 
-    public abstract void PlayAnimForced(UnitAnimType animType, int angle);
+    /// <summary>
+    /// Same as PlayAnim without the unchanged check. It always restarts from the first frame.
+    /// </summary>
+    public virtual void PlayAnimForced(UnitAnimType animType, int angle) {
+        activeAnim = animType;
+        activeAngle = angle;
+
+        UnitAnim unitAnim = GetUnitAnim(animType, angle);
+
+        skeleton.PlayAnim(unitAnim, animType == attackAnimType, 1f);
+    }
 
     public virtual void PlayAnimForced(UnitAnimType animType, int angle, float frameRateMod) {
         PlayAnimForced(animType, angle);
@@ -77,7 +117,24 @@ public abstract class UnitAnimation_Base : MonoBehaviour {
         UpdateAnim(animType, GetAngleFromVector(dir), frameRateMod);
     }
 
-    public abstract void UpdateAnimAngle(UnitAnimType animType, int angle);
+    /// <summary>
+    /// When only the angle changes, the clip swaps while the frame position is kept. A new type
+    /// starts through PlayAnim.
+    /// </summary>
+    public virtual void UpdateAnimAngle(UnitAnimType animType, int angle) {
+        if (animType == activeAnim) {
+            if (activeAngle == angle) {
+                return;
+            }
+
+            activeAngle = angle;
+            UnitAnim unitAnim = GetUnitAnim(activeAnim, activeAngle);
+
+            skeleton.PlayAnimContinueFrames(unitAnim, 1f);
+        } else {
+            PlayAnim(animType, angle);
+        }
+    }
 
     public virtual void UpdateAnim(UnitAnimType animType, int angle, float frameRateMod) {
         UpdateAnimAngle(animType, angle);

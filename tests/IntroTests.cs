@@ -43,7 +43,6 @@ public class IntroTests {
         Assert.Equal(0f, black.color.a);
         Play.Until(() => false, 0.9f);
         Assert.True(black.color.a > 0.9f);
-        Assert.True(Play.Until(() => EngineLoop.stopped, 0.3f));
-        Assert.Contains("scene MainMenu is not available", Play.lines);
+        Assert.True(Play.Until(() => Loaded("MainMenu"), 0.3f));
     }
 }

@@ -8,6 +8,7 @@ public static class Scenes {
     public static void Register() {
         Add("Intro", IntroScene.Build);
         Add("ControllerRecommended", ControllerRecommendedScene.Build);
+        Add("MainMenu", MainMenuScene.Build);
     }
 
     static void Add(string name, Action build) {
