@@ -16,4 +16,17 @@ public class MainMenuTests {
         Assert.NotNull(EngineLoop.Find("Canvas/Window_PressAnyButton"));
         Assert.DoesNotContain(Play.lines, line => line.StartsWith("error:") || line.Contains("exception"));
     }
+
+    [Fact]
+    public void RebindingAKeyTakesTheNextKeyNotTheReturnThatOpenedThePrompt() {
+        Play.Start("MainMenu");
+        foreach (KeyCode key in new[] { KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.PageDown, KeyCode.PageDown, KeyCode.Return }) {
+            Play.Press(key);
+        }
+        Assert.NotNull(EngineLoop.Find("Canvas/Window_RebindKey"));
+        Play.Press(KeyCode.W);
+        Assert.Equal(KeyCode.W, Options.K_Move_Up);
+        Assert.Null(EngineLoop.Find("Canvas/Window_RebindKey"));
+        Options.K_Move_Up = KeyCode.UpArrow;
+    }
 }

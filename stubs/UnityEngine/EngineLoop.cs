@@ -33,7 +33,7 @@ namespace UnityEngine {
         // A fresh engine: no objects, time 0, no keys, PlayerPrefs reread. seed null = GAME_SEED or random;
         // dataPath null = GAME_DATA or ./Data.
         public static void Reset(int? seed = null, string dataPath = null) {
-            foreach (GameObject g in objects) g.destroyed = true;
+            foreach (GameObject g in objects) Kill(g);
             objects.Clear(); behaviours.Clear(); toDestroy.Clear(); routines.Clear(); built.Clear(); loaded.Clear();
             buildDepth = 0; frame = 0; stopped = false; pendingScene = null;
             Time.time = 0; Time.deltaTime = 0; Time.unscaledDeltaTime = 0; Time.realtimeSinceStartup = 0; Time.timeScale = 1f;
@@ -157,14 +157,16 @@ namespace UnityEngine {
             foreach (MonoBehaviour b in live) {
                 if (!b.started && Eligible(b)) { b.started = true; Call(b, "Start"); }
             }
-            foreach (MonoBehaviour b in live) if (b.started && Eligible(b)) Call(b, "Update");
-            StepRoutines();
-            foreach (MonoBehaviour b in live) if (b.started && Eligible(b)) Call(b, "LateUpdate");
+            // A key typed this frame reaches OnGUI before Update reads it: Window_Options relies on it
+            // (the key it captures sets ignoreNextKey for the Update of the same frame).
             foreach (KeyCode k in Input.down) {
                 Event.current = new Event { type = EventType.KeyDown, keyCode = k };
                 foreach (MonoBehaviour b in live) if (b.started && Eligible(b)) Call(b, "OnGUI");
             }
             Event.current = null;
+            foreach (MonoBehaviour b in live) if (b.started && Eligible(b)) Call(b, "Update");
+            StepRoutines();
+            foreach (MonoBehaviour b in live) if (b.started && Eligible(b)) Call(b, "LateUpdate");
             EndFrame();
         }
 
