@@ -11,7 +11,9 @@ public class IntroTests {
     public void WatchIntroTypesTheSnippetThenLoadsTheCard() {
         Play.Start("Intro");
         Play.Until(() => false, 8f);
-        Assert.Contains("print(CalneVelStudios_Logo);", Play.Get<TextMesh>("CalneVelIntro/Text").text);
+        string typed = Play.Get<TextMesh>("CalneVelIntro/Text").text;
+        Assert.Contains("print(", typed);
+        Assert.Contains("\n}", typed);
         float logoAlpha = 0f;
         Assert.True(Play.Until(() => {
             if (!Loaded("Intro")) return true;

@@ -8,13 +8,8 @@ using UnityEngine.UI;
 
 public static class MainMenuScene {
 
-    static readonly string[] widgetGames = { "BlueprintTycoon", "GameCorpDX", "SurvivorSquadGauntlets", "SurvivorSquad" };
-
     public static void Build() {
-        foreach (string game in widgetGames) {
-            EngineLoop.resources["CalneVelWidget/" + game] = () => Make.Texture();
-            EngineLoop.resources["CalneVelWidget/" + game + "_Small"] = () => Make.Texture();
-        }
+        EngineLoop.resources["CalneVelWidget/"] = () => Make.Texture();
 
         SpriteHolder spriteHolder = Make.Art(Make.Add<SpriteHolder>("SpriteHolder"));
         string[] keys = Enum.GetNames(typeof(KeyCode));

@@ -150,7 +150,9 @@ namespace UnityEngine {
     public static class Resources {
         public static Object Load(string path) {
             if (EngineLoop.loaded.TryGetValue(path, out Object o)) return o;
-            if (!EngineLoop.resources.TryGetValue(path, out Func<Object> make)) {
+            // An entry for a folder ("Folder/") makes every asset in it.
+            if (!EngineLoop.resources.TryGetValue(path, out Func<Object> make)
+                && !EngineLoop.resources.TryGetValue(path.Substring(0, path.LastIndexOf('/') + 1), out make)) {
                 EngineLoop.Print("resource not available: " + path);
                 return null;
             }
