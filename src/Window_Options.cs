@@ -845,7 +845,8 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
                 Options.ResolutionHeight = lastResolutionHeight;
                 Screen.SetResolution(lastResolutionWidth, lastResolutionHeight, lastFullscreen);
                 // Re-syncs currentResolution to the restored size so the label matches the screen
-                // again. The scan continues from the current index instead of restarting at 0.
+                // again, scanning from entry 0 as Awake does.
+                currentResolution = 0;
                 float wid = Options.ResolutionWidth;
                 float hei = Options.ResolutionHeight;
                 for(int i = 1; i < resolutions.Length; i++) {

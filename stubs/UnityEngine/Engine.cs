@@ -131,14 +131,20 @@ namespace UnityEngine {
         public int height { get; set; }
     }
 
+    // The size and full-screen state last set are kept between runs with the preferences, as the
+    // engine keeps them; the first run is full screen at 1280x720.
     public static class Screen {
-        public static int width { get { return 1280; } }
-        public static int height { get { return 720; } }
+        public static int width { get { return PlayerPrefs.GetInt("Screenmanager Resolution Width", 1280); } }
+        public static int height { get { return PlayerPrefs.GetInt("Screenmanager Resolution Height", 720); } }
         public static Resolution[] resolutions {
             get { return new Resolution[] { new Resolution { width = 1024, height = 768 }, new Resolution { width = 1280, height = 720 } }; }
         }
-        public static bool fullScreen { get; set; }
-        public static void SetResolution(int width, int height, bool fullscreen) { fullScreen = fullscreen; }
+        public static bool fullScreen { get { return PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode", 1) == 1; } }
+        public static void SetResolution(int width, int height, bool fullscreen) {
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", width);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", height);
+            PlayerPrefs.SetInt("Screenmanager Is Fullscreen mode", fullscreen ? 1 : 0);
+        }
     }
 
     public static class QualitySettings {
