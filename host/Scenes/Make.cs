@@ -46,6 +46,30 @@ public static class Make {
         return new Material(Shader.Find("Default"));
     }
 
+    // The art registry with the hero part sheets, blank at the sizes GameState.Skeleton reads (eight
+    // 256-wide columns of helmets, bodies and weapons; 128-wide heads, beards, hair and eyes).
+    public static SpriteHolder HeroArt() {
+        SpriteHolder holder = Add<SpriteHolder>("SpriteHolder");
+        holder.heroTexture_Helmet = Texture(2048, 768);
+        holder.heroTexture_Body = Texture(2048, 768);
+        holder.heroTexture_BodyHighlights = Texture(2048, 768);
+        holder.heroTexture_Weapons = Texture(2048, 1024);
+        holder.heroTexture_HandsFoot = Texture(256, 256);
+        holder.heroTexture_Head = Texture(128, 384);
+        holder.heroTexture_Beard = Texture(128, 384);
+        holder.heroTexture_Hair = Texture(128, 384);
+        holder.heroTexture_Eyes = Texture(128, 384);
+        return Art(holder);
+    }
+
+    // A unit's body: the skeleton animator with the mesh it draws.
+    public static UnitSkeleton Skeleton(string name, Transform parent) {
+        GameObject g = Obj(name, parent);
+        g.AddComponent<MeshFilter>();
+        g.AddComponent<MeshRenderer>().material = Material();
+        return g.AddComponent<UnitSkeleton>();
+    }
+
     // Fills c's null art fields (Sprite, Texture2D, AudioClip, Material, AudioClip[]) with blanks.
     public static T Art<T>(T c) where T : Component {
         foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {

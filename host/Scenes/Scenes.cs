@@ -9,6 +9,9 @@ public static class Scenes {
         Add("Intro", IntroScene.Build);
         Add("ControllerRecommended", ControllerRecommendedScene.Build);
         Add("MainMenu", MainMenuScene.Build);
+        Add("Website_GreenlightGif", Website_GreenlightGifScene.Build);
+        Add("Website_HeroFollowers", Website_HeroFollowersScene.Build);
+        Add("UIHelpers", UIHelpersScene.Build);
     }
 
     static void Add(string name, Action build) {

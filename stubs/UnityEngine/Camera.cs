@@ -55,7 +55,10 @@ namespace UnityEngine {
         // sortingOrder wins, then the nearer z. Uncovered pixels keep the clear colour.
         public void Render() {
             RenderTexture target = targetTexture;
-            if (target == null) return;
+            if (target == null) {
+                PostRender(null);
+                return;
+            }
             int w = target.w, h = target.h;
             if (clearFlags != CameraClearFlags.Nothing) {
                 Color bg = target.Store(backgroundColor);
@@ -93,6 +96,15 @@ namespace UnityEngine {
                     for (int px = px0; px <= px1; px++) target.pixels[py * w + px] = c;
                 }
             }
+            PostRender(target);
+        }
+
+        // OnPostRender to the camera's behaviours, with its target active for ReadPixels.
+        void PostRender(RenderTexture target) {
+            RenderTexture previous = RenderTexture.active;
+            RenderTexture.active = target;
+            EngineLoop.Send(gameObject, "OnPostRender");
+            RenderTexture.active = previous;
         }
     }
 }

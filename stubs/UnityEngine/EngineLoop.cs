@@ -167,6 +167,8 @@ namespace UnityEngine {
             foreach (MonoBehaviour b in live) if (b.started && Eligible(b)) Call(b, "Update");
             StepRoutines();
             foreach (MonoBehaviour b in live) if (b.started && Eligible(b)) Call(b, "LateUpdate");
+            // Each enabled camera renders once a frame, after LateUpdate.
+            foreach (Camera cam in FindAll<Camera>()) if (cam.enabled) cam.Render();
             EndFrame();
         }
 
@@ -202,6 +204,11 @@ namespace UnityEngine {
                 string where = x.StackTrace == null ? "" : x.StackTrace.Split('\n')[0].Trim();
                 Print("exception in " + b.GetType().Name + "." + message + ": " + x.GetType().Name + ": " + x.Message + " " + where);
             }
+        }
+
+        // A message to the live behaviours on g (a camera's OnPostRender).
+        internal static void Send(GameObject g, string message) {
+            foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour b && Eligible(b)) Call(b, message);
         }
 
         // The most-derived declaration of a parameterless message, any accessibility.
