@@ -12,12 +12,37 @@ public class Region {
 
     public static Color[] regionColors;
 
+    /// <summary>
+    /// World units per pixel of the region textures: their sprites are drawn at 100 pixels a unit
+    /// under the map container's 70 scale, with the container at the world origin.
+    /// </summary>
+    private const float WORLD_UNITS_PER_PIXEL = .7f;
+    /// <summary>
+    /// How far enemy land must reach on every side for a position to count as deep inside it.
+    /// </summary>
+    private const float DEEP_TERRITORY_DISTANCE = 20f;
+
+    /// <summary>
+    /// The ID colour of each region in the region colour texture, region 0 first.
+    /// </summary>
     public static void Init_RegionColors() {
-        throw new NotImplementedException();
+        regionColors = new Color[] {
+            MyUtils.GetColor255(255, 0, 0, 255),
+            MyUtils.GetColor255(0, 255, 0, 255),
+            MyUtils.GetColor255(0, 0, 255, 255),
+            MyUtils.GetColor255(255, 255, 0, 255),
+            MyUtils.GetColor255(255, 0, 255, 255),
+            MyUtils.GetColor255(0, 255, 255, 255),
+            MyUtils.GetColor255(128, 0, 0, 255),
+            MyUtils.GetColor255(0, 128, 0, 255),
+            MyUtils.GetColor255(0, 0, 128, 255),
+        };
     }
 
+    /// <summary>
+    /// Regions keep no other static state: they are built anew into Overmap.regionList.
+    /// </summary>
     public static void Init_Static() {
-        throw new NotImplementedException();
     }
 
     public Color regionColor;
@@ -28,6 +53,10 @@ public class Region {
     public OvermapNode castle;
     public List<OvermapNode> nodeList = new List<OvermapNode>();
     public List<Vector3> roamerAreas;
+    /// <summary>
+    /// The field and convoy nodes of the battles fought in this region.
+    /// </summary>
+    private List<OvermapNode> temporaryNodeList = new List<OvermapNode>();
 
     public void SetRoamerAreas(List<Vector3> roamerAreas) {
         this.roamerAreas = roamerAreas;
@@ -50,15 +79,15 @@ public class Region {
     }
 
     public bool IsNodeInRegion(OvermapNode node) {
-        throw new NotImplementedException();
+        return node == castle || nodeList.Contains(node) || temporaryNodeList.Contains(node);
     }
 
     public void AddTemporaryNode(OvermapNode node) {
-        throw new NotImplementedException();
+        temporaryNodeList.Add(node);
     }
 
     public void RemoveTemporaryNode(OvermapNode node) {
-        throw new NotImplementedException();
+        temporaryNodeList.Remove(node);
     }
 
     public void CastleTakenOver(bool isEnemy) {
@@ -79,8 +108,11 @@ public class Region {
         return null;
     }
 
+    /// <summary>
+    /// The region at a world position, or null outside every region.
+    /// </summary>
     public static Region GetRegionWithPosition(Vector3 position) {
-        throw new NotImplementedException();
+        return GetRegionFromTexturePos(Mathf.FloorToInt(position.x / WORLD_UNITS_PER_PIXEL), Mathf.FloorToInt(position.y / WORLD_UNITS_PER_PIXEL));
     }
 
     public static Region GetRegionWithCastle(OvermapNode castle) {
@@ -92,8 +124,19 @@ public class Region {
         return null;
     }
 
+    /// <summary>
+    /// True when the position and the points DEEP_TERRITORY_DISTANCE away from it on each side all
+    /// lie in enemy regions; near friendly land or outside the regions it is false.
+    /// </summary>
     public static bool IsPositionDeepInEnemyTerritory(Vector3 position) {
-        throw new NotImplementedException();
+        Vector3[] offsets = new Vector3[] { Vector3.zero, new Vector3(1, 0), new Vector3(-1, 0), new Vector3(0, 1), new Vector3(0, -1) };
+        foreach (Vector3 offset in offsets) {
+            Region region = GetRegionWithPosition(position + offset * DEEP_TERRITORY_DISTANCE);
+            if (region == null || !region.IsEnemy()) {
+                return false;
+            }
+        }
+        return true;
     }
 
     // Save

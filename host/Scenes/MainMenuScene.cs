@@ -11,13 +11,7 @@ public static class MainMenuScene {
     public static void Build() {
         EngineLoop.resources["CalneVelWidget/"] = () => Make.Texture();
 
-        SpriteHolder spriteHolder = Make.Art(Make.Add<SpriteHolder>("SpriteHolder"));
-        string[] keys = Enum.GetNames(typeof(KeyCode));
-        spriteHolder.keyboardKeys = new Sprite[keys.Length];
-        for (int i = 0; i < keys.Length; i++) {
-            spriteHolder.keyboardKeys[i] = Make.Sprite();
-            spriteHolder.keyboardKeys[i].name = keys[i];
-        }
+        Make.KeySprites(Make.Art(Make.Add<SpriteHolder>("SpriteHolder")));
 
         Transform canvas = Make.UI<Canvas>("Canvas").transform;
         Make.UI<Window_QuestionDialog>("Window_QuestionDialog", canvas);

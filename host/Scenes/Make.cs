@@ -70,6 +70,16 @@ public static class Make {
         return g.AddComponent<UnitSkeleton>();
     }
 
+    // The art registry's key caps: a blank sprite per KeyCode name.
+    public static void KeySprites(SpriteHolder spriteHolder) {
+        string[] keys = System.Enum.GetNames(typeof(KeyCode));
+        spriteHolder.keyboardKeys = new Sprite[keys.Length];
+        for (int i = 0; i < keys.Length; i++) {
+            spriteHolder.keyboardKeys[i] = Sprite();
+            spriteHolder.keyboardKeys[i].name = keys[i];
+        }
+    }
+
     // Fills c's null art fields (Sprite, Texture2D, AudioClip, Material, AudioClip[]) with blanks.
     public static T Art<T>(T c) where T : Component {
         foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {

@@ -12,6 +12,7 @@ public static class Scenes {
         Add("Website_GreenlightGif", Website_GreenlightGifScene.Build);
         Add("Website_HeroFollowers", Website_HeroFollowersScene.Build);
         Add("UIHelpers", UIHelpersScene.Build);
+        Add("Overmap", OvermapScene.Build);
     }
 
     static void Add(string name, Action build) {
@@ -24,5 +25,7 @@ public static class Scenes {
     // Objects at the top of every scene.
     static void Common() {
         Make.Add<Dont_Destroy_Creator>("Dont_Destroy_Creator");
+        EngineLoop.resources["Sounds/"] = () => Make.Clip();
+        EngineLoop.resources["Music/"] = () => Make.Clip();
     }
 }

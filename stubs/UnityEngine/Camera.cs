@@ -1,6 +1,7 @@
 // Stands in for the engine's Camera: an orthographic camera looking along +z, the screen being
 // Screen.width x Screen.height (or its target texture). Render() point-samples the active
-// MeshRenderers and SpriteRenderers into targetTexture, one colour per renderer.
+// MeshRenderers and SpriteRenderers into targetTexture, one colour per renderer; the camera's image
+// effects (OnRenderImage) then write the target from what it drew.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -14,6 +15,8 @@ namespace UnityEngine {
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         public int cullingMask = -1;
+        // What the camera draws into when image effects write its target.
+        RenderTexture effectSource;
 
         // The first active, enabled camera named "Main Camera", else the first active, enabled one.
         public static Camera main {
@@ -51,6 +54,13 @@ namespace UnityEngine {
                                cam.z + position.z);
         }
 
+        RenderTexture EffectSource() {
+            RenderTexture t = targetTexture;
+            if (effectSource == null || effectSource.w != t.w || effectSource.h != t.h) effectSource = new RenderTexture(t.w, t.h, 24);
+            System.Array.Copy(t.pixels, effectSource.pixels, t.pixels.Length);
+            return effectSource;
+        }
+
         // Each renderer covers the axis-aligned world rectangle of its sprite or mesh; the higher
         // sortingOrder wins, then the nearer z. Uncovered pixels keep the clear colour.
         public void Render() {
@@ -59,6 +69,10 @@ namespace UnityEngine {
                 PostRender(null);
                 return;
             }
+            // With image effects (OnRenderImage) the camera draws over a copy of its target, and the
+            // effects write the target from it.
+            List<MonoBehaviour> effects = EngineLoop.Receivers(gameObject, "OnRenderImage");
+            if (effects.Count > 0) target = EffectSource();
             int w = target.w, h = target.h;
             if (clearFlags != CameraClearFlags.Nothing) {
                 Color bg = target.Store(backgroundColor);
@@ -96,7 +110,8 @@ namespace UnityEngine {
                     for (int px = px0; px <= px1; px++) target.pixels[py * w + px] = c;
                 }
             }
-            PostRender(target);
+            foreach (MonoBehaviour effect in effects) EngineLoop.Call(effect, "OnRenderImage", target, targetTexture);
+            PostRender(targetTexture);
         }
 
         // OnPostRender to the camera's behaviours, with its target active for ReadPixels.

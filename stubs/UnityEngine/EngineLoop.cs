@@ -195,10 +195,36 @@ namespace UnityEngine {
         // ---- messages ----
 
         internal static void Call(MonoBehaviour b, string message) {
-            MethodInfo m = Message(b.GetType(), message);
+            Invoke(b, message, Message(b.GetType(), message), null);
+        }
+
+        // A message with arguments, to the most-derived declaration taking that many.
+        internal static void Call(MonoBehaviour b, string message, params object[] args) {
+            Invoke(b, message, MessageWith(b.GetType(), message, args.Length), args);
+        }
+
+        // The live behaviours on g that declare a message (a camera's image effects).
+        internal static List<MonoBehaviour> Receivers(GameObject g, string message) {
+            List<MonoBehaviour> r = new List<MonoBehaviour>();
+            foreach (Component c in g.components) {
+                if (c is MonoBehaviour b && Eligible(b) && MessageWith(b.GetType(), message, -1) != null) r.Add(b);
+            }
+            return r;
+        }
+
+        static MethodInfo MessageWith(Type t, string name, int argCount) {
+            for (Type k = t; k != null && k != typeof(MonoBehaviour); k = k.BaseType) {
+                foreach (MethodInfo m in k.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                    if (m.Name == name && (argCount < 0 || m.GetParameters().Length == argCount)) return m;
+                }
+            }
+            return null;
+        }
+
+        static void Invoke(MonoBehaviour b, string message, MethodInfo m, object[] args) {
             if (m == null) return;
             try {
-                m.Invoke(b, null);
+                m.Invoke(b, args);
             } catch (TargetInvocationException e) {
                 Exception x = e.InnerException;
                 string where = x.StackTrace == null ? "" : x.StackTrace.Split('\n')[0].Trim();

@@ -166,6 +166,10 @@ namespace UnityEngine {
         public static void Blit(Texture source, RenderTexture dest, Material mat) {
             if (source == null || dest == null) return;
             Color tint = mat != null ? mat.color : new Color(1f, 1f, 1f, 1f);
+            if (source.w == dest.w && source.h == dest.h && source.hasAlpha == dest.hasAlpha && tint == new Color(1f, 1f, 1f, 1f)) {
+                System.Array.Copy(source.pixels, dest.pixels, dest.pixels.Length);
+                return;
+            }
             for (int y = 0; y < dest.h; y++) {
                 for (int x = 0; x < dest.w; x++) {
                     Color c = source.Sample((x + 0.5f) / dest.w, (y + 0.5f) / dest.h);

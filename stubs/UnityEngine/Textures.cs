@@ -20,8 +20,8 @@ namespace UnityEngine {
             w = width;
             h = height;
             pixels = new Color[w * h];
-            Color fill = hasAlpha ? new Color(0f, 0f, 0f, 0f) : new Color(0f, 0f, 0f, 1f);
-            for (int i = 0; i < pixels.Length; i++) pixels[i] = fill;
+            // A new array is already clear black; an opaque format is opaque black.
+            if (!hasAlpha) Array.Fill(pixels, new Color(0f, 0f, 0f, 1f));
         }
 
         // 8 bits a channel, as the formats used here store them.
@@ -29,7 +29,8 @@ namespace UnityEngine {
             return new Color(Q(c.r), Q(c.g), Q(c.b), hasAlpha ? Q(c.a) : 1f);
         }
         static float Q(float v) {
-            return Math.Clamp((int)MathF.Round(v * 255f), 0, 255) / 255f;
+            int i = (int)(v * 255f + .5f);
+            return (i < 0 ? 0 : i > 255 ? 255 : i) / 255f;
         }
 
         // Point sample at normalised coordinates u,v in [0,1).
