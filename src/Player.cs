@@ -1,11 +1,13 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using myNameSpace;
 
 /// <summary>
 /// The knight the player steers in battle. Attacks are the gamepad buttons X/Y (dash A, counter
 /// B), which the victims check against their health buttons; All matches any expected button.
-/// MyAwake is its init, called by GameHandler.
+/// Each hit that lands fills the specials counter, and a full counter gives a specials bar, which
+/// the combos spend. MyAwake is its init, called by GameHandler.
 /// </summary>
 public class Player : MonoBehaviour, ITargetable {
 
@@ -31,35 +33,297 @@ public class Player : MonoBehaviour, ITargetable {
         SuperSlash,
     }
 
+    private const float ATTACK_RANGE = 40f;
+    private const float DASH_SPEED = 300f;
+    private const float DASH_TIME = .15f;
+    private const int ATTACKERS_MAX = 5;
+
     public static Player instance;
 
     public bool b_Invulnerable;
 
-    private Vector3 lastMoveDir;
+    private UnitSkeleton unitSkeleton;
+    private UnitAnimType activeAnimType;
+    private int activeAngle = -1;
+    private Vector3 lastMoveDir = new Vector3(0, -1);
+    private Vector3 moveVector;
+    private float moveSpeed;
+    private int health;
+    private int healthMax;
+    private float stunnedTimer;
+    private float dashTimer;
+    private float dashRechargeTimer;
+    private Vector3 dashDir;
+    private int specialsBars;
+    private int specialsCounter;
+    private int attackerCount;
+    private AudioSource soundFootsteps;
 
     public void MyAwake() {
-        throw new NotImplementedException();
+        instance = this;
+        Transform body = transform.Find("Body");
+        body.GetComponent<MeshRenderer>().material.mainTexture = GameState.playerInfo.GetSkeletonSpriteSheet();
+        unitSkeleton = body.GetComponent<UnitSkeleton>();
+        unitSkeleton.Init(new Sprite_Tiles(), 1f);
+
+        healthMax = GameState.playerInfo.GetHealth();
+        health = healthMax;
+        moveSpeed = GameState.playerInfo.GetMovementSpeed();
+
+        soundFootsteps = Sound_Manager.PlaySound(Sound.Footsteps_Hero, GetPosition(), null);
+        soundFootsteps.transform.parent = transform;
+        soundFootsteps.pitch = GameState.playerInfo.GetMovementSpeed_FootstepSoundPitch();
+        soundFootsteps.Pause();
+    }
+
+    /// <summary>
+    /// Runs only while the battle gives the player control; a dash and a stun play out first. While
+    /// the combo window is open the face buttons go to it.
+    /// </summary>
+    private void Update() {
+        dashRechargeTimer -= Time.deltaTime;
+        moveVector = Vector3.zero;
+        if (dashTimer > 0f) {
+            dashTimer -= Time.deltaTime;
+            TryMove(dashDir * DASH_SPEED * Time.deltaTime);
+            return;
+        }
+        if (stunnedTimer > 0f) {
+            stunnedTimer -= Time.deltaTime;
+            return;
+        }
+        if (!GameHandler.activeControls) {
+            StopSoundFootsteps();
+            return;
+        }
+        if (Window_Combo.IsActive()) {
+            HandleComboInput();
+            return;
+        }
+        HandleMovement();
+        HandleActions();
+    }
+
+    private void HandleMovement() {
+        Vector3 moveDir = InputHandler.GetMovementVectorNormalized();
+        if (moveDir == Vector3.zero) {
+            StopSoundFootsteps();
+            PlayAnim(lastMoveDir, UnitAnimType.Idle);
+            return;
+        }
+        moveVector = moveDir;
+        lastMoveDir = moveDir;
+        TryMove(moveDir * moveSpeed * Time.deltaTime);
+        PlayAnim(moveDir, UnitAnimType.Walk);
+        if (!soundFootsteps.isPlaying) soundFootsteps.Play();
+    }
+
+    /// <summary>
+    /// Walls stop the knight 2 units short; blocked on the diagonal, it slides along the free axis.
+    /// </summary>
+    private void TryMove(Vector3 moveAmount) {
+        foreach (Vector3 tryMove in new Vector3[] { moveAmount, new Vector3(moveAmount.x, 0), new Vector3(0, moveAmount.y) }) {
+            if (tryMove == Vector3.zero) continue;
+            if (!Physics2D.Raycast(GetPosition(), tryMove, tryMove.magnitude + 2f, GameHandler.layerMaskObstacles)) {
+                transform.position += tryMove;
+                return;
+            }
+        }
+    }
+
+    private void HandleActions() {
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Attack_X)) {
+            Attack(GamepadButton.X);
+        } else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Attack_Y)) {
+            Attack(GamepadButton.Y);
+        }
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Dash)) {
+            Dash();
+        }
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Counter)) {
+            Counter();
+        }
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.ComboWindow)) {
+            // The opening tutorial keeps the window shut until it teaches it.
+            if (!GameState_Tutorial.active || GameState_Tutorial.CanOpenComboWindow()) {
+                Window_Combo.Show();
+            }
+        }
+    }
+
+    private void HandleComboInput() {
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.ComboWindow)) {
+            Window_Combo.CancelCombo();
+            return;
+        }
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Attack_X)) Window_Combo.AddGamepadButton(GamepadButton.X);
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Attack_Y)) Window_Combo.AddGamepadButton(GamepadButton.Y);
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Dash)) Window_Combo.AddGamepadButton(GamepadButton.A);
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Counter)) Window_Combo.AddGamepadButton(GamepadButton.B);
+    }
+
+    // Attacks
+
+    /// <summary>
+    /// Strikes the closest enemy within reach with the button; the victim decides whether the
+    /// button was the right one. A hit that lands fills the specials counter.
+    /// </summary>
+    private void Attack(GamepadButton gamepadButton) {
+        if (!GameState_Tutorial.CanUseAttack(gamepadButton)) return;
+        ITargetable target = GetClosestEnemy(ATTACK_RANGE);
+        if (target == null) {
+            PlayAnimForced(lastMoveDir, UnitAnimType.Sword);
+            return;
+        }
+        lastMoveDir = (target.GetPosition() - GetPosition()).normalized;
+        PlayAnimForced(lastMoveDir, UnitAnimType.Sword);
+        if (target.Damage(gamepadButton)) {
+            AddSpecialsCounter();
+        }
+    }
+
+    /// <summary>
+    /// The closest living enemy unit, enemy knight or enemy building within range.
+    /// </summary>
+    private ITargetable GetClosestEnemy(float range) {
+        List<ITargetable> candidateList = new List<ITargetable>(GetEnemiesInRange(range));
+        ITargetable building = Building.GetTarget(GetPosition(), range, true);
+        if (building != null) candidateList.Add(building);
+        ITargetable closest = null;
+        foreach (ITargetable candidate in candidateList) {
+            if (closest == null || Vector3.Distance(GetPosition(), candidate.GetPosition()) < Vector3.Distance(GetPosition(), closest.GetPosition())) {
+                closest = candidate;
+            }
+        }
+        return closest;
+    }
+
+    /// <summary>
+    /// Living enemy units and knights within range.
+    /// </summary>
+    private List<ITargetable> GetEnemiesInRange(float range) {
+        List<ITargetable> list = new List<ITargetable>();
+        foreach (Unit unit in Unit.enemyList) {
+            if (!unit.IsDead() && Vector3.Distance(GetPosition(), unit.GetPosition()) <= range) list.Add(unit);
+        }
+        foreach (Hero hero in Hero.instanceList) {
+            if (hero.IsEnemy() && !hero.IsDead() && Vector3.Distance(GetPosition(), hero.GetPosition()) <= range) list.Add(hero);
+        }
+        return list;
+    }
+
+    /// <summary>
+    /// A quick burst of movement in the walking direction, then a recharge of the upgrade's
+    /// length. Hits do not land while dashing.
+    /// </summary>
+    private void Dash() {
+        if (dashRechargeTimer > 0f) return;
+        dashRechargeTimer = GameState.playerInfo.GetDashRecharge();
+        dashDir = lastMoveDir;
+        dashTimer = DASH_TIME;
+    }
+
+    /// <summary>
+    /// Counters the counterable thing in reach with the highest priority, the closest on a tie.
+    /// </summary>
+    private void Counter() {
+        ICounterable best = null;
+        foreach (ICounterable counterable in GameHandler.counterList) {
+            if (counterable.IsDead() || !counterable.CanBeCountered()) continue;
+            float distance = Vector3.Distance(GetPosition(), counterable.GetPosition());
+            if (distance > counterable.GetMaxCounterDistance()) continue;
+            if (best == null || counterable.GetCounterPriority() > best.GetCounterPriority()
+                || (counterable.GetCounterPriority() == best.GetCounterPriority() && distance < Vector3.Distance(GetPosition(), best.GetPosition()))) {
+                best = counterable;
+            }
+        }
+        if (best != null) {
+            PlayAnimForced(best.GetPosition() - GetPosition(), UnitAnimType.Counter);
+            best.GetCountered();
+        }
     }
 
     // Combos
 
     /// <summary>
-    /// A null combo is a failed combo.
+    /// Hits that land count up to the upgrade's counter maximum, which gives a bar, up to the
+    /// upgrade's number of bars.
     /// </summary>
-    public static void ComboCompleted(Player.Combo? completedCombo) {
-        throw new NotImplementedException();
+    private void AddSpecialsCounter() {
+        if (specialsBars >= GameState.playerInfo.GetSpecialsBarsMax()) return;
+        specialsCounter++;
+        if (specialsCounter >= GameState.playerInfo.GetSpecialsCounterMax()) {
+            specialsCounter = 0;
+            specialsBars++;
+        }
     }
 
+    /// <summary>
+    /// A null combo is a failed combo. The slow motion ends either way; a completed combo spends
+    /// its bars, takes effect and is announced (Combo_Complete).
+    /// </summary>
+    public static void ComboCompleted(Player.Combo? completedCombo) {
+        TimeScaleManager.RemoveEffect(TimeScaleManager.Effect.Combo_Slowdown);
+        if (completedCombo == null) {
+            return;
+        }
+        instance.ActivateCombo((Player.Combo)completedCombo);
+        Event_Speaker.Broadcast(Event_Trigger.Combo_Complete, completedCombo);
+    }
+
+    private void ActivateCombo(Player.Combo combo) {
+        specialsBars -= GameState.ComboInfo.GetComboBarCost(combo);
+        Vector3 aimDir = InputHandler.GetMovementVectorNormalized();
+        if (aimDir == Vector3.zero) aimDir = lastMoveDir;
+        switch (combo) {
+            case Combo.Spike:
+                // The effect is the reach and the width of the wedge in front of the knight.
+                float[] spike = (float[])GameState.comboInfo.GetEffect(Combo.Spike);
+                PlayAnimForced(aimDir, UnitAnimType.ComboSpike);
+                List<ITargetable> targetList = new List<ITargetable>();
+                foreach (ITargetable target in GetEnemiesInRange(spike[0])) {
+                    if (MyUtils.IsPosInsideFov(GetPosition(), aimDir, target.GetPosition(), spike[1])) targetList.Add(target);
+                }
+                KillWithCombo(targetList, combo);
+                break;
+            case Combo.SuperSlash:
+                PlayAnimForced(aimDir, UnitAnimType.ComboSuperSlashStart);
+                new Combo_SuperSlash(aimDir, (float)GameState.comboInfo.GetEffect(Combo.SuperSlash));
+                break;
+            default:
+                throw new NotImplementedException();
+        }
+    }
+
+    /// <summary>
+    /// Soldiers caught stop and wait; the blow lands 0.3 s later, on knights as well.
+    /// </summary>
+    public static void KillWithCombo(List<ITargetable> targetList, Player.Combo combo) {
+        foreach (ITargetable target in targetList) {
+            if (target is Unit) ((Unit)target).PrepareToDieFromCombo();
+        }
+        FunctionTimer.NewTimer(() => {
+            foreach (ITargetable target in targetList) {
+                if (!target.IsDead()) target.DamagePlayerCombo(combo);
+            }
+        }, .3f);
+    }
+
+    /// <summary>
+    /// A matched combo the bars cannot pay for sounds wrong.
+    /// </summary>
     public void TestEnoughComboBars(Player.Combo combo) {
-        throw new NotImplementedException();
+        if (!CanActivateCombo(combo)) {
+            Sound_Manager.PlaySound(Sound.Sword_Wrong, GetPosition());
+        }
     }
 
     public bool CanActivateCombo(Player.Combo combo) {
-        throw new NotImplementedException();
+        return specialsBars >= GameState.ComboInfo.GetComboBarCost(combo);
     }
 
     public int GetSpecialsBars() {
-        throw new NotImplementedException();
+        return specialsBars;
     }
 
     // Hits taken
@@ -68,7 +332,19 @@ public class Player : MonoBehaviour, ITargetable {
     /// Damage from a trap.
     /// </summary>
     public static void Damage() {
-        throw new NotImplementedException();
+        instance.TakeDamage(10, instance.GetPosition());
+    }
+
+    /// <summary>
+    /// Hits do nothing while invulnerable or dashing.
+    /// </summary>
+    private void TakeDamage(int amount, Vector3 from) {
+        if (b_Invulnerable || dashTimer > 0f) return;
+        health -= amount;
+        Blood_Handler.SpawnBlood(GetPosition(), GetPosition() - from);
+        if (health <= 0) {
+            throw new NotImplementedException();
+        }
     }
 
     public void GetStunnedHero() {
@@ -84,11 +360,26 @@ public class Player : MonoBehaviour, ITargetable {
     }
 
     public static void StopSoundFootsteps() {
-        throw new NotImplementedException();
+        if (instance != null && instance.soundFootsteps.isPlaying) {
+            instance.soundFootsteps.Pause();
+        }
     }
 
+    /// <summary>
+    /// Plays the knight's clip of that type facing dir; asking again for the same clip leaves it
+    /// running.
+    /// </summary>
     public void PlayAnim(Vector3 dir, UnitAnimType animType) {
-        throw new NotImplementedException();
+        if (animType == activeAnimType && UnitAnimation_Base.GetAngleFromVector(dir) == activeAngle) {
+            return;
+        }
+        PlayAnimForced(dir, animType);
+    }
+
+    private void PlayAnimForced(Vector3 dir, UnitAnimType animType) {
+        activeAnimType = animType;
+        activeAngle = UnitAnimation_Base.GetAngleFromVector(dir);
+        unitSkeleton.PlayAnim(UnitAnimation_Base.GetUnitAnim(animType, activeAngle), false, 1f);
     }
 
     public void SetLastMovementVector(Vector3 moveDir) {
@@ -106,7 +397,7 @@ public class Player : MonoBehaviour, ITargetable {
     }
 
     public bool IsDead() {
-        throw new NotImplementedException();
+        return health <= 0;
     }
 
     public bool IsNeutral() {
@@ -118,39 +409,55 @@ public class Player : MonoBehaviour, ITargetable {
     }
 
     public float GetSize() {
-        throw new NotImplementedException();
+        return 0f;
     }
 
+    /// <summary>
+    /// The player's own buttons never hit the player.
+    /// </summary>
     public bool Damage(Player.GamepadButton gamepadButton) {
-        throw new NotImplementedException();
+        return false;
     }
 
     public void DamagePlayerCombo(Player.Combo combo) {
-        throw new NotImplementedException();
     }
 
     public void Damage(ITargetable attacker, Damage_Info damageInfo) {
-        throw new NotImplementedException();
+        TakeDamage(damageInfo.player, attacker.GetPosition());
     }
 
     public void Damage(ITargetableObject attackerObject, Damage_Info damageInfo) {
-        throw new NotImplementedException();
+        TakeDamage(damageInfo.player, attackerObject.GetPosition());
     }
 
+    /// <summary>
+    /// The push is cut short at the first obstacle, as for units.
+    /// </summary>
     public void Knockback(Vector3 from, float distance) {
-        throw new NotImplementedException();
+        Vector3 dir = (GetPosition() - from).normalized;
+        dir.z = 0;
+        RaycastHit2D raycastHit2d = Physics2D.Raycast(GetPosition(), dir, distance, GameHandler.layerMaskExceptObjects);
+        if (raycastHit2d.collider != null) {
+            distance = raycastHit2d.distance;
+        }
+        transform.position += dir * distance;
     }
 
+    /// <summary>
+    /// A stun holds the knight for 1 s and cancels a combo being entered.
+    /// </summary>
     public void GetStunned() {
-        throw new NotImplementedException();
+        if (b_Invulnerable) return;
+        stunnedTimer = 1f;
+        Window_Combo.CancelCombo(true);
     }
 
     public float GetMoveSpeed() {
-        throw new NotImplementedException();
+        return moveSpeed;
     }
 
     public Vector3 GetMoveVector() {
-        throw new NotImplementedException();
+        return moveVector;
     }
 
     public Transform GetTransform() {
@@ -158,18 +465,21 @@ public class Player : MonoBehaviour, ITargetable {
     }
 
     public bool CanBeTargeted() {
-        throw new NotImplementedException();
+        return !IsDead();
     }
 
     public void AddAttacker() {
-        throw new NotImplementedException();
+        attackerCount++;
     }
 
     public void RemAttacker() {
-        throw new NotImplementedException();
+        attackerCount--;
     }
 
+    /// <summary>
+    /// At most 5 attackers, as for the knights.
+    /// </summary>
     public bool CanAddAttacker() {
-        throw new NotImplementedException();
+        return attackerCount < ATTACKERS_MAX;
     }
 }

@@ -1,7 +1,6 @@
-using System;
-
 /// <summary>
-/// Scripted events of a battle map, started by what happens in it (a capture point taken).
+/// Scripted events of a battle map, started by what happens in it (a capture point taken). No map
+/// of the game scripts one, so a battle starts with none and a trigger starts nothing.
 /// </summary>
 public static class Scenario_Event {
 
@@ -10,10 +9,8 @@ public static class Scenario_Event {
     }
 
     public static void Init() {
-        throw new NotImplementedException();
     }
 
     public static void Trigger(Scenario_Event.TriggerType triggerType, object source, bool flag) {
-        throw new NotImplementedException();
     }
 }

@@ -6,7 +6,8 @@ using myNameSpace;
 /// Base of every soldier (Enemy_* and Friendly_*). Holds the shared fields the subclasses drive,
 /// the alive lists, the target queries and the movement helpers. Each subclass runs its own state
 /// machine and takes damage in its own way, so the damage, stun and counter entry points are
-/// abstract.
+/// abstract. With no target a unit follows its behaviour type: it walks to the point it was sent
+/// to (Manual) or roams the positions its headquarters, capture point or list gives it.
 /// </summary>
 public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
 
@@ -34,6 +35,9 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
         ExtraCapturePointDefender,
     }
 
+    private const float FIND_TARGET_RANGE = 130f;
+    private const int ATTACKERS_MAX = 3;
+
     /// <summary>
     /// Living units of each side. Every unit adds itself in Awake, so Init_Static must run before
     /// the first unit wakes.
@@ -50,7 +54,11 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
     /// Set on each unit prefab.
     /// </summary>
     public Type type;
-    public Damage_Info damageInfo;
+    /// <summary>
+    /// Units that never set their own deal the melee soldiers' amounts: 20 to the player, 1 to
+    /// everything else.
+    /// </summary>
+    public Damage_Info damageInfo = new Damage_Info(20, 1, 1, 1, 1, 1);
     protected int health;
     protected List<Player.GamepadButton> healthButtons;
     protected float waitTimer;
@@ -58,6 +66,7 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
     protected UnitAnimation_Base unitAnimation;
     protected UnitWalker unitWalker;
     protected UnitSkeleton unitSkeleton;
+    protected Transform healthButtonsTrans;
     protected bool tester;
 
     private bool dead;
@@ -68,6 +77,13 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
     private ExtraCapturePoint extraCapturePoint;
     private bool stopFindTarget;
     private bool ignoreTargetsBehindWalls;
+    private bool hasMoveTo;
+    private Vector3 moveTo;
+    private List<Vector3> roamPositionList;
+    private bool roamAdvance;
+    private bool hasRoamPosition;
+    private Vector3 roamPosition;
+    private float roamTimer;
 
     /// <summary>
     /// Registers the unit in its side's alive list and caches the Body skeleton, the animation
@@ -85,6 +101,7 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
         unitAnimation = transform.GetComponent<UnitAnimation_Base>();
         unitWalker = transform.GetComponent<UnitWalker>();
         visualUnit_Stopped = transform.Find("VisualUnit_Stopped").gameObject;
+        visualUnit_Stopped.SetActive(false);
     }
 
     /// <summary>
@@ -94,8 +111,10 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
         unitSkeleton.Init(new Sprite_Tiles(0, 0, 0, 0), 1f);
     }
 
+    /// <summary>
+    /// Every state of a unit lives in its subclass; the base has nothing to run each frame.
+    /// </summary>
     protected virtual void Update() {
-        throw new System.NotImplementedException();
     }
 
     public static Transform GetPrefab(Type unitType) {
@@ -115,20 +134,75 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
         }
     }
 
+    /// <summary>
+    /// The closest enemy unit or enemy knight within range that can take one more attacker.
+    /// </summary>
     public static ITargetable GetEnemyTarget(Vector3 pos, float range, ITargetable ignore = null, bool ignoreBehindWalls = false) {
-        throw new System.NotImplementedException();
+        return GetClosestTarget(pos, range, true, ignore, ignoreBehindWalls, true);
     }
 
+    /// <summary>
+    /// The closest friendly unit, friendly knight or the player within range that can take one
+    /// more attacker.
+    /// </summary>
     public static ITargetable GetFriendlyTarget(Vector3 pos, float range, ITargetable ignore = null, bool ignoreBehindWalls = false) {
-        throw new System.NotImplementedException();
+        return GetClosestTarget(pos, range, false, ignore, ignoreBehindWalls, true);
     }
 
+    /// <summary>
+    /// Like GetFriendlyTarget, but the player is only chosen when no unit or knight is in range.
+    /// </summary>
     public static ITargetable GetFriendlyTargetPrioritizeUnits(Vector3 pos, float range) {
-        throw new System.NotImplementedException();
+        ITargetable target = GetClosestTarget(pos, range, false, null, false, false);
+        if (target == null) {
+            target = GetClosestTarget(pos, range, false, null, false, true);
+        }
+        return target;
     }
 
+    private static ITargetable GetClosestTarget(Vector3 pos, float range, bool teamIsEnemy, ITargetable ignore, bool ignoreBehindWalls, bool includePlayer) {
+        List<ITargetable> candidateList = new List<ITargetable>(teamIsEnemy ? enemyList : friendlyList);
+        foreach (Hero hero in Hero.instanceList) {
+            if (hero.IsEnemy() == teamIsEnemy) candidateList.Add(hero);
+        }
+        if (includePlayer && !teamIsEnemy && Player.instance != null) {
+            candidateList.Add(Player.instance);
+        }
+
+        ITargetable closest = null;
+        float closestDistance = range;
+        foreach (ITargetable candidate in candidateList) {
+            if (candidate == ignore || candidate.IsDead() || !candidate.CanBeTargeted() || !candidate.CanAddAttacker()) continue;
+            float distance = Vector3.Distance(pos, candidate.GetPosition());
+            if (distance > closestDistance) continue;
+            if (ignoreBehindWalls && Physics2D.Raycast(pos, candidate.GetPosition() - pos, distance, GameHandler.layerMaskObstacles)) continue;
+            closest = candidate;
+            closestDistance = distance;
+        }
+        return closest;
+    }
+
+    /// <summary>
+    /// The closest opposing unit, knight or player, else the closest opposing building. The target
+    /// returned has been given AddAttacker. Nothing is found while target finding is stopped.
+    /// </summary>
     protected ITargetable FindTarget(ITargetable ignore = null) {
-        throw new System.NotImplementedException();
+        if (stopFindTarget) {
+            return null;
+        }
+        ITargetable target;
+        if (IsEnemy()) {
+            target = GetFriendlyTarget(GetPosition(), FIND_TARGET_RANGE, ignore, ignoreTargetsBehindWalls);
+        } else {
+            target = GetEnemyTarget(GetPosition(), FIND_TARGET_RANGE, ignore, ignoreTargetsBehindWalls);
+        }
+        if (target == null) {
+            target = Building.GetTarget(GetPosition(), FIND_TARGET_RANGE, !IsEnemy(), ignore);
+        }
+        if (target != null) {
+            target.AddAttacker();
+        }
+        return target;
     }
 
     protected bool IsTargetDead(ITargetable target) {
@@ -151,15 +225,16 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
     }
 
     /// <summary>
-    /// Switches to a closer unit within 100, or to a closer mini turret. It only switches if the
-    /// new target is closer than the current one, and it releases the old target's attacker count.
+    /// Switches to a closer unit within 100 (in sight, for a unit that ignores targets behind
+    /// walls), or to a closer mini turret. It only switches if the new target is closer than the
+    /// current one, and it releases the old target's attacker count.
     /// </summary>
     private void TryGetBetterTarget(ref ITargetable target) {
         ITargetable newTarget;
         if (target.IsEnemy()) {
-            newTarget = GetEnemyTarget(GetPosition(), 100f, target);
+            newTarget = GetEnemyTarget(GetPosition(), 100f, target, ignoreTargetsBehindWalls);
         } else {
-            newTarget = GetFriendlyTarget(GetPosition(), 100f, target);
+            newTarget = GetFriendlyTarget(GetPosition(), 100f, target, ignoreTargetsBehindWalls);
         }
         ITargetable newTargetBuilding = Building.GetTarget(GetPosition(), 100, !IsEnemy(), target);
         if (newTarget == null || (newTargetBuilding is Building_MiniTurret && Vector3.Distance(GetPosition(), newTargetBuilding.GetPosition()) < Vector3.Distance(GetPosition(), newTarget.GetPosition()))) {
@@ -173,8 +248,26 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
         }
     }
 
+    // Stop Moving
     protected bool TryStopMoving() {
-        throw new System.NotImplementedException();
+        if (CanStopHere(GetPosition())) {
+            StopMoving();
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// A spot is taken while another stopped unit of the same side covers it: the stopped markers
+    /// show red for enemies and green for friendlies to the CameraMap probe. This unit's own marker
+    /// is hidden first, so it never blocks itself.
+    /// </summary>
+    private bool CanStopHere(Vector3 pos) {
+        visualUnit_Stopped.SetActive(false);
+        if (Physics2D.Raycast(pos, new Vector3(0, 0, -1), 2f, GameHandler.layerMaskObstacles)) {
+            return false;
+        }
+        return IsEnemy() ? CameraMap.CanStopHereR(pos) : CameraMap.CanStopHereG(pos);
     }
 
     // Stop Moving instantly
@@ -190,12 +283,33 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
         return visualUnit_Stopped.activeSelf;
     }
 
+    /// <summary>
+    /// Tries each radius with each angle, turned from the side of the target this unit stands on,
+    /// and gives the first free spot.
+    /// </summary>
     protected bool TryRelocateAroundTarget(ITargetable target, float[] radii, int[] angles, out Vector3 relocatePosition) {
-        throw new System.NotImplementedException();
+        Vector3 dirFromTarget = (GetPosition() - target.GetPosition()).normalized;
+        if (dirFromTarget == Vector3.zero) {
+            dirFromTarget = new Vector3(0, -1);
+        }
+        foreach (float radius in radii) {
+            foreach (int angle in angles) {
+                relocatePosition = target.GetPosition() + MyUtils.ApplyRotationToVector(dirFromTarget, angle) * radius;
+                if (CanStopHere(relocatePosition)) {
+                    return true;
+                }
+            }
+        }
+        relocatePosition = GetPosition();
+        return false;
     }
 
+    /// <summary>
+    /// Steps 6 to 12 units in a random direction and tries to stop again on arrival.
+    /// </summary>
     protected void RelocateAroundHere() {
-        throw new System.NotImplementedException();
+        Vector3 dir = MyUtils.ApplyRotationToVector(new Vector3(1, 0), Random.Range(0, 360));
+        ForceMoveTo(GetPosition() + dir * Random.Range(6f, 12f), "RelocateAroundHere");
     }
 
     /// <summary>
@@ -232,12 +346,22 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
 
     protected abstract void ArrivedAtForceMoveTo(string str);
 
+    /// <summary>
+    /// Units without their own Wait stand still; their state machine carries on.
+    /// </summary>
     public virtual void Wait(float waitTime) {
-        throw new System.NotImplementedException();
+        waitTimer = waitTime;
+        StopMoving();
     }
 
+    /// <summary>
+    /// Caught by a combo: the unit stops where it stands, its attack can no longer be countered,
+    /// and it waits for the blow (the subclasses then do nothing).
+    /// </summary>
     public virtual void PrepareToDieFromCombo() {
-        throw new System.NotImplementedException();
+        StopMoving();
+        transform.Find("Attacking").gameObject.SetActive(false);
+        GameHandler.counterList.Remove(this);
     }
 
     /// <summary>
@@ -247,36 +371,129 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
         return unitAnimType;
     }
 
+    /// <summary>
+    /// Restarts the unit's own clip of that type, facing the way it last walked.
+    /// </summary>
     public void PlayAnimForced(UnitAnimType animType) {
-        throw new System.NotImplementedException();
+        unitAnimation.PlayAnimForced(GetUnitAnimType(animType), unitWalker.GetLastMoveDir());
     }
 
+    /// <summary>
+    /// The point a Manual unit walks to whenever it has no target.
+    /// </summary>
     public void MoveTo(Vector3 pos) {
-        throw new System.NotImplementedException();
+        moveTo = pos;
+        hasMoveTo = true;
     }
 
+    /// <summary>
+    /// Leaves the alive list, counts the death in the results, tells every listener (UnitDied
+    /// with this unit) and removes the object at the end of the frame.
+    /// </summary>
     protected void DestroySelf() {
-        throw new System.NotImplementedException();
+        dead = true;
+        if (IsEnemy()) {
+            enemyList.Remove(this);
+            MapResults.Trigger(MapResults.Type.EnemyDeath);
+        } else {
+            friendlyList.Remove(this);
+            MapResults.Trigger(MapResults.Type.FriendlyDeath);
+        }
+        GameHandler.counterList.Remove(this);
+        Event_Speaker.Broadcast(Event_Trigger.UnitDied, this);
+        Destroy(gameObject);
     }
 
     public void DestroySquadIcon() {
-        throw new System.NotImplementedException();
+        Destroy(transform.Find("SquadIcon").gameObject);
     }
 
     public void SetBehaviourType(BehaviourType behaviourType) {
         this.behaviourType = behaviourType;
+        hasRoamPosition = false;
     }
 
+    /// <summary>
+    /// Called while the unit has no target: it walks to its behaviour position and, once there,
+    /// stops and idles. A roaming unit picks another position after idling 1 to 4 s, or at once
+    /// when it is advancing.
+    /// </summary>
     protected void UpdateBehaviourType() {
-        throw new System.NotImplementedException();
+        Vector3 behaviourPosition;
+        if (behaviourType == BehaviourType.Manual) {
+            if (!hasMoveTo) {
+                if (IsStopped() || TryStopMoving()) {
+                    unitAnimation.PlayAnim(GetUnitAnimType(UnitAnimType.Idle));
+                }
+                return;
+            }
+            behaviourPosition = moveTo;
+        } else {
+            if (!hasRoamPosition) {
+                roamPosition = GetBehaviourPosition(false);
+                hasRoamPosition = true;
+                roamTimer = roamAdvance ? 0f : Random.Range(1f, 4f);
+            }
+            behaviourPosition = roamPosition;
+        }
+
+        if (Vector3.Distance(GetPosition(), behaviourPosition) > 10f) {
+            visualUnit_Stopped.SetActive(false);
+            unitWalker.MoveToDelay1s(behaviourPosition);
+            unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), GetUnitAnimType(UnitAnimType.Walk));
+        } else if (IsStopped() || TryStopMoving()) {
+            unitAnimation.PlayAnim(GetUnitAnimType(UnitAnimType.Idle));
+            if (behaviourType != BehaviourType.Manual) {
+                roamTimer -= Time.deltaTime;
+                if (roamTimer <= 0f) {
+                    hasRoamPosition = false;
+                }
+            }
+        } else {
+            RelocateAroundHere();
+        }
+    }
+
+    /// <summary>
+    /// Where the behaviour sends the unit: a position of its own list when it has one, else one
+    /// its headquarters, capture point or extra capture point gives.
+    /// </summary>
+    private Vector3 GetBehaviourPosition(bool firstRequest) {
+        if (roamPositionList != null && roamPositionList.Count > 0) {
+            return roamPositionList[Random.Range(0, roamPositionList.Count)];
+        }
+        switch (behaviourType) {
+            default:
+            case BehaviourType.Roamer:
+            case BehaviourType.Wilderness:
+                return Headquarters.GetHeadquarters(IsEnemy()).GetRoamPosition(this, firstRequest);
+            case BehaviourType.Defender:
+                return Headquarters.GetHeadquarters(IsEnemy()).GetDefenderPosition(this);
+            case BehaviourType.ExtraCapturePointDefender:
+                return extraCapturePoint.GetRoamPosition(this, firstRequest);
+            case BehaviourType.Manual:
+                return hasMoveTo ? moveTo : GetPosition();
+            case BehaviourType.Squad:
+            case BehaviourType.FollowFollowable:
+                throw new System.NotImplementedException();
+        }
     }
 
     public void TeleportToBehaviourPosition() {
-        throw new System.NotImplementedException();
+        roamPosition = GetBehaviourPosition(true);
+        hasRoamPosition = true;
+        roamTimer = Random.Range(1f, 4f);
+        transform.position = roamPosition;
     }
 
-    public void SetRoamPositionList(List<Vector3> positionList, bool followInOrder) {
-        throw new System.NotImplementedException();
+    /// <summary>
+    /// advance: on arrival the unit heads straight on to another position of the list instead of
+    /// idling there first.
+    /// </summary>
+    public void SetRoamPositionList(List<Vector3> positionList, bool advance) {
+        roamPositionList = positionList;
+        roamAdvance = advance;
+        hasRoamPosition = false;
     }
 
     public void SetExtraCapturePoint(ExtraCapturePoint extraCapturePoint) {
@@ -295,8 +512,13 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
         this.health = health;
     }
 
+    /// <summary>
+    /// Only enemies have health buttons to show.
+    /// </summary>
     public void SetHealthButtonsVisible(bool visible) {
-        throw new System.NotImplementedException();
+        if (healthButtonsTrans != null) {
+            healthButtonsTrans.gameObject.SetActive(visible);
+        }
     }
 
     public bool IsEnemy() {
@@ -331,8 +553,12 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
 
     public abstract bool Damage(Player.GamepadButton gamepadButton);
 
+    /// <summary>
+    /// A combo takes every health button at once, so the kill counts as the player's.
+    /// </summary>
     public void DamagePlayerCombo(Player.Combo combo) {
-        throw new System.NotImplementedException();
+        while (Damage(Player.GamepadButton.All)) {
+        }
     }
 
     public abstract void Damage(ITargetable attacker, Damage_Info damageInfo);
@@ -372,7 +598,7 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
     }
 
     public bool CanBeTargeted() {
-        throw new System.NotImplementedException();
+        return !dead;
     }
 
     public void AddAttacker() {
@@ -383,21 +609,28 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
         attackerCount--;
     }
 
+    /// <summary>
+    /// At most 3 attackers per unit, counted through AddAttacker and RemAttacker.
+    /// </summary>
     public bool CanAddAttacker() {
-        throw new System.NotImplementedException();
+        return attackerCount < ATTACKERS_MAX;
     }
 
+    /// <summary>
+    /// A soldier winding up an attack can be countered from 40 away, after knights, traps and
+    /// projectiles.
+    /// </summary>
     public float GetMaxCounterDistance() {
-        throw new System.NotImplementedException();
+        return 40f;
     }
 
     public int GetCounterPriority() {
-        throw new System.NotImplementedException();
+        return 5;
     }
 
     public abstract void GetCountered();
 
     public bool CanBeCountered() {
-        throw new System.NotImplementedException();
+        return !dead;
     }
 }

@@ -2,7 +2,6 @@
 // canvas (all active at load and built before MainMenuHandler, so their Awake runs first; Options,
 // QuestionDialog and RebindKey hide themselves, the handler hides the rest), the version labels, the
 // logo, the two armies and the cross-promo widget with the textures it loads.
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,13 +10,7 @@ public static class MainMenuScene {
     public static void Build() {
         EngineLoop.resources["CalneVelWidget/"] = () => Make.Texture();
 
-        SpriteHolder spriteHolder = Make.Art(Make.Add<SpriteHolder>("SpriteHolder"));
-        string[] keys = Enum.GetNames(typeof(KeyCode));
-        spriteHolder.keyboardKeys = new Sprite[keys.Length];
-        for (int i = 0; i < keys.Length; i++) {
-            spriteHolder.keyboardKeys[i] = Make.Sprite();
-            spriteHolder.keyboardKeys[i].name = keys[i];
-        }
+        Make.ArtRegistry();
 
         Transform canvas = Make.UI<Canvas>("Canvas").transform;
         Make.UI<Window_QuestionDialog>("Window_QuestionDialog", canvas);

@@ -9,6 +9,9 @@ public static class Scenes {
         Add("Intro", IntroScene.Build);
         Add("ControllerRecommended", ControllerRecommendedScene.Build);
         Add("MainMenu", MainMenuScene.Build);
+        Add("GameScene", GameScene.Build);
+        // Loaded on the campaign map, when the tutorial node is set up.
+        EngineLoop.resources["Maps/pfMap_Tutorial"] = GameScene.MapTutorial;
     }
 
     static void Add(string name, Action build) {

@@ -64,6 +64,12 @@ namespace UnityEngine {
             Application.loadedLevelName = name;
             Print("scene: " + name);
             Build(builder);
+            // A scene that asks for another while it wakes (a guard) is left before its first frame.
+            if (pendingScene != null) {
+                string next = pendingScene;
+                pendingScene = null;
+                return LoadScene(next);
+            }
             return true;
         }
 
@@ -82,6 +88,10 @@ namespace UnityEngine {
 
         // Marks a root object as an asset (a prefab): never awake, never updated, kept across loads.
         public static GameObject AsPrefab(GameObject g) { g.asset = true; return g; }
+
+        // Marks a builder's object as complete: a child or component it lacks is then missing, as
+        // for a group object that the code tells from a mesh by its missing renderer.
+        public static GameObject Complete(GameObject g) { g.placeholder = false; return g; }
 
         public static void SetKey(KeyCode key, bool down) {
             if (down && !Input.held.Contains(key)) Input.held.Add(key);
