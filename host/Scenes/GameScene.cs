@@ -18,10 +18,8 @@ public static class GameScene {
     const int LayerObstacles = 8;
 
     public static void Build() {
-        EngineLoop.resources["Sounds/"] = () => Make.Clip();
-        EngineLoop.resources["Music/"] = () => Make.Clip();
-
-        SpriteHolder spriteHolder = Make.ArtRegistry();
+        SpriteHolder spriteHolder = Make.Art(Make.Add<SpriteHolder>("SpriteHolder"));
+        Make.KeySprites(spriteHolder);
         GameObject effectText = Make.Prefab("pfEffect_Text");
         effectText.AddComponent<TextMesh>();
         effectText.AddComponent<Effect_Text>();

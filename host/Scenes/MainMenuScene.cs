@@ -2,6 +2,7 @@
 // canvas (all active at load and built before MainMenuHandler, so their Awake runs first; Options,
 // QuestionDialog and RebindKey hide themselves, the handler hides the rest), the version labels, the
 // logo, the two armies and the cross-promo widget with the textures it loads.
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,7 +11,7 @@ public static class MainMenuScene {
     public static void Build() {
         EngineLoop.resources["CalneVelWidget/"] = () => Make.Texture();
 
-        Make.ArtRegistry();
+        Make.KeySprites(Make.Art(Make.Add<SpriteHolder>("SpriteHolder")));
 
         Transform canvas = Make.UI<Canvas>("Canvas").transform;
         Make.UI<Window_QuestionDialog>("Window_QuestionDialog", canvas);

@@ -1,7 +1,6 @@
 // Helpers for scene and prefab builders: placeholder objects, prefabs and blank art. Everything made
 // inside a builder is a placeholder (Find of a missing child and GetComponent of a missing component
 // make them).
-using System;
 using System.Reflection;
 using UnityEngine;
 
@@ -47,17 +46,14 @@ public static class Make {
         return new Material(Shader.Find("Default"));
     }
 
-    // The scene's art registry (SpriteHolder) with blank art and a blank key-cap sprite named after
-    // each KeyCode.
-    public static SpriteHolder ArtRegistry() {
-        SpriteHolder spriteHolder = Art(Add<SpriteHolder>("SpriteHolder"));
-        string[] keys = Enum.GetNames(typeof(KeyCode));
+    // The art registry's key caps: a blank sprite per KeyCode name.
+    public static void KeySprites(SpriteHolder spriteHolder) {
+        string[] keys = System.Enum.GetNames(typeof(KeyCode));
         spriteHolder.keyboardKeys = new Sprite[keys.Length];
         for (int i = 0; i < keys.Length; i++) {
             spriteHolder.keyboardKeys[i] = Sprite();
             spriteHolder.keyboardKeys[i].name = keys[i];
         }
-        return spriteHolder;
     }
 
     // Fills c's null art fields (Sprite, Texture2D, AudioClip, Material, AudioClip[]) with blanks.

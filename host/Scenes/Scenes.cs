@@ -24,5 +24,7 @@ public static class Scenes {
     // Objects at the top of every scene.
     static void Common() {
         Make.Add<Dont_Destroy_Creator>("Dont_Destroy_Creator");
+        EngineLoop.resources["Sounds/"] = () => Make.Clip();
+        EngineLoop.resources["Music/"] = () => Make.Clip();
     }
 }
