@@ -47,30 +47,11 @@ public abstract class Enemy : Unit {
     }
 
     /// <summary>
-    /// Flashes red behind the button that had to be pressed, fading out in about 0.25 s.
+    /// Flashes red behind the button that had to be pressed, fading out in 0.25 s.
     /// </summary>
     protected void FlashWrongHealthButton() {
         if (healthButtonsTrans.childCount == 0) return;
-        GameObject go = new GameObject("HealthButton_Flash");
-        go.transform.SetParent(healthButtonsTrans.GetChild(0), false);
-        go.transform.localScale = new Vector3(1.5f, 1.5f);
-        SpriteRenderer spriteRenderer = go.AddComponent<SpriteRenderer>();
-        spriteRenderer.sprite = SpriteHolder.instance.s_White;
-        spriteRenderer.sortingOrder = 10140;
-        Color flashColor = new Color(1f, 0f, 0f, 1f);
-        spriteRenderer.color = flashColor;
-        FunctionUpdater.NewFunc(() => {
-            if (go == null) {
-                return true;
-            }
-            flashColor.a -= 4 * Time.deltaTime;
-            spriteRenderer.color = flashColor;
-            if (flashColor.a <= 0) {
-                Destroy(go);
-                return true;
-            }
-            return false;
-        });
+        MyUtils.CreateSpriteFadeOut(healthButtonsTrans.GetChild(0), new Vector3(1.5f, 1.5f), Vector3.zero, SpriteHolder.instance.s_White, 10140, new Color(1f, 0f, 0f, 1f), .25f);
     }
 
     /// <summary>

@@ -45,8 +45,11 @@ public abstract class UnitAnimation_Base : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// Walking in dir, with the plain walk clips.
+    /// </summary>
     public virtual void MovementDir(Vector3 dir) {
-        throw new System.NotImplementedException();
+        MovementDir(dir, UnitAnimType.Walk);
     }
 
     public virtual void MovementDir(Vector3 dir, UnitAnimType animType) {

@@ -13,6 +13,8 @@ public static class Play {
     public static void Start(string scene) {
         EngineLoop.Reset(1, Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId));
         Scenes.Register();
+        // The game's asset cache outlives an engine; its prefabs went with the last one.
+        Resource_Loader.loaded.Clear();
         lines = new List<string>();
         EngineLoop.Print = line => lines.Add(line);
         EngineLoop.LoadScene(scene);
