@@ -471,8 +471,6 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
                 return Headquarters.GetHeadquarters(IsEnemy()).GetDefenderPosition(this);
             case BehaviourType.ExtraCapturePointDefender:
                 return extraCapturePoint.GetRoamPosition(this, firstRequest);
-            case BehaviourType.Manual:
-                return hasMoveTo ? moveTo : GetPosition();
             case BehaviourType.Squad:
             case BehaviourType.FollowFollowable:
                 throw new System.NotImplementedException();
