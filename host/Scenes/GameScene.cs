@@ -127,14 +127,14 @@ public static class GameScene {
     }
 
     // The opening tutorial's castle: a corridor between two walls runs north from the throne room
-    // (the player starts at 0,295) past the courtyard battle, walled off to its west, to the way
+    // (the player starts at 0,300) past the courtyard battle, walled off to its west, to the way
     // out at 0,1090.
     public static UnityEngine.Object MapTutorial() {
         GameObject map = EngineLoop.Complete(Make.Prefab("pfMap_Tutorial"));
         Transform info = Make.Obj("Info", map.transform).transform;
         Point("HQ_Attacker", info, 0, 200);
         Point("HQ_Defender", info, 0, 1050);
-        Point("AttackerStart", info, 0, 295);
+        Point("AttackerStart", info, 0, 300);
         Point("DefenderStart", info, 0, 1050);
         Point("MapAreas_Min", info, -300, 100);
         Point("MapAreas_Max", info, 300, 1200);
