@@ -143,8 +143,6 @@ public class BattleTests {
 
     [Fact]
     public void GameSceneOpenedDirectlyGoesToTheMainMenu() {
-        // A fresh start: no campaign has been set up.
-        Overmap.ResetInit();
         Play.Start("GameScene");
         Play.Until(() => false, 1f);
         Assert.Equal("MainMenu", Application.loadedLevelName);

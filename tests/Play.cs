@@ -9,11 +9,13 @@ using UnityEngine;
 public static class Play {
     public static List<string> lines = new List<string>();
 
-    // A fresh engine (seed 1, a data folder of this test run) at scene.
+    // A fresh engine (seed 1, a data folder of this test run) at scene, as the program starts.
     public static void Start(string scene) {
         EngineLoop.Reset(1, Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId));
         Scenes.Register();
-        // The game's asset cache outlives an engine; its prefabs went with the last one.
+        // As a program start: no campaign set up, and no asset cache (its prefabs went with the
+        // last engine).
+        Overmap.ResetInit();
         Resource_Loader.loaded.Clear();
         lines = new List<string>();
         EngineLoop.Print = line => lines.Add(line);
