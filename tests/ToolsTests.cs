@@ -65,6 +65,40 @@ public class ToolsTests {
     }
 
     [Fact]
+    public void GreenlightLoopHitsRightThenLeftEveryNineTenthsOfASecond() {
+        InNewFolder(() => {
+            Play.Start("Website_GreenlightGif");
+            Transform hero = Play.Get<Transform>("Website_GreenlightGif/HeroSkeleton");
+            Transform minion = Play.Get<Transform>("Website_GreenlightGif/Minions/Minion");
+            Assert.True(Play.Until(() => hero.position.x == 45f, 0.2f));
+            // The dash shows and hides itself at the end of its three frames.
+            Assert.NotNull(EngineLoop.Find("Website_GreenlightGif/Dash"));
+            Assert.True(Play.Until(() => EngineLoop.Find("Website_GreenlightGif/Dash") == null, 0.35f));
+            Assert.InRange(Time.time, 0.38f, 0.45f);
+            Assert.True(Play.Until(() => hero.position.x == -45f, 0.2f));
+            Assert.InRange(Time.time, 0.5f, 0.55f);
+            Assert.Equal(-100f, minion.position.x, 0);
+            Assert.True(Play.Until(() => hero.position.x == 45f, 0.55f));
+            Assert.InRange(Time.time, 1f, 1.05f);
+            Assert.Equal("" + Mathf.Round(Time.time * 1000), Play.Get<TextMesh>("Website_GreenlightGif/Timer").text);
+        });
+        Assert.DoesNotContain(Play.lines, line => line.StartsWith("exception") && !line.Contains("CameraSaveFrames"));
+    }
+
+    [Fact]
+    public void FollowersStandInRowsWithTheShieldersMirrored() {
+        InNewFolder(() => Play.Start("Website_HeroFollowers"));
+        Assert.Equal(1024, Play.Get<Renderer>("Website_HeroFollowers/HeroSkeleton").material.mainTexture.width);
+        foreach (string row in new[] { "Minions", "Arrows", "Shielders" }) {
+            foreach (Transform unit in Play.Get<Transform>("Website_HeroFollowers/" + row)) {
+                Assert.Equal(new Vector3(row == "Shielders" ? -0.99f : 0.99f, 0.99f, 1f), unit.localScale);
+                Assert.Equal(4, unit.GetComponent<MeshFilter>().mesh.vertices.Length);
+            }
+        }
+        Assert.Empty(Play.lines.FindAll(line => line.StartsWith("exception")));
+    }
+
+    [Fact]
     public void MeshMakersBuildAConeAndADisc() {
         StartWith(() => {
             Make.Add<MeshFilter>("Cone").gameObject.AddComponent<AngleMeshMaker>();

@@ -13,6 +13,9 @@ public static class Scenes {
         Add("Website_HeroFollowers", Website_HeroFollowersScene.Build);
         Add("UIHelpers", UIHelpersScene.Build);
         Add("Overmap", OvermapScene.Build);
+        Add("GameScene", GameScene.Build);
+        // Loaded on the campaign map, when the tutorial node is set up.
+        EngineLoop.resources["Maps/pfMap_Tutorial"] = GameScene.MapTutorial;
     }
 
     static void Add(string name, Action build) {
