@@ -7,7 +7,7 @@ using myNameSpace;
 /// The knight the player steers in battle. Attacks are the gamepad buttons X/Y (dash A, counter
 /// B), which the victims check against their health buttons; All matches any expected button.
 /// Each hit that lands fills the specials counter, and a full counter gives a specials bar, which
-/// the combos spend. MyAwake is its init, called by GameHandler.
+/// the combos spend. Select opens the battle map. MyAwake is its init, called by GameHandler.
 /// </summary>
 public class Player : MonoBehaviour, ITargetable {
 
@@ -96,6 +96,14 @@ public class Player : MonoBehaviour, ITargetable {
             StopSoundFootsteps();
             return;
         }
+        if (Window_Map.IsVisible_Static()) {
+            // The open map takes the keys; with its cursor on, Select closes it from the map itself.
+            StopSoundFootsteps();
+            if (!Window_Map.IsCursorEnabled() && InputHandler.GetButtonDown(InputHandler.ButtonAction.SelectButton)) {
+                Window_Map.Hide();
+            }
+            return;
+        }
         if (Window_Combo.IsActive()) {
             HandleComboInput();
             return;
@@ -142,6 +150,9 @@ public class Player : MonoBehaviour, ITargetable {
         }
         if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Counter)) {
             Counter();
+        }
+        if (InputHandler.GetButtonDown(InputHandler.ButtonAction.SelectButton)) {
+            Window_Map.Show();
         }
         if (InputHandler.GetButtonDown(InputHandler.ButtonAction.ComboWindow)) {
             // The opening tutorial keeps the window shut until it teaches it.

@@ -1,6 +1,6 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
+using myNameSpace;
 
 /// <summary>
 /// A group of units in battle: a player squad bound to a gamepad button (sent by the battle map),
@@ -26,16 +26,27 @@ public class Squad {
     private Player.GamepadButton gamepadButton;
     private Color squadColor;
     private Headquarters headquarters;
-    private Unit.BehaviourType behaviourType;
+    /// <summary>
+    /// A squad not yet sent anywhere holds its move-to point (its headquarters).
+    /// </summary>
+    private Unit.BehaviourType behaviourType = Unit.BehaviourType.Squad;
     private IFollowable followable;
     private Vector3 moveTo;
     private int squadMaxAmount;
     private List<Hero> heroList = new List<Hero>();
+    private List<Unit> unitList = new List<Unit>();
 
     public Squad(Player.GamepadButton gamepadButton, Color squadColor) {
         this.gamepadButton = gamepadButton;
         this.squadColor = squadColor;
         squadList.Add(this);
+        Event_Speaker.Add_Listener(Event_Callback, "Squad");
+    }
+
+    private void Event_Callback(Event_Trigger trigger, object obj) {
+        if (trigger == Event_Trigger.UnitDied) {
+            unitList.Remove((Unit)obj);
+        }
     }
 
     public Player.GamepadButton GetGamepadButton() {
@@ -50,24 +61,40 @@ public class Squad {
         return headquarters.IsEnemy();
     }
 
+    /// <summary>
+    /// The units take the new behaviour at once.
+    /// </summary>
     public void SetBehaviourType(Unit.BehaviourType behaviourType) {
         this.behaviourType = behaviourType;
+        foreach (Unit unit in unitList) {
+            unit.SetBehaviourType(behaviourType);
+        }
     }
 
     public void SetFollowable(IFollowable followable) {
         this.followable = followable;
     }
 
+    /// <summary>
+    /// The units head for the new point at once.
+    /// </summary>
     public void SetMoveTo(Vector3 moveTo) {
         this.moveTo = moveTo;
+        SetBehaviourType(behaviourType);
     }
 
     public Vector3 GetMoveTo() {
         return moveTo;
     }
 
+    /// <summary>
+    /// Where the squad stands: on its knight when it follows one, else at its move-to point.
+    /// </summary>
     public Vector3 GetPosition() {
-        throw new NotImplementedException();
+        if (followable != null) {
+            return followable.GetPosition();
+        }
+        return moveTo;
     }
 
     public void SetSquadMaxAmount(int squadMaxAmount) {
@@ -81,30 +108,59 @@ public class Squad {
     // Units
 
     public bool NeedsUnits() {
-        throw new NotImplementedException();
+        return unitList.Count < squadMaxAmount;
     }
 
     public void ReceiveReassignedUnit(Unit unit) {
-        throw new NotImplementedException();
-    }
-
-    public void TriggerSpawnSquadReinforcements(int unitsPerSpawnWave, ref int spawnedAmount) {
-        throw new NotImplementedException();
-    }
-
-    public void TeleportToBehaviourPosition() {
-        throw new NotImplementedException();
+        unitList.Add(unit);
+        unit.SetSquad(this);
+        unit.SetBehaviourType(behaviourType);
     }
 
     /// <summary>
-    /// Fraction of the squad's units near its own move-to point.
+    /// Spawns at the headquarters what the squad lacks, out of the wave's quota, each a soldier of
+    /// the army, in the basic mix of minions, archers and shielders.
     /// </summary>
-    public float GetUnitRatioAtPosition() {
-        throw new NotImplementedException();
+    public void TriggerSpawnSquadReinforcements(int unitsPerSpawnWave, ref int spawnedAmount) {
+        while (NeedsUnits() && spawnedAmount < unitsPerSpawnWave && GameHandler.mapArmiesFighting.GetSoldierAmount(IsEnemy()) > 0) {
+            Unit.Type unitType = IsEnemy() ? GameHandler.GetRandomBasicEnemyType() : GameHandler.GetRandomBasicFriendlyType();
+            ReceiveReassignedUnit(GameHandler.instance.SpawnUnit(unitType, headquarters.GetSquadSpawnPosition(), behaviourType));
+            spawnedAmount++;
+
+            GameHandler.mapArmiesFighting.UnitSpawned(IsEnemy());
+            if (GameHandler.mapArmiesFighting.GetSoldierAmount(IsEnemy()) <= 0) {
+                Event_Speaker.Broadcast(Event_Trigger.Army_Depleted);
+            }
+        }
     }
 
+    public void TeleportToBehaviourPosition() {
+        foreach (Unit unit in unitList) {
+            unit.TeleportToBehaviourPosition();
+        }
+    }
+
+    /// <summary>
+    /// Fraction of the squad's units within 100 of where the squad stands.
+    /// </summary>
+    public float GetUnitRatioAtPosition() {
+        return GetUnitRatioAtPosition(GetPosition(), 100f);
+    }
+
+    /// <summary>
+    /// A squad without units counts as all there.
+    /// </summary>
     public float GetUnitRatioAtPosition(Vector3 position, float range) {
-        throw new NotImplementedException();
+        if (unitList.Count == 0) {
+            return 1f;
+        }
+        int unitsInRange = 0;
+        foreach (Unit unit in unitList) {
+            if (Vector3.Distance(unit.GetPosition(), position) <= range) {
+                unitsInRange++;
+            }
+        }
+        return unitsInRange * 1f / unitList.Count;
     }
 
     // Heroes
@@ -113,15 +169,21 @@ public class Squad {
         heroList.Add(hero);
     }
 
+    /// <summary>
+    /// A knight's own follower squad.
+    /// </summary>
     public bool IsHeroSquad() {
-        throw new NotImplementedException();
+        return followable is Hero;
     }
 
     public Hero GetHero() {
-        throw new NotImplementedException();
+        return followable as Hero;
     }
 
+    /// <summary>
+    /// The knights of a player squad stand in a row right of its move-to point, 20 apart.
+    /// </summary>
     public Vector3 GetHeroMoveTo(Hero hero) {
-        throw new NotImplementedException();
+        return moveTo + new Vector3(20f * (heroList.IndexOf(hero) + 1), 0f);
     }
 }

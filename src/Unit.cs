@@ -7,7 +7,8 @@ using myNameSpace;
 /// the alive lists, the target queries and the movement helpers. Each subclass runs its own state
 /// machine and takes damage in its own way, so the damage, stun and counter entry points are
 /// abstract. With no target a unit follows its behaviour type: it walks to the point it was sent
-/// to (Manual) or roams the positions its headquarters, capture point or list gives it.
+/// to (Manual), roams the positions its headquarters, capture point or list gives it, or keeps
+/// with its squad.
 /// </summary>
 public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
 
@@ -75,6 +76,7 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
     private float getBetterTargetTimer;
     private BehaviourType behaviourType;
     private ExtraCapturePoint extraCapturePoint;
+    private Squad squad;
     private bool stopFindTarget;
     private bool ignoreTargetsBehindWalls;
     private bool hasMoveTo;
@@ -456,7 +458,8 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
 
     /// <summary>
     /// Where the behaviour sends the unit: a position of its own list when it has one, else one
-    /// its headquarters, capture point or extra capture point gives.
+    /// its headquarters, capture point or extra capture point gives, or a spot by its squad's
+    /// point or knight.
     /// </summary>
     private Vector3 GetBehaviourPosition(bool firstRequest) {
         if (roamPositionList != null && roamPositionList.Count > 0) {
@@ -465,16 +468,25 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
         switch (behaviourType) {
             default:
             case BehaviourType.Roamer:
-            case BehaviourType.Wilderness:
                 return Headquarters.GetHeadquarters(IsEnemy()).GetRoamPosition(this, firstRequest);
+            case BehaviourType.Wilderness:
+                return Headquarters.GetHeadquarters(IsEnemy()).GetWildernessPosition(this);
             case BehaviourType.Defender:
                 return Headquarters.GetHeadquarters(IsEnemy()).GetDefenderPosition(this);
             case BehaviourType.ExtraCapturePointDefender:
                 return extraCapturePoint.GetRoamPosition(this, firstRequest);
             case BehaviourType.Squad:
+                return squad.GetMoveTo() + GetRandomOffset();
             case BehaviourType.FollowFollowable:
-                throw new System.NotImplementedException();
+                return squad.GetPosition() + GetRandomOffset();
         }
+    }
+
+    /// <summary>
+    /// A spot up to 40 from a squad's point, so its units spread around it.
+    /// </summary>
+    private static Vector3 GetRandomOffset() {
+        return MyUtils.ApplyRotationToVector(new Vector3(Random.Range(0f, 40f), 0), Random.Range(0, 360));
     }
 
     public void TeleportToBehaviourPosition() {
@@ -492,6 +504,10 @@ public abstract class Unit : MonoBehaviour, ITargetable, ICounterable {
         roamPositionList = positionList;
         roamAdvance = advance;
         hasRoamPosition = false;
+    }
+
+    public void SetSquad(Squad squad) {
+        this.squad = squad;
     }
 
     public void SetExtraCapturePoint(ExtraCapturePoint extraCapturePoint) {

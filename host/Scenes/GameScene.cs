@@ -3,23 +3,23 @@
 // GameHandler with its children, prefabs and the player's knight, and the stopped-spot probe.
 // The fade, the cinematic bars and the canvas wake before GameHandler, which uses them while it
 // builds the battle; Window_Reinforcements wakes after it, since GameHandler clears the listeners.
-// Also the battle map prefab of the opening tutorial, "Maps/pfMap_Tutorial", loaded when the
-// tutorial node is set up.
+// The battle maps are in Maps.cs.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
 
 public static class GameScene {
 
-    // Layers of the map areas (seen by MapAreas' camera) and of the units' stopped markers (seen by
-    // the CameraMap probe, red for enemies and green for friendlies).
-    const int LayerAreas = 10;
+    // Layer of the units' stopped markers (seen by the CameraMap probe, red for enemies and green
+    // for friendlies).
     const int LayerStopped = 11;
-    const int LayerObstacles = 8;
 
     public static void Build() {
         SpriteHolder spriteHolder = Make.Art(Make.Add<SpriteHolder>("SpriteHolder"));
         Make.KeySprites(spriteHolder);
+        spriteHolder.materials = new Material[] {
+            Minimap("MinimapOrange", 1f, .5f, 0f), Minimap("MinimapBlue", 0f, .4f, 1f), Minimap("MinimapGrey", .5f, .5f, .5f), Minimap("MinimapYellow", 1f, 1f, 0f)
+        };
         GameObject effectText = Make.Prefab("pfEffect_Text");
         effectText.AddComponent<TextMesh>();
         effectText.AddComponent<Effect_Text>();
@@ -58,11 +58,11 @@ public static class GameScene {
         Transform mapAreasContainer = EngineLoop.Complete(Make.Obj("MapAreas", handler)).transform;
         Camera mapAreasCamera = Make.Add<Camera>("Camera", mapAreasContainer);
         mapAreasCamera.orthographicSize = 1f;
-        mapAreasCamera.cullingMask = 1 << LayerAreas;
+        mapAreasCamera.cullingMask = 1 << Maps.LayerAreas;
         gameHandler.mapAreas = mapAreasCamera.gameObject.AddComponent<MapAreas>();
         gameHandler.mapAreas.whiteMat = Make.Material();
         EngineLoop.Complete(Make.Obj("Specials", handler));
-        Make.Add<Camera>("CameraMapRender", handler);
+        Camera cameraMapRender = Make.Add<Camera>("CameraMapRender", handler);
         gameHandler.HeroCircle = Make.Obj("HeroCircle").transform;
         gameHandler.astarPath = astarPath;
         gameHandler.m_pfEnemy_Minion = Soldier<Enemy_Minion, UnitAnimation_Minion>("pfEnemy_Minion", Unit.Type.Minion);
@@ -81,6 +81,16 @@ public static class GameScene {
         gameHandler.m_pfObject_TurretProjectile = Prefab<Object_TurretProjectile>("pfObject_TurretProjectile");
         gameHandler.m_pfObject_MiniTurretProjectile = Prefab<Object_MiniTurretProjectile>("pfObject_MiniTurretProjectile");
         gameHandler.m_pfObject_Guided_Drone = Prefab<Object_Guided_Drone>("pfObject_Guided_Drone");
+        gameHandler.m_pfBuilding_OutpostTent = Prefab<Building_OutpostTent>("pfBuilding_OutpostTent");
+        gameHandler.m_pfBuilding_Turret = Prefab<Building_Turret>("pfBuilding_Turret");
+        gameHandler.m_pfBuilding_Convoy = Prefab<Building_Convoy>("pfBuilding_Convoy");
+        gameHandler.m_pfBuilding_Gate_L = Gate("pfBuilding_Gate_L", 40f);
+        gameHandler.m_pfBuilding_Gate_R = Gate("pfBuilding_Gate_R", 40f);
+        gameHandler.m_pfBuilding_Gate_Double = Gate("pfBuilding_Gate_Double", 80f);
+        gameHandler.m_pfBuilding_House_1 = House("pfBuilding_House_1");
+        gameHandler.m_pfBuilding_House_2 = House("pfBuilding_House_2");
+        gameHandler.m_pfBuilding_House_3 = House("pfBuilding_House_3");
+        gameHandler.m_pfHero = Knight();
 
         Player player = Make.Add<Player>("Player");
         Make.Obj("Body", player.transform).transform.localScale = new Vector3(10f, 10f, 1f);
@@ -96,6 +106,47 @@ public static class GameScene {
         reinforcements.pfWindow_Reinforcements_HeroEnemy = UIPrefab("pfWindow_Reinforcements_HeroEnemy");
         reinforcements.pfWindow_Reinforcements_RoamerFriendly = UIPrefab("pfWindow_Reinforcements_RoamerFriendly");
         reinforcements.pfWindow_Reinforcements_RoamerEnemy = UIPrefab("pfWindow_Reinforcements_RoamerEnemy");
+
+        // The battle map: an 800-wide map picture seen through the map render camera.
+        Window_Map map = Make.UI<Window_Map>("Window_Map", canvas);
+        map.cameraUI = uiCamera;
+        map.cameraMap = cameraMapRender;
+        map.cameraMapGameObject = cameraMapRender.gameObject;
+        Make.UI<RectTransform>("MapBackground", Make.UI<RectTransform>("Map", map.transform)).sizeDelta = new Vector2(800f, 800f);
+    }
+
+    static Material Minimap(string name, float r, float g, float b) {
+        Material material = Make.Material();
+        material.name = name;
+        material.color = new Color(r, g, b);
+        return material;
+    }
+
+    // A castle gate: the building and the obstacle that closes its part of the wall, 20 deep.
+    static Transform Gate(string name, float width) {
+        Transform gate = Prefab<Building_Gate>(name);
+        gate.gameObject.layer = Maps.LayerObstacles;
+        gate.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(width, 20f);
+        return gate;
+    }
+
+    // A house: an obstacle 30 wide, walked around.
+    static Transform House(string name) {
+        GameObject house = EngineLoop.Complete(Make.Prefab(name));
+        house.layer = Maps.LayerObstacles;
+        house.AddComponent<BoxCollider2D>().size = new Vector2(30f, 30f);
+        return house.transform;
+    }
+
+    // A knight: the hero, its animation bridge, the path walker and a 10-unit body.
+    static Transform Knight() {
+        GameObject g = Make.Prefab("pfHero");
+        g.AddComponent<Hero>();
+        g.AddComponent<UnitAnimation_Hero>();
+        g.AddComponent<UnitWalker>();
+        g.AddComponent<Seeker>();
+        Make.Obj("Body", g.transform).transform.localScale = new Vector3(10f, 10f, 1f);
+        return g.transform;
     }
 
     static Transform UIPrefab(string name) {
@@ -124,56 +175,5 @@ public static class GameScene {
         stopped.sprite = UnityEngine.Sprite.Create(Make.Texture(), new Rect(0, 0, 4, 4), new Vector2(.5f, .5f), .5f);
         stopped.color = typeof(Enemy).IsAssignableFrom(typeof(TUnit)) ? new Color(1f, 0f, 0f) : new Color(0f, 1f, 0f);
         return g.transform;
-    }
-
-    // The opening tutorial's castle: a corridor between two walls runs north from the throne room
-    // (the player starts at 0,300) past the courtyard battle, walled off to its west, to the way
-    // out at 0,1090.
-    public static UnityEngine.Object MapTutorial() {
-        GameObject map = EngineLoop.Complete(Make.Prefab("pfMap_Tutorial"));
-        Transform info = Make.Obj("Info", map.transform).transform;
-        Point("HQ_Attacker", info, 0, 200);
-        Point("HQ_Defender", info, 0, 1050);
-        Point("AttackerStart", info, 0, 300);
-        Point("DefenderStart", info, 0, 1050);
-        Point("MapAreas_Min", info, -300, 100);
-        Point("MapAreas_Max", info, 300, 1200);
-
-        Transform walls = Make.Obj("WallContainer", map.transform).transform;
-        Wall(walls, -70, 650, 20, 1100);
-        Wall(walls, 70, 650, 20, 900);
-
-        Transform areas = Make.Obj("MapAreas", map.transform).transform;
-        Area("HQ_Attacker", areas, -50, 150, 50, 290);
-        Area("HQ_Defender", areas, -50, 950, 50, 1150);
-        Transform special = Make.Obj("SpecialAreas", areas).transform;
-        Area("Courtyard", special, -280, 550, -100, 900);
-        Area("ThroneRoom", special, -50, 150, 50, 290);
-        Area("CourtyardPassage", special, -50, 300, 50, 700);
-        Area("Outside", special, -50, 950, 50, 1150);
-        return map;
-    }
-
-    static void Point(string name, Transform parent, float x, float y) {
-        Make.Obj(name, parent).transform.localPosition = new Vector3(x, y);
-    }
-
-    static void Wall(Transform parent, float x, float y, float width, float height) {
-        // Complete: a wall is no building (projectiles ask).
-        BoxCollider2D wall = EngineLoop.Complete(Make.Obj("Wall", parent)).AddComponent<BoxCollider2D>();
-        wall.gameObject.layer = LayerObstacles;
-        wall.transform.localPosition = new Vector3(x, y);
-        wall.size = new Vector2(width, height);
-    }
-
-    // An area: a group holding one rectangle mesh on the areas' layer.
-    static void Area(string name, Transform parent, float minX, float minY, float maxX, float maxY) {
-        Transform group = EngineLoop.Complete(Make.Obj(name, parent)).transform;
-        GameObject mesh = Make.Obj("Area", group);
-        mesh.layer = LayerAreas;
-        mesh.AddComponent<MeshRenderer>();
-        mesh.AddComponent<MeshFilter>().mesh.vertices = new Vector3[] {
-            new Vector3(minX, minY), new Vector3(minX, maxY), new Vector3(maxX, maxY), new Vector3(maxX, minY)
-        };
     }
 }

@@ -14,8 +14,8 @@ public static class Scenes {
         Add("UIHelpers", UIHelpersScene.Build);
         Add("Overmap", OvermapScene.Build);
         Add("GameScene", GameScene.Build);
-        // Loaded on the campaign map, when the tutorial node is set up.
-        EngineLoop.resources["Maps/pfMap_Tutorial"] = GameScene.MapTutorial;
+        // Loaded on the campaign map, when a node is set up.
+        Maps.Register();
     }
 
     static void Add(string name, Action build) {
