@@ -768,6 +768,11 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
                     // Patrol around one of our own capture points
                     List<CapturePoint> capturePointList = headquarters.GetCapturePointList();
                     order.orderBehaviour = OrderBehaviour.Patrol;
+                    if (capturePointList.Count == 0) {
+                        // None of our own (a castle): hold where we stand
+                        order.pos = GetPosition();
+                        return order;
+                    }
                     order.capturePoint = capturePointList[UnityEngine.Random.Range(0, capturePointList.Count)];
                     // A random spot 30 to 80 units from the chosen point. A zero random vector
                     // normalizes to zero, which leaves the spot on the point itself.
@@ -799,6 +804,10 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
                     // No, patrol near the opponent
                     List<CapturePoint> capturePointList = headquarters.GetCapturePointListLinkedToOpponent();
                     order.orderBehaviour = OrderBehaviour.Patrol;
+                    if (capturePointList.Count == 0) {
+                        order.pos = GetPosition();
+                        return order;
+                    }
                     order.capturePoint = capturePointList[UnityEngine.Random.Range(0, capturePointList.Count)];
                     order.posList = order.capturePoint.roamPositions;
                     order.pos = order.posList[UnityEngine.Random.Range(0, order.posList.Count)];
@@ -1236,12 +1245,14 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
     }
 
     /// <summary>
-    /// The hero jumps to the current order position, then picks the next one from posList. posList
-    /// must be set, which only the patrol orders do.
+    /// The hero jumps to the current order position, then picks the next one from posList when the
+    /// order has one (the patrols of a village, a wilderness or a convoy).
     /// </summary>
     private void TeleportBehaviourType() {
         transform.position = activeOrder.pos;
-        activeOrder.pos = activeOrder.posList[UnityEngine.Random.Range(0, activeOrder.posList.Count)];
+        if (activeOrder.posList != null) {
+            activeOrder.pos = activeOrder.posList[UnityEngine.Random.Range(0, activeOrder.posList.Count)];
+        }
     }
 
     /// <summary>

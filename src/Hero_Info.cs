@@ -149,8 +149,12 @@ public class Hero_Info {
         heroActionInfoList.Add(new Hero_ActionInfo(actionType));
     }
 
+    /// <summary>
+    /// One of the knight's special actions at random; a knight without any swings its sword.
+    /// </summary>
     public Hero_Action SpawnHeroAction(Hero hero, UnitAnimation_Hero unitAnimation, ITargetable target) {
-        throw new NotImplementedException();
+        Hero_ActionInfo actionInfo = heroActionInfoList.Count > 0 ? heroActionInfoList[UnityEngine.Random.Range(0, heroActionInfoList.Count)] : null;
+        return new Hero_Action(hero, unitAnimation, target, actionInfo);
     }
 
     // Save

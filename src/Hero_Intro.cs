@@ -1,9 +1,10 @@
-using System;
-
 /// <summary>
-/// The cut-scene shown when an enemy knight first comes into view. One at a time.
+/// The cut-scene shown when an enemy knight first comes into view. One at a time: the camera goes
+/// to the knight and the player waits while the knight plays its intro, 2 s of unscaled time.
 /// </summary>
 public class Hero_Intro {
+
+    private const float INTRO_TIME = 2f;
 
     private static bool active;
 
@@ -16,6 +17,17 @@ public class Hero_Intro {
     }
 
     public Hero_Intro(Hero hero) {
-        throw new NotImplementedException();
+        active = true;
+        bool activeControls = GameHandler.activeControls;
+        GameHandler.activeControls = false;
+        GameHandler.forceActiveCamera = true;
+        GameHandler.GetCameraFollowPosition = hero.GetPosition;
+        hero.PlayAnimHeroIntro();
+        FunctionTimer.NewTimer(() => {
+            active = false;
+            GameHandler.activeControls = activeControls;
+            GameHandler.forceActiveCamera = false;
+            GameHandler.GetCameraFollowPosition = null;
+        }, INTRO_TIME, true);
     }
 }

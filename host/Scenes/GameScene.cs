@@ -15,7 +15,10 @@ public static class GameScene {
     const int LayerStopped = 11;
 
     public static void Build() {
-        SpriteHolder spriteHolder = Make.Art(Make.Add<SpriteHolder>("SpriteHolder"));
+        SpriteHolder spriteHolder = Make.Add<SpriteHolder>("SpriteHolder");
+        // The mask over knights' portraits in the reinforcements list.
+        spriteHolder.overmapTexture_BodyMask = Make.Texture(256, 256);
+        Make.Art(spriteHolder);
         Make.KeySprites(spriteHolder);
         spriteHolder.materials = new Material[] {
             Minimap("MinimapOrange", 1f, .5f, 0f), Minimap("MinimapBlue", 0f, .4f, 1f), Minimap("MinimapGrey", .5f, .5f, .5f), Minimap("MinimapYellow", 1f, 1f, 0f)
@@ -113,6 +116,8 @@ public static class GameScene {
         map.cameraMap = cameraMapRender;
         map.cameraMapGameObject = cameraMapRender.gameObject;
         Make.UI<RectTransform>("MapBackground", Make.UI<RectTransform>("Map", map.transform)).sizeDelta = new Vector2(800f, 800f);
+
+        Make.UI<Window_MapResults>("Window_MapResults", canvas).pfWindow_MapResults_Hero = UIPrefab("pfWindow_MapResults_Hero");
     }
 
     static Material Minimap(string name, float r, float g, float b) {
