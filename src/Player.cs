@@ -228,6 +228,12 @@ public class Player : MonoBehaviour, ITargetable {
     /// length. Hits do not land while dashing.
     /// </summary>
     private void Dash() {
+        // At a side passage of a castle it defends, the knight takes the passage instead.
+        Vector3 passageExit;
+        if (GameState_CastleSiege.PlayerTryUseSidePassage(GetPosition(), out passageExit)) {
+            transform.position = passageExit;
+            return;
+        }
         if (dashRechargeTimer > 0f) return;
         dashRechargeTimer = GameState.playerInfo.GetDashRecharge();
         dashDir = lastMoveDir;

@@ -119,7 +119,7 @@ public class Squad {
 
     /// <summary>
     /// Spawns at the headquarters what the squad lacks, out of the wave's quota, each a soldier of
-    /// the army, in the basic mix of minions, archers and shielders.
+    /// the army, in the basic mix of minions, archers and shielders its headquarters spawns.
     /// </summary>
     public void TriggerSpawnSquadReinforcements(int unitsPerSpawnWave, ref int spawnedAmount) {
         while (NeedsUnits() && spawnedAmount < unitsPerSpawnWave && GameHandler.mapArmiesFighting.GetSoldierAmount(IsEnemy()) > 0) {

@@ -57,7 +57,7 @@ public static class GameScene {
 
         GameHandler gameHandler = Make.Add<GameHandler>("GameHandler");
         Transform handler = gameHandler.transform;
-        Make.Obj("WallContainer", handler);
+        EngineLoop.Complete(Make.Obj("WallContainer", handler));
         Transform mapAreasContainer = EngineLoop.Complete(Make.Obj("MapAreas", handler)).transform;
         Camera mapAreasCamera = Make.Add<Camera>("Camera", mapAreasContainer);
         mapAreasCamera.orthographicSize = 1f;
@@ -80,6 +80,8 @@ public static class GameScene {
         gameHandler.m_pfFriendly_Stunner = Soldier<Friendly_Stunner, UnitAnimation_FStunner>("pfFriendly_Stunner", Unit.Type.FStunner);
         gameHandler.m_pfFriendly_Trapper = Soldier<Friendly_Trapper, UnitAnimation_FTrapper>("pfFriendly_Trapper", Unit.Type.FTrapper);
         gameHandler.m_pfObject_Arrow = Prefab<Object_Arrow>("pfObject_Arrow");
+        // The arrow's trigger: a shield it flies into is told.
+        gameHandler.m_pfObject_Arrow.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
         gameHandler.m_pfObject_Trap = Prefab<Object_Trap>("pfObject_Trap");
         gameHandler.m_pfObject_TurretProjectile = Prefab<Object_TurretProjectile>("pfObject_TurretProjectile");
         gameHandler.m_pfObject_MiniTurretProjectile = Prefab<Object_MiniTurretProjectile>("pfObject_MiniTurretProjectile");

@@ -45,27 +45,27 @@ public static class Maps {
         return map.gameObject;
     }
 
-    // A village raided from the west: the player's side comes through a gap in a fence to the
-    // first point, West (linked to the attackers' side), then East, linked to the defenders' camp;
-    // three houses stand between them.
+    // A village raided from the west: the attackers' camp stands before a fence, within reach of
+    // the first point's defenders (West, linked to the attackers' side) beyond its gap; East is
+    // linked to the defenders' camp; three houses stand between them.
     static Object Village(string name) {
-        Transform map = Map(name, -420, 0, 420, 0, -380, 0, 380, 0, -500, -300, 500, 300);
-        CapturePoint(map, "West", -100, 0, "HA,East");
-        CapturePoint(map, "East", 200, 0, "West,HD");
+        Transform map = Map(name, -300, 0, 420, 0, -330, 0, 380, 0, -500, -300, 500, 300);
+        CapturePoint(map, "West", -80, 0, "HA,East");
+        CapturePoint(map, "East", 220, 0, "West,HD");
         Transform walls = map.Find("WallContainer");
-        Wall(walls, -250, 180, 20, 240);
-        Wall(walls, -250, -180, 20, 240);
+        Wall(walls, -180, 180, 20, 240);
+        Wall(walls, -180, -180, 20, 240);
 
         Transform areas = map.Find("MapAreas");
-        Area("Area_West", areas, -230, -200, 30, 200);
-        Area("Area_East", areas, 70, -200, 330, 200);
-        Area("HQ_Attacker", areas, -490, -120, -330, 120);
+        Area("Area_West", areas, -160, -200, 40, 200);
+        Area("Area_East", areas, 100, -200, 340, 200);
+        Area("HQ_Attacker", areas, -440, -120, -220, 120);
         Area("HQ_Defender", areas, 340, -120, 490, 120);
 
         Transform houses = Group("Houses", Group("Specials", map));
-        Point("House_1", houses, 50, 200);
-        Point("House_2", houses, 50, -200);
-        Point("House_3", houses, 320, 180);
+        Point("House_1", houses, 60, 200);
+        Point("House_2", houses, 60, -200);
+        Point("House_3", houses, 330, 180);
         return map.gameObject;
     }
 

@@ -175,6 +175,7 @@ namespace UnityEngine {
             }
             Event.current = null;
             foreach (MonoBehaviour b in live) if (b.started && Eligible(b)) Call(b, "Update");
+            Physics2D.SendTriggers();
             StepRoutines();
             foreach (MonoBehaviour b in live) if (b.started && Eligible(b)) Call(b, "LateUpdate");
             // Each enabled camera renders once a frame, after LateUpdate.

@@ -1,10 +1,14 @@
 // Stands in for the engine's 2D physics queries: Physics2D.Raycast against the active
 // BoxCollider2D components (axis-aligned boxes from the object's position and scale), with layer
-// masks on GameObject.layer. Nothing moves by physics here.
+// masks on GameObject.layer, and OnTriggerEnter2D(other) to both objects when two colliders, one
+// of them a trigger, begin to overlap. Nothing moves by physics here.
+using System.Collections.Generic;
+
 namespace UnityEngine {
 
     public class Collider2D : Behaviour {
         public Vector2 offset = Vector2.zero;
+        public bool isTrigger;
 
         internal virtual Vector2 LocalSize { get { return Vector2.zero; } }
 
@@ -71,6 +75,28 @@ namespace UnityEngine {
                 }
             }
             return new RaycastHit2D(best, bestDist);
+        }
+
+        // The overlapping pairs with a trigger seen in the last frame.
+        static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+
+        // Run once a frame, after Update.
+        internal static void SendTriggers() {
+            List<Collider2D> colliders = EngineLoop.FindAll<Collider2D>().FindAll(col => col.enabled);
+            HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < colliders.Count; i++) {
+                for (int j = i + 1; j < colliders.Count; j++) {
+                    Collider2D a = colliders[i], b = colliders[j];
+                    if (!a.isTrigger && !b.isTrigger) continue;
+                    Bounds ba = a.bounds, bb = b.bounds;
+                    if (ba.min.x > bb.max.x || bb.min.x > ba.max.x || ba.min.y > bb.max.y || bb.min.y > ba.max.y) continue;
+                    now.Add((a, b));
+                    if (touching.Contains((a, b))) continue;
+                    foreach (MonoBehaviour r in EngineLoop.Receivers(a.gameObject, "OnTriggerEnter2D")) EngineLoop.Call(r, "OnTriggerEnter2D", b);
+                    foreach (MonoBehaviour r in EngineLoop.Receivers(b.gameObject, "OnTriggerEnter2D")) EngineLoop.Call(r, "OnTriggerEnter2D", a);
+                }
+            }
+            touching = now;
         }
 
         static bool Slab(float o, float d, float min, float max, ref float tMin, ref float tMax) {
