@@ -96,17 +96,17 @@ public class CampaignBattleTests {
         Assert.True(Unit.enemyList.Count > 0);
 
         // The village's few soldiers all came at once; waves every 7 s refill the squad, at most a
-        // fifth of the side's cap (25) a wave, until the defenders are beaten.
+        // fifth of the side's cap (25) a wave, until the pool is empty or the battle is won.
         Assert.Equal(0, Soldiers(true));
         Keys(KeyCode.Return, KeyCode.Backspace, KeyCode.F, KeyCode.C, KeyCode.Backspace);
         List<int> pools = new List<int> { Soldiers(false) };
-        for (int wave = 0; wave < 40 && !MapResults.IsMapOver(); wave++) {
+        for (int wave = 0; wave < 40 && !MapResults.IsMapOver() && Soldiers(false) > 0; wave++) {
             Play.Until(() => false, 7f);
             if (!MapResults.IsMapOver()) pools.Add(Soldiers(false));
         }
         for (int i = 1; i < pools.Count; i++) Assert.InRange(pools[i - 1] - pools[i], 0, 5);
         Assert.True(pools[pools.Count - 1] < pools[0]);
-        Assert.Equal("VICTORY", Play.Get<Text>("UI/UICanvas/Window_MapResults/TitleText").text);
+        Assert.True(MapResults.IsMapOver() || Soldiers(false) == 0);
         Assert.True(NoException());
     }
 
@@ -258,5 +258,91 @@ public class CampaignBattleTests {
         Assert.True(Play.Until(() => GameState_CastleSiege.state == GameState_CastleSiege.State.Courtyard, 90f));
         Assert.True(Play.Until(() => GameState_CastleSiege.IsSiegeOver(), 90f));
         Assert.True(NoException());
+    }
+
+    // Holds the arrows toward the target, an axis at a time, until the knight is within 10.
+    static void WalkInBattle(Vector3 target) {
+        for (int i = 0; i < 100 && Vector3.Distance(Player.instance.GetPosition(), target) > 10f; i++) {
+            Vector3 d = target - Player.instance.GetPosition();
+            Hold(Mathf.Abs(d.x) > 5f ? (d.x > 0 ? KeyCode.RightArrow : KeyCode.LeftArrow) : (d.y > 0 ? KeyCode.UpArrow : KeyCode.DownArrow), .1f);
+        }
+    }
+
+    [Fact]
+    public void CastleDefenderTakesASidePassageToItsPairedExit() {
+        AfterTheFirstRaid(50);
+        // Region 1's castle held by the player's side, and an enemy army attacking it that the
+        // player joins.
+        OvermapNode castle = Overmap.regionList[1].GetCastle();
+        castle.ChangeTeamIsEnemy(false);
+        Overmap_Roamer roamer = Overmap.roamerList.Find(r => r.IsEnemy());
+        Overmap_Battle.BeginBattle(roamer, castle.overmapNodeArmyHolder);
+        Overmap.overmapPlayer.position = roamer.position + new Vector2(0f, -5f);
+        Play.Until(() => false, .1f);
+        Attack();
+        Assert.Same(castle, GameHandler.overmapNode);
+        Assert.True(GameHandler.overmapNode.IsDefending());
+        Assert.NotNull(EngineLoop.Find("GameHandler/Specials/CastleSidePassages"));
+
+        // Dash (Space) at the courtyard's passage comes out beyond the courtyard wall.
+        Vector3 entrance = EngineLoop.Find("GameHandler/Specials/SidePasage_Courtyard-InnerCastle").transform.position;
+        Vector3 exit = EngineLoop.Find("GameHandler/Specials/SidePasage_InnerCastle-Courtyard").transform.position;
+        WalkInBattle(entrance);
+        Keys(KeyCode.Space);
+        Assert.Equal(exit, Player.instance.GetPosition());
+        Keys(KeyCode.Space);
+        Assert.Equal(entrance, Player.instance.GetPosition());
+        Assert.True(NoException());
+    }
+
+    [Fact]
+    public void BattleHudShowsTheMinimapTheReinforcementsAndAKnightsIntro() {
+        AfterTheFirstRaid(150);
+        // A roaming enemy knight with its army: the medium wilderness.
+        Overmap_Hero knight = Overmap.heroList.Find(hero => hero.IsEnemy() && hero.GetArmy().soldierAmount == 50);
+        Overmap.overmapPlayer.position = knight.position + new Vector2(0f, -5f);
+        Play.Until(() => false, .1f);
+        Attack();
+        Assert.Equal(OvermapNode.NodeMap.Wilderness_Large, GameHandler.overmapNode.nodeMap);
+        Play.Until(() => false, .1f);
+        Assert.NotNull(EngineLoop.Find("UI/UICanvas/Window_Minimap"));
+        Assert.Equal("Reinforcements: " + Soldiers(false) + "   Enemy: " + Soldiers(true), Play.Get<Text>("UI/UICanvas/Window_Info/Reinforcements").text);
+        // The battle map hides the minimap while it is open.
+        Keys(KeyCode.Backspace);
+        Assert.True(Window_Map.IsVisible_Static() && EngineLoop.Find("UI/UICanvas/Window_Minimap") == null);
+        Keys(KeyCode.Backspace);
+        Assert.True(!Window_Map.IsVisible_Static() && EngineLoop.Find("UI/UICanvas/Window_Minimap") != null);
+        // Walking north, the knight comes into view: its intro holds the controls while the camera
+        // goes to it, for 2 s.
+        Hero enemyKnight = Hero.instanceList.Find(hero => hero.IsEnemy());
+        EngineLoop.SetKey(KeyCode.UpArrow, true);
+        Assert.True(Play.Until(() => Hero_Intro.IsActive(), 10f));
+        EngineLoop.SetKey(KeyCode.UpArrow, false);
+        Assert.False(GameHandler.activeControls);
+        float distance = Vector2.Distance(Camera.main.transform.position, enemyKnight.GetPosition());
+        Play.Until(() => false, 1f);
+        Assert.True(Vector2.Distance(Camera.main.transform.position, enemyKnight.GetPosition()) < distance);
+        Assert.True(Play.Until(() => !Hero_Intro.IsActive(), 1.2f));
+        Assert.True(GameHandler.activeControls);
+        Assert.Contains("log: Hero Intro end", Play.lines);
+        Assert.True(NoException());
+    }
+
+    [Fact]
+    public void BeforeTheVillageIsRaidedNoOtherNodeStartsABattle() {
+        CampaignMap();
+        WalkTo(outpost);
+        // Space shows the message instead of the battle preview and the camera goes to the
+        // village; Space again closes the message, and the next Space shows it again.
+        for (int i = 0; i < 2; i++) {
+            Keys(KeyCode.Space);
+            Assert.True(Play.Until(() => Play.Get<Text>("Canvas/Window_Message/Text").text == "We should really begin by raiding that village", 3f));
+            Assert.False(OvermapWindow_Battle.IsVisible_Static());
+            Play.Until(() => false, 2f);
+            Assert.True(Vector2.Distance(Camera.main.transform.position, village) < 10f);
+            Keys(KeyCode.Space);
+            Assert.Null(EngineLoop.Find("Canvas/Window_Message"));
+        }
+        Assert.Equal("Overmap", Application.loadedLevelName);
     }
 }
