@@ -24,10 +24,13 @@ public static class MyUtils {
     }
 
     /// <summary>
-    /// Joins the saved items with the separator; an empty list gives an empty string, which
-    /// Load_List reads back as an empty list.
+    /// Joins the saved items with the separator; an empty or null list (the hideout's knights of
+    /// levels 0 to 2) gives an empty string, which Load_List reads back as an empty list.
     /// </summary>
     public static string Save_List<T>(List<T> list, Func<T, string> saveFunc, string separator) {
+        if (list == null) {
+            return "";
+        }
         List<string> saveList = new List<string>();
         foreach (T item in list) {
             saveList.Add(saveFunc(item));

@@ -156,7 +156,7 @@ public class OvermapTests {
     }
 
     // The fog texture's pixel over a world position (it spans 800 units from (-6, -136)).
-    static Color FogAt(RenderTexture fog, Vector2 position) {
+    public static Color FogAt(RenderTexture fog, Vector2 position) {
         Texture2D read = new Texture2D(fog.width, fog.height);
         RenderTexture.active = fog;
         read.ReadPixels(new Rect(0, 0, fog.width, fog.height), 0, 0);
