@@ -73,7 +73,7 @@ public class OvermapTests {
 
     // A new game, its creator left open, and the campaign map loaded again as the tutorial's end
     // loads it.
-    static void TutorialDone() {
+    internal static void TutorialDone() {
         NewGame();
         GameState.TutorialComplete();
         Loader.Load("Overmap");
