@@ -90,8 +90,12 @@ public class Region {
         temporaryNodeList.Remove(node);
     }
 
+    /// <summary>
+    /// The castle's garrison was beaten: the castle, and the region with it, goes to the given side.
+    /// </summary>
     public void CastleTakenOver(bool isEnemy) {
-        throw new NotImplementedException();
+        castle.ChangeTeamIsEnemy(isEnemy);
+        Overmap.RegionTakenOver(this);
     }
 
     // Lookups
