@@ -73,7 +73,7 @@ public class OvermapTests {
 
     // A new game, its creator left open, and the campaign map loaded again as the tutorial's end
     // loads it.
-    static void TutorialDone() {
+    internal static void TutorialDone() {
         NewGame();
         GameState.TutorialComplete();
         Loader.Load("Overmap");
@@ -156,7 +156,7 @@ public class OvermapTests {
     }
 
     // The fog texture's pixel over a world position (it spans 800 units from (-6, -136)).
-    static Color FogAt(RenderTexture fog, Vector2 position) {
+    public static Color FogAt(RenderTexture fog, Vector2 position) {
         Texture2D read = new Texture2D(fog.width, fog.height);
         RenderTexture.active = fog;
         read.ReadPixels(new Rect(0, 0, fog.width, fog.height), 0, 0);
