@@ -1,11 +1,19 @@
 // Issue 10: battles entered from the campaign map (jobs-battle.md J1, J5-J8, J10, J13, J15, J17, J18).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class CampaignBattleTests {
+public class CampaignBattleTests : IDisposable {
+
+    // The autosaves of the returns from battle go, so that the other tests' main menu has no
+    // Continue.
+    public void Dispose() {
+        string saves = Path.Combine(Application.dataPath, "Saves");
+        if (Directory.Exists(saves)) Directory.Delete(saves, true);
+    }
 
     static readonly Vector2 village = new Vector2(350f, 90f), outpost = new Vector2(260f, 180f);
 
@@ -260,9 +268,10 @@ public class CampaignBattleTests {
         Assert.True(NoException());
     }
 
-    // Holds the arrows toward the target, an axis at a time, until the knight is within 10.
-    static void WalkInBattle(Vector3 target) {
-        for (int i = 0; i < 100 && Vector3.Distance(Player.instance.GetPosition(), target) > 10f; i++) {
+    // Holds the arrows toward the target, an axis at a time, until the knight is within 10 or the
+    // seconds are up.
+    static void WalkInBattle(Vector3 target, float seconds = 10f) {
+        for (float t = 0; t < seconds && Vector3.Distance(Player.instance.GetPosition(), target) > 10f; t += .1f) {
             Vector3 d = target - Player.instance.GetPosition();
             Hold(Mathf.Abs(d.x) > 5f ? (d.x > 0 ? KeyCode.RightArrow : KeyCode.LeftArrow) : (d.y > 0 ? KeyCode.UpArrow : KeyCode.DownArrow), .1f);
         }
@@ -312,12 +321,11 @@ public class CampaignBattleTests {
         Assert.True(Window_Map.IsVisible_Static() && EngineLoop.Find("UI/UICanvas/Window_Minimap") == null);
         Keys(KeyCode.Backspace);
         Assert.True(!Window_Map.IsVisible_Static() && EngineLoop.Find("UI/UICanvas/Window_Minimap") != null);
-        // Walking north, the knight comes into view: its intro holds the controls while the camera
+        // Walking to the knight, it comes into view: its intro holds the controls while the camera
         // goes to it, for 2 s.
         Hero enemyKnight = Hero.instanceList.Find(hero => hero.IsEnemy());
-        EngineLoop.SetKey(KeyCode.UpArrow, true);
-        Assert.True(Play.Until(() => Hero_Intro.IsActive(), 10f));
-        EngineLoop.SetKey(KeyCode.UpArrow, false);
+        for (int i = 0; i < 100 && !Hero_Intro.IsActive(); i++) WalkInBattle(enemyKnight.GetPosition(), .1f);
+        Assert.True(Hero_Intro.IsActive());
         Assert.False(GameHandler.activeControls);
         float distance = Vector2.Distance(Camera.main.transform.position, enemyKnight.GetPosition());
         Play.Until(() => false, 1f);

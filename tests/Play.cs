@@ -17,6 +17,7 @@ public static class Play {
         // last engine).
         Overmap.ResetInit();
         Resource_Loader.loaded.Clear();
+        InputHandler.ClearChangeInputFuncs();
         lines = new List<string>();
         EngineLoop.Print = line => lines.Add(line);
         EngineLoop.LoadScene(scene);
