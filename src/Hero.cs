@@ -124,9 +124,9 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
 
     /// <summary>
     /// Registers the instance and caches child objects by name. The children Body,
-    /// InvulnerableAngle, AttackAngle, Attacking and Stunned must exist, because Find returning
-    /// null throws here. VisualUnit_Stopped is looked up with a null check, but the movement
-    /// helpers later use it without one.
+    /// InvulnerableAngle, AttackAngle, DodgeAngle, Attacking and Stunned must exist, because Find
+    /// returning null throws here. VisualUnit_Stopped is looked up with a null check, but the
+    /// movement helpers later use it without one.
     /// </summary>
     private void Awake() {
         instanceList.Add(this);
@@ -159,6 +159,9 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
         attackAngleTrans = transform.Find("AttackAngle");
         attackAngleMeshMaker = attackAngleTrans.GetComponent<AngleMeshMaker>();
         attackAngleTrans.gameObject.SetActive(false);
+
+        dodgeAngleTrans = transform.Find("DodgeAngle");
+        dodgeAngleTrans.gameObject.SetActive(false);
 
         // A random start delay from 0 to 0.5 s, so heroes spawned together do not all swing on the
         // same frame.
@@ -964,9 +967,6 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
         SetStateDuelingIdle();
     }
 
-    /// <summary>
-    /// Uses dodgeAngleTrans, which must have been assigned before this runs.
-    /// </summary>
     private void StopDuelingPlayer() {
         SetBaseSpeed(35f);
 

@@ -37,6 +37,7 @@ public class Player : MonoBehaviour, ITargetable {
     private const float DASH_SPEED = 300f;
     private const float DASH_TIME = .15f;
     private const int ATTACKERS_MAX = 5;
+    private const float RESPAWN_TIME = 3f;
 
     public static Player instance;
 
@@ -54,6 +55,7 @@ public class Player : MonoBehaviour, ITargetable {
     private float dashTimer;
     private float dashRechargeTimer;
     private Vector3 dashDir;
+    private Vector3 spawnPosition;
     private int specialsBars;
     private int specialsCounter;
     private int attackerCount;
@@ -77,12 +79,20 @@ public class Player : MonoBehaviour, ITargetable {
     }
 
     /// <summary>
+    /// The battle has placed the knight at its start by now; it comes back there after a death.
+    /// </summary>
+    private void Start() {
+        spawnPosition = transform.position;
+    }
+
+    /// <summary>
     /// Runs only while the battle gives the player control; a dash and a stun play out first. While
     /// the combo window is open the face buttons go to it.
     /// </summary>
     private void Update() {
         dashRechargeTimer -= Time.deltaTime;
         moveVector = Vector3.zero;
+        if (IsDead()) return;
         if (dashTimer > 0f) {
             dashTimer -= Time.deltaTime;
             TryMove(dashDir * DASH_SPEED * Time.deltaTime);
@@ -197,9 +207,13 @@ public class Player : MonoBehaviour, ITargetable {
     /// The closest living enemy unit, enemy knight or enemy building within range.
     /// </summary>
     private ITargetable GetClosestEnemy(float range) {
-        List<ITargetable> candidateList = new List<ITargetable>(GetEnemiesInRange(range));
+        List<ITargetable> candidateList = GetEnemiesInRange(range);
         ITargetable building = Building.GetTarget(GetPosition(), range, true);
         if (building != null) candidateList.Add(building);
+        return GetClosest(candidateList);
+    }
+
+    private ITargetable GetClosest(List<ITargetable> candidateList) {
         ITargetable closest = null;
         foreach (ITargetable candidate in candidateList) {
             if (closest == null || Vector3.Distance(GetPosition(), candidate.GetPosition()) < Vector3.Distance(GetPosition(), closest.GetPosition())) {
@@ -303,12 +317,50 @@ public class Player : MonoBehaviour, ITargetable {
                 }
                 KillWithCombo(targetList, combo);
                 break;
+            case Combo.Whirlwind:
+                // The effect is the reach all around the knight.
+                PlayAnimForced(aimDir, UnitAnimType.ComboWhirlwind);
+                KillWithCombo(GetEnemiesInRange((float)GameState.comboInfo.GetEffect(Combo.Whirlwind)), combo);
+                break;
+            case Combo.Flurry:
+                // A flurry of blows on the closest enemy in reach; a knight takes one hit per the
+                // effect's count (Hero.DamagePlayerCombo).
+                PlayAnimForced(aimDir, UnitAnimType.ComboFlurry);
+                ITargetable closest = GetClosest(GetEnemiesInRange(ATTACK_RANGE));
+                if (closest != null) KillWithCombo(new List<ITargetable> { closest }, combo);
+                break;
+            case Combo.Healing:
+                PlayAnimForced(aimDir, UnitAnimType.ComboHeal);
+                health = Mathf.Min(healthMax, health + (int)GameState.comboInfo.GetEffect(Combo.Healing));
+                break;
+            case Combo.Shield:
+                // The effect is how many seconds the barrier stands.
+                PlayAnimForced(aimDir, UnitAnimType.ComboShield);
+                Combo_Shield.Spawn(transform, (float)GameState.comboInfo.GetEffect(Combo.Shield));
+                break;
+            case Combo.Inspire:
+                // The effect is the reach and the health the friendly soldiers in it are given.
+                float[] inspire = (float[])GameState.comboInfo.GetEffect(Combo.Inspire);
+                PlayAnimForced(aimDir, UnitAnimType.ComboBoostMinions);
+                foreach (Unit unit in Unit.friendlyList) {
+                    if (Vector3.Distance(GetPosition(), unit.GetPosition()) <= inspire[0]) unit.SetHealth((int)inspire[1]);
+                }
+                break;
+            case Combo.Earthshatter:
+                // The effect is the reach and how far the enemies in it are thrown before they
+                // lie stunned.
+                float[] earthshatter = (float[])GameState.comboInfo.GetEffect(Combo.Earthshatter);
+                PlayAnimForced(aimDir, UnitAnimType.ComboEarthshatter);
+                GameHandler.ShakeCamera(2f, .3f);
+                foreach (ITargetable target in GetEnemiesInRange(earthshatter[0])) {
+                    target.Knockback(GetPosition(), earthshatter[1]);
+                    target.GetStunned();
+                }
+                break;
             case Combo.SuperSlash:
                 PlayAnimForced(aimDir, UnitAnimType.ComboSuperSlashStart);
                 new Combo_SuperSlash(aimDir, (float)GameState.comboInfo.GetEffect(Combo.SuperSlash));
                 break;
-            default:
-                throw new NotImplementedException();
         }
     }
 
@@ -353,15 +405,37 @@ public class Player : MonoBehaviour, ITargetable {
     }
 
     /// <summary>
-    /// Hits do nothing while invulnerable or dashing.
+    /// Hits do nothing while invulnerable, dashing or dead.
     /// </summary>
     private void TakeDamage(int amount, Vector3 from) {
-        if (b_Invulnerable || dashTimer > 0f) return;
+        if (b_Invulnerable || dashTimer > 0f || IsDead()) return;
         health -= amount;
         Blood_Handler.SpawnBlood(GetPosition(), GetPosition() - from);
         if (health <= 0) {
-            throw new NotImplementedException();
+            Die();
         }
+    }
+
+    /// <summary>
+    /// The fallen knight counts as a player death and the battle goes on in slow motion until he
+    /// comes back at his start, 3 s later, for 20 of the army's soldiers. Once the battle is over
+    /// he stays down.
+    /// </summary>
+    private void Die() {
+        MapResults.Trigger(MapResults.Type.PlayerDeath);
+        TimeScaleManager.AddEffect(TimeScaleManager.Effect.Player_Dead);
+        Window_Combo.CancelCombo(true);
+        StopSoundFootsteps();
+        transform.localScale = Vector3.zero;
+        FunctionTimer.NewTimer(() => {
+            if (MapResults.IsMapOver()) return;
+            TimeScaleManager.RemoveEffect(TimeScaleManager.Effect.Player_Dead);
+            GameHandler.mapArmiesFighting.armyPlayer.PlayerRespawned();
+            Window_Info.RefreshReinforcementAmount();
+            health = healthMax;
+            transform.position = spawnPosition;
+            transform.localScale = Vector3.one;
+        }, RESPAWN_TIME, true);
     }
 
     public void GetStunnedHero() {

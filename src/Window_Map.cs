@@ -172,9 +172,6 @@ public class Window_Map : MonoBehaviour {
         } else if(GameHandler.overmapNode.IsRequestingPlayerReinforcements()) {
             friendlyReinforcementsText.text = string.Empty;
         }
-
-        friendlyReinforcementsText.text = string.Empty;
-        enemyReinforcementsText.text = string.Empty;
     }
 
     /// <summary>

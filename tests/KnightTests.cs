@@ -1,0 +1,138 @@
+// Issue 11: the player's knight in full (jobs-battle.md J2-J4, J9, J11; jobs-overmap.md J22, J23).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class KnightTests {
+
+    static void Keys(params KeyCode[] keys) { CampaignBattleTests.Keys(keys); }
+
+    static FieldInfo PlayerField(string name) { return typeof(Player).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance); }
+
+    static T Field<T>(string name) { return (T)PlayerField(name).GetValue(Player.instance); }
+
+    // An outpost battle, from the campaign map after the first raid, the outpost holding the
+    // soldiers given.
+    static Player Outpost(int soldiers) {
+        Overmap.nodeList.Find(node => node.nodeMap == OvermapNode.NodeMap.Outpost_1).GetArmy().soldierAmount = soldiers;
+        CampaignBattleTests.WalkTo(new Vector2(260f, 180f));
+        CampaignBattleTests.Attack();
+        return Player.instance;
+    }
+
+    // Countered: an arrow turns back, a soldier stands stunned.
+    static bool Countered(ICounterable counterable) {
+        return counterable is Unit ? ((Unit)counterable).transform.Find("Stunned").gameObject.activeSelf : !counterable.CanBeCountered();
+    }
+
+    [Fact]
+    public void KnightDashesCountersTakesHitsAndFallsToComeBackAtHisStart() {
+        CampaignBattleTests.AfterTheFirstRaid(50);
+        Player knight = Outpost(0);
+        Vector3 start = knight.GetPosition();
+        // Space dashes the way the knight last walked; again at once, nothing (the recharge).
+        CampaignBattleTests.Hold(KeyCode.RightArrow, .1f);
+        Vector3 before = knight.GetPosition();
+        Keys(KeyCode.Space);
+        Play.Until(() => false, .2f);
+        Assert.InRange(knight.GetPosition().x - before.x, 40f, 50f);
+        before = knight.GetPosition();
+        Keys(KeyCode.Space);
+        Assert.Equal(before, knight.GetPosition());
+
+        // Up the road to the turret: Z counters what winds up at him or flies at him; shots and
+        // blows hurt him, the turret's shots stun him, until he falls.
+        bool countered = false, hurt = false, stunned = false;
+        int health = Field<int>("health");
+        for (int i = 0; i < 900 && !knight.IsDead(); i++) {
+            EngineLoop.SetKey(KeyCode.UpArrow, knight.GetPosition().y < -200f);
+            List<ICounterable> inReach = GameHandler.counterList.FindAll(c => c.CanBeCountered() && Vector3.Distance(c.GetPosition(), knight.GetPosition()) <= c.GetMaxCounterDistance());
+            if (!countered && inReach.Count > 0) {
+                Keys(KeyCode.Z);
+                countered = inReach.Exists(Countered);
+            } else {
+                EngineLoop.Frame();
+            }
+            hurt |= Field<int>("health") < health;
+            stunned |= Field<float>("stunnedTimer") > 0f;
+        }
+        EngineLoop.SetKey(KeyCode.UpArrow, false);
+        Assert.Equal((true, true, true, true), (countered, hurt, stunned, knight.IsDead()));
+        // Fallen: a player death, the battle slowed; 3 s on he is back at his start, whole, for 20
+        // of the army's soldiers.
+        Assert.Equal(1, MapResults.playerDeaths);
+        Assert.Equal(.3f, Time.timeScale);
+        int soldiers = CampaignBattleTests.Soldiers(false);
+        Assert.True(Play.Until(() => !knight.IsDead(), 3.1f));
+        Assert.Equal((start, 1f, Mathf.Max(0, soldiers - 20)), (knight.GetPosition(), Time.timeScale, CampaignBattleTests.Soldiers(false)));
+        Assert.Equal(GameState.playerInfo.GetHealth(), Field<int>("health"));
+        Assert.True(CampaignBattleTests.NoException());
+    }
+
+    static readonly Dictionary<Player.Combo, KeyCode[]> comboKeys = new Dictionary<Player.Combo, KeyCode[]> {
+        { Player.Combo.Spike, new[] { KeyCode.X, KeyCode.X, KeyCode.X, KeyCode.X } },
+        { Player.Combo.Whirlwind, new[] { KeyCode.C, KeyCode.C, KeyCode.C, KeyCode.C } },
+        { Player.Combo.Healing, new[] { KeyCode.Space, KeyCode.Space, KeyCode.Space, KeyCode.Space } },
+        { Player.Combo.Shield, new[] { KeyCode.Space, KeyCode.Space, KeyCode.Z, KeyCode.Z } },
+        { Player.Combo.Flurry, new[] { KeyCode.C, KeyCode.X, KeyCode.C, KeyCode.X } },
+        { Player.Combo.Inspire, new[] { KeyCode.Space, KeyCode.X, KeyCode.X, KeyCode.Space } },
+        { Player.Combo.Earthshatter, new[] { KeyCode.X, KeyCode.C, KeyCode.C, KeyCode.X } },
+        { Player.Combo.SuperSlash, new[] { KeyCode.Z, KeyCode.Z, KeyCode.Z, KeyCode.Z } },
+    };
+
+    // F, then the four keys; true if the combo window opened in slow motion.
+    static bool EnterCombo(params KeyCode[] keys) {
+        Keys(KeyCode.F);
+        bool slowMotion = Window_Combo.IsActive() && Time.timeScale == .1f;
+        Keys(keys);
+        return slowMotion && !Window_Combo.IsActive() && Time.timeScale == 1f;
+    }
+
+    [Fact]
+    public void CombosInSlowMotionSpendTheirBarsAndWrongOrUnpaidOnesFail() {
+        // Every combo learnt, room for four bars, and an outpost's defenders about the knight,
+        // who is kept from harm as the opening tutorial keeps him.
+        CampaignBattleTests.AfterTheFirstRaid(50);
+        foreach (Player.Combo combo in comboKeys.Keys) {
+            while (GameState.comboInfo.GetLevel(combo) < 1) GameState.comboInfo.Upgrade(combo);
+        }
+        GameState.playerInfo.upgradeLevelSpecialsBarsMax = 3;
+        Player knight = Outpost(50);
+        knight.b_Invulnerable = true;
+        CampaignBattleTests.WalkInBattle(new Vector3(0f, -200f));
+        Assert.True(Play.Until(() => Unit.enemyList.Exists(unit => Vector3.Distance(unit.GetPosition(), knight.GetPosition()) < 30f), 20f));
+
+        // No bars: Spike's keys do nothing; a sequence that is no combo does nothing either.
+        int enemies = Unit.enemyList.Count;
+        Assert.True(EnterCombo(comboKeys[Player.Combo.Spike]));
+        PlayerField("specialsBars").SetValue(knight, 4);
+        Assert.True(EnterCombo(KeyCode.C, KeyCode.C, KeyCode.X, KeyCode.Z));
+        Play.Until(() => false, .5f);
+        Assert.Equal((4, enemies), (knight.GetSpecialsBars(), Unit.enemyList.Count));
+
+        // Each combo performed spends its bars and takes effect (the blows land 0.3 s on).
+        foreach (Player.Combo combo in comboKeys.Keys) {
+            PlayerField("specialsBars").SetValue(knight, 4);
+            PlayerField("health").SetValue(knight, 10);
+            Vector3 at = knight.GetPosition();
+            List<Unit> near = Unit.enemyList.FindAll(unit => Vector3.Distance(unit.GetPosition(), at) < 35f);
+            Assert.True(EnterCombo(comboKeys[combo]));
+            Assert.Equal(4 - GameState.ComboInfo.GetComboBarCost(combo), knight.GetSpecialsBars());
+            Play.Until(() => false, .5f);
+            switch (combo) {
+                case Player.Combo.Whirlwind: Assert.True(near.Count > 0 && near.TrueForAll(unit => unit.IsDead())); break;
+                case Player.Combo.Healing: Assert.Equal(80, Field<int>("health")); break;
+                case Player.Combo.SuperSlash: Assert.Equal(180f, Vector3.Distance(at, knight.GetPosition()), 1); break;
+                case Player.Combo.Shield:
+                    // Shots and arrows turn back at the barrier round the knight.
+                    Assert.True(Play.Until(() => Object_TurretProjectile.instanceList.Exists(shot => !shot.CanBeCountered() && Vector3.Distance(shot.GetPosition(), knight.GetPosition()) < 15f)
+                        || Object_Arrow.instanceList.Exists(arrow => !arrow.CanBeCountered() && Vector3.Distance(arrow.GetPosition(), knight.GetPosition()) < 15f), 10f));
+                    break;
+            }
+        }
+        Assert.True(CampaignBattleTests.NoException());
+    }
+}
