@@ -135,4 +135,92 @@ public class KnightTests {
         }
         Assert.True(CampaignBattleTests.NoException());
     }
+
+    // A small roaming army of the player's side (10 soldiers, too few to go after anyone) at pos
+    // on the campaign map.
+    static Overmap_Roamer FriendlyRoamer(Vector2 pos) {
+        Overmap_Roamer roamer = Overmap.SpawnRoamer_Silent(Overmap.overmapNodePlayerHideout, new List<Vector3> { pos }, 10);
+        roamer.TeleportToRoamPosition();
+        return roamer;
+    }
+
+    static Text MapText(string path) { return Play.Get<Text>("UI/UICanvas/Window_Map/" + path); }
+
+    [Fact]
+    public void BattleMapSendsEachSquadToTheCursorAndShowsTheReinforcementTimers() {
+        // Four squads (three squad upgrades) and a friendly army near the outpost, which comes to
+        // its battle.
+        CampaignBattleTests.AfterTheFirstRaid(100);
+        for (int i = 0; i < 3; i++) GameState.overmapUpgrades.UpgradeSquads();
+        FriendlyRoamer(new Vector2(270f, 180f));
+        Outpost(50);
+        Assert.Equal(4, GameHandler.GetSquadList().Count);
+
+        // Backspace: the map, with the countdown of the friendly army; F: its cursor, in slow
+        // motion; C, X, Space and Z send squads X, Y, A and B where the cursor stands.
+        Keys(KeyCode.Backspace);
+        Assert.True(Window_Map.IsVisible_Static());
+        Assert.True(Play.Until(() => MapText("FriendlyReinforcementsText").text.StartsWith("FRIENDLY REINFORCEMENTS ARRIVING IN "), 1f));
+        Keys(KeyCode.F);
+        Assert.Equal(.1f, Time.timeScale);
+        KeyCode[] arrows = { KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.DownArrow };
+        float[] seconds = { 1f, .4f, .8f, .2f };
+        KeyCode[] sendKeys = { KeyCode.C, KeyCode.X, KeyCode.Space, KeyCode.Z };
+        List<Squad> squads = new List<Squad>();
+        List<float> before = new List<float>();
+        foreach (Player.GamepadButton button in new[] { Player.GamepadButton.X, Player.GamepadButton.Y, Player.GamepadButton.A, Player.GamepadButton.B }) {
+            squads.Add(Squad.GetSquadWithButton(button));
+        }
+        for (int i = 0; i < 4; i++) {
+            CampaignBattleTests.Hold(arrows[i], seconds[i]);
+            Keys(sendKeys[i]);
+            // Its icon on the map stands at the cursor.
+            Vector2 cursor = EngineLoop.Find("UI/UICanvas/Window_Map/Map/Cursor").transform.localPosition;
+            Assert.Equal(cursor, Play.Get<RectTransform>("UI/UICanvas/Window_Map/Map/SquadIconContainer/Squad_" + squads[i].GetGamepadButton()).anchoredPosition);
+            before.Add(squads[i].GetUnitRatioAtPosition(squads[i].GetMoveTo(), 60f));
+        }
+        Keys(KeyCode.Backspace);
+        Assert.False(Window_Map.IsVisible_Static());
+        Assert.Equal(1f, Time.timeScale);
+        // Each squad's soldiers walk to their point, south of the wall.
+        Play.Until(() => false, 20f);
+        for (int i = 0; i < 4; i++) {
+            Assert.True(squads[i].GetMoveTo().y < -260f && squads[i].GetUnitRatioAtPosition(squads[i].GetMoveTo(), 60f) > before[i]);
+        }
+        Assert.True(CampaignBattleTests.NoException());
+    }
+
+    [Fact]
+    public void DeleteCallsAFriendlyArmyNearTheFieldWhileTheCampaignRunsOnSlowed() {
+        // A fight with a roaming enemy army, a small friendly one beside it.
+        CampaignBattleTests.AfterTheFirstRaid(50);
+        Overmap_Roamer enemy = Overmap.roamerList.Find(r => r.IsEnemy());
+        CampaignBattleTests.WalkTo(enemy.position + new Vector2(0f, -12f));
+        Overmap_Roamer friend = FriendlyRoamer(enemy.position + new Vector2(6f, 6f));
+        CampaignBattleTests.Attack();
+        // The campaign runs on, slowed; the prompt offers the friendly army.
+        Play.Until(() => false, 1.1f);
+        Assert.Equal(Time.deltaTime * GameHandler.overmapTimerModifier, Overmap.deltaTime);
+        Assert.True(GameHandler.overmapTimerModifier < .2f);
+        Assert.NotNull(EngineLoop.Find("UI/UICanvas/Window_Reinforcements/PressToRequestReinforcements"));
+        Assert.Null(EngineLoop.Find("UI/UICanvas/Window_Reinforcements/Container/pfWindow_Reinforcements_RoamerFriendly(Clone)"));
+
+        // Delete: it comes, listed with its countdown, and joins with its 10 soldiers.
+        Keys(KeyCode.Delete);
+        Assert.Equal(Overmap_Roamer.State.GoingToReinforceNode, friend.state);
+        Play.Until(() => false, 1.1f);
+        Assert.Null(EngineLoop.Find("UI/UICanvas/Window_Reinforcements/PressToRequestReinforcements"));
+        Text timer = Play.Get<Text>("UI/UICanvas/Window_Reinforcements/Container/pfWindow_Reinforcements_RoamerFriendly(Clone)/Timer");
+        int seconds = int.Parse(timer.text);
+        Play.Until(() => false, 2f);
+        Assert.True(int.Parse(timer.text) < seconds);
+        int soldiers = 0;
+        Assert.True(Play.Until(() => {
+            if (Play.Get<Text>("UI/UICanvas/Window_Info/Message").text == "Friendlies reinforced with 10 units!") return true;
+            soldiers = CampaignBattleTests.Soldiers(false);
+            return false;
+        }, 20f));
+        Assert.Equal(soldiers + 10, CampaignBattleTests.Soldiers(false));
+        Assert.True(CampaignBattleTests.NoException());
+    }
 }
