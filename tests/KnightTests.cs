@@ -223,4 +223,68 @@ public class KnightTests {
         Assert.Equal(soldiers + 10, CampaignBattleTests.Soldiers(false));
         Assert.True(CampaignBattleTests.NoException());
     }
+
+    // The buttons still to press over a knight: those shown opaque.
+    static int ButtonsLeft(Hero knight) {
+        int left = 0;
+        foreach (Transform button in knight.transform.Find("HealthButtons")) {
+            if (button.GetComponent<SpriteRenderer>().color.a >= 1f) left++;
+        }
+        return left;
+    }
+
+    // Where the knight's blue shield faces.
+    static Vector3 ShieldDir(Hero knight) {
+        return MyUtils.GetVectorFromAngle((int)knight.transform.Find("InvulnerableAngle").localEulerAngles.z);
+    }
+
+    [Fact]
+    public void EnemyKnightsIntroThenItsButtonsFallFromOutsideItsShieldUntilItDiesAndComesBackWhileAnAlliedKnightFights() {
+        // A roaming enemy knight already fighting a knight of the player's side: the player joins
+        // that fight, kept from harm as the opening tutorial keeps him.
+        CampaignBattleTests.AfterTheFirstRaid(150);
+        Overmap_Hero enemy = Overmap.heroList.Find(hero => hero.IsEnemy() && hero.GetArmy().soldierAmount == 50);
+        Overmap_Hero ally = new Overmap_Hero(enemy.position + new Vector2(5f, 0f), false, 50, Overmap.regionList[0], 0);
+        Overmap.heroList.Add(ally);
+        Overmap_Battle.BeginBattle(ally, enemy);
+        Overmap.overmapPlayer.position = enemy.position + new Vector2(0f, -5f);
+        Play.Until(() => false, .1f);
+        CampaignBattleTests.Attack();
+        Player.instance.b_Invulnerable = true;
+        Hero knight = Hero.instanceList.Find(hero => hero.IsEnemy());
+        Hero allied = Hero.instanceList.Find(hero => !hero.IsEnemy());
+        Assert.NotNull(allied);
+
+        // The knight's intro plays as it comes into view.
+        for (int i = 0; i < 100 && !Hero_Intro.IsActive(); i++) CampaignBattleTests.WalkInBattle(knight.GetPosition(), .1f);
+        Assert.True(Play.Until(() => !Hero_Intro.IsActive(), 2.5f));
+
+        // Struck from inside its shield, it throws the player back 5 and its buttons stay.
+        Transform player = Player.instance.GetTransform();
+        player.position = knight.GetPosition() + ShieldDir(knight) * 20f;
+        int left = ButtonsLeft(knight);
+        Keys(KeyCode.C);
+        Assert.Equal(25f, Vector3.Distance(player.position, knight.GetPosition()), 1);
+        Assert.Equal(left, ButtonsLeft(knight));
+
+        // From behind it, the right button (C or X, as the icon shows) takes one off; a finished
+        // row costs it 10 health and a new row comes, until it falls.
+        for (int i = 0; i < 200 && !knight.IsDead(); i++) {
+            player.position = knight.GetPosition() - ShieldDir(knight) * 20f;
+            left = ButtonsLeft(knight);
+            Keys(KeyCode.C);
+            if (ButtonsLeft(knight) == left) Keys(KeyCode.X);
+        }
+        Assert.True(knight.IsDead());
+        // Fallen, it waits at its spawn, hidden, and comes back whole after 10 s.
+        Vector3 spawn = knight.GetPosition();
+        Assert.Equal(Vector3.zero, knight.transform.localScale);
+        Assert.False(Play.Until(() => !knight.IsDead(), 9.5f));
+        Assert.True(Play.Until(() => !knight.IsDead(), 1f));
+        Assert.Equal((spawn, Vector3.one), (knight.GetPosition(), knight.transform.localScale));
+        // The allied knight strikes down enemy soldiers on his own.
+        MapResults.HeroStats allyStats = MapResults.heroStatsList.Find(stats => stats.overmapHero == ally);
+        Assert.True(Play.Until(() => allyStats.kills > 0, 60f));
+        Assert.True(CampaignBattleTests.NoException());
+    }
 }
