@@ -6,7 +6,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class KnightTests {
+public class KnightTests : IDisposable {
+
+    // As after the campaign battle tests, the autosaves go.
+    public void Dispose() { new CampaignBattleTests().Dispose(); }
 
     static void Keys(params KeyCode[] keys) { CampaignBattleTests.Keys(keys); }
 
