@@ -92,9 +92,14 @@ public class Region {
 
     /// <summary>
     /// The castle's garrison was beaten: the castle, and the region with it, goes to the given side.
+    /// The region's other nodes follow it, those destroyed standing again for their new side.
     /// </summary>
     public void CastleTakenOver(bool isEnemy) {
         castle.ChangeTeamIsEnemy(isEnemy);
+        foreach (OvermapNode node in nodeList) {
+            node.ChangeTeamIsEnemy(isEnemy);
+            node.Rebuild();
+        }
         Overmap.RegionTakenOver(this);
     }
 

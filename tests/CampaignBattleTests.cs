@@ -15,13 +15,13 @@ public class CampaignBattleTests : IDisposable {
         if (Directory.Exists(saves)) Directory.Delete(saves, true);
     }
 
-    static readonly Vector2 village = new Vector2(350f, 90f), outpost = new Vector2(260f, 180f);
+    internal static readonly Vector2 village = new Vector2(350f, 90f), outpost = new Vector2(260f, 180f);
 
-    static void Keys(params KeyCode[] keys) {
+    internal static void Keys(params KeyCode[] keys) {
         foreach (KeyCode key in keys) Play.Press(key);
     }
 
-    static void Hold(KeyCode key, float seconds) {
+    internal static void Hold(KeyCode key, float seconds) {
         EngineLoop.SetKey(key, true);
         Play.Until(() => false, seconds);
         EngineLoop.SetKey(key, false);
@@ -29,7 +29,7 @@ public class CampaignBattleTests : IDisposable {
 
     // A new game past the opening tutorial, as its end leaves it, with the campaign map's three
     // messages read.
-    static void CampaignMap() {
+    internal static void CampaignMap() {
         Play.Start("MainMenu");
         Keys(KeyCode.Return, KeyCode.Return, KeyCode.Return);
         GameState.TutorialComplete();
@@ -42,7 +42,7 @@ public class CampaignBattleTests : IDisposable {
     }
 
     // Walks the knight to the target, up or down first, then across.
-    static void WalkTo(Vector2 target) {
+    internal static void WalkTo(Vector2 target) {
         for (int i = 0; i < 300 && Vector2.Distance(Overmap.overmapPlayer.position, target) > 4f; i++) {
             Vector2 d = target - Overmap.overmapPlayer.position;
             Hold(Mathf.Abs(d.y) > 3f ? (d.y > 0 ? KeyCode.UpArrow : KeyCode.DownArrow) : (d.x > 0 ? KeyCode.RightArrow : KeyCode.LeftArrow), .1f);
@@ -50,14 +50,14 @@ public class CampaignBattleTests : IDisposable {
     }
 
     // Space opens the battle preview, Space again starts the battle.
-    static void Attack() {
+    internal static void Attack() {
         Keys(KeyCode.Space, KeyCode.Space);
         Assert.True(Play.Until(() => Application.loadedLevelName == "GameScene" && Player.instance != null, 2f));
     }
 
     // The first village raid, its tutorial done: Return, Backspace (the map), F (its cursor), C
     // (squad X to the cursor), Backspace.
-    static void RaidTheVillage() {
+    internal static void RaidTheVillage() {
         CampaignMap();
         WalkTo(village);
         Attack();
@@ -66,7 +66,7 @@ public class CampaignBattleTests : IDisposable {
 
     // Back on the campaign map after the first raid began (the lock on other nodes is off), its
     // message read, with an army of the size given.
-    static void AfterTheFirstRaid(int soldiers) {
+    internal static void AfterTheFirstRaid(int soldiers) {
         RaidTheVillage();
         Loader.Load("Overmap");
         Play.Until(() => false, 1f);
@@ -74,14 +74,14 @@ public class CampaignBattleTests : IDisposable {
         GameState.playerInfo.GetArmy().soldierAmount = soldiers;
     }
 
-    static int Soldiers(bool isEnemy) { return GameHandler.mapArmiesFighting.GetSoldierAmount(isEnemy); }
+    internal static int Soldiers(bool isEnemy) { return GameHandler.mapArmiesFighting.GetSoldierAmount(isEnemy); }
 
     static CapturePoint Point(string name) { return CapturePoint.instanceList.Find(capturePoint => capturePoint.Name == name); }
 
     static bool AllDead(CapturePoint capturePoint) { return capturePoint.innerBuildingList.TrueForAll(building => building.IsDead()); }
 
     // None since the battle scene loaded.
-    static bool NoException() {
+    internal static bool NoException() {
         return !Play.lines.GetRange(Play.lines.LastIndexOf("scene: GameScene"), Play.lines.Count - Play.lines.LastIndexOf("scene: GameScene")).Exists(line => line.StartsWith("exception"));
     }
 

@@ -18,6 +18,8 @@ public static class GameScene {
         SpriteHolder spriteHolder = Make.Add<SpriteHolder>("SpriteHolder");
         // The mask over knights' portraits in the reinforcements list.
         spriteHolder.overmapTexture_BodyMask = Make.Texture(256, 256);
+        // The campaign map's regions: a castle taken in battle tints their overlay anew.
+        OvermapScene.RegionTextures(spriteHolder);
         Make.Art(spriteHolder);
         Make.KeySprites(spriteHolder);
         spriteHolder.materials = new Material[] {
@@ -120,6 +122,13 @@ public static class GameScene {
         Make.UI<RectTransform>("MapBackground", Make.UI<RectTransform>("Map", map.transform)).sizeDelta = new Vector2(800f, 800f);
 
         Make.UI<Window_MapResults>("Window_MapResults", canvas).pfWindow_MapResults_Hero = UIPrefab("pfWindow_MapResults_Hero");
+
+        // The pause menu with its options and the question it asks before quitting.
+        Make.UI<Window_QuestionDialog>("Window_QuestionDialog", canvas);
+        Window_Options options = Make.UI<Window_Options>("Window_Options", canvas);
+        options.pfWindow_Options_Item = UIPrefab("pfWindow_Options_Item");
+        options.window_RebindKey = Make.UI<Window_RebindKey>("Window_RebindKey", canvas);
+        Make.UI<Window_GameMenu>("Window_GameMenu", canvas).window_Options = options;
     }
 
     static Material Minimap(string name, float r, float g, float b) {
