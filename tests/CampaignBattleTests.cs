@@ -15,7 +15,7 @@ public class CampaignBattleTests : IDisposable {
         if (Directory.Exists(saves)) Directory.Delete(saves, true);
     }
 
-    static readonly Vector2 village = new Vector2(350f, 90f), outpost = new Vector2(260f, 180f);
+    internal static readonly Vector2 village = new Vector2(350f, 90f), outpost = new Vector2(260f, 180f);
 
     internal static void Keys(params KeyCode[] keys) {
         foreach (KeyCode key in keys) Play.Press(key);
