@@ -21,7 +21,7 @@ public class KnightTests : IDisposable {
     // soldiers given.
     static Player Outpost(int soldiers) {
         Overmap.nodeList.Find(node => node.nodeMap == OvermapNode.NodeMap.Outpost_1).GetArmy().soldierAmount = soldiers;
-        CampaignBattleTests.WalkTo(new Vector2(260f, 180f));
+        CampaignBattleTests.WalkTo(CampaignBattleTests.outpost);
         CampaignBattleTests.Attack();
         return Player.instance;
     }
