@@ -1,4 +1,4 @@
-using System;
+using UnityEngine;
 using myNameSpace;
 
 /// <summary>
@@ -11,12 +11,17 @@ public class HeroAttack {
     public UnitAnimType unitAnimType;
     public float animSpeed;
     public int dodgeAngle;
+    /// <summary>
+    /// When the attack was made: the pattern clones each attack as it begins.
+    /// </summary>
+    private float startTime;
 
     public HeroAttack(Player.GamepadButton gamepadButton, UnitAnimType unitAnimType, float animSpeed, int dodgeAngle) {
         this.gamepadButton = gamepadButton;
         this.unitAnimType = unitAnimType;
         this.animSpeed = animSpeed;
         this.dodgeAngle = dodgeAngle;
+        startTime = Time.time;
     }
 
     public HeroAttack Clone() {
@@ -27,6 +32,6 @@ public class HeroAttack {
     /// True while the player may still answer the attack before it hits.
     /// </summary>
     public bool IsStatePreAttack() {
-        throw new NotImplementedException();
+        return Time.time - startTime < UnitSkeleton.GetFirstEventTime(unitAnimType) / animSpeed;
     }
 }

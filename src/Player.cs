@@ -438,16 +438,32 @@ public class Player : MonoBehaviour, ITargetable {
         }, RESPAWN_TIME, true);
     }
 
+    /// <summary>
+    /// A wrong button against a dueling knight's attack: his blow stuns.
+    /// </summary>
     public void GetStunnedHero() {
-        throw new NotImplementedException();
+        GetStunned();
     }
 
+    /// <summary>
+    /// A dueling knight waking up throws the player back out of his reach (15).
+    /// </summary>
     public void GetKnockedBackByHero() {
-        throw new NotImplementedException();
+        KnockbackFromDuelingHeroes(15f);
     }
 
+    /// <summary>
+    /// Touching an idle dueling knight: the caller deals the damage, and the touch pushes the
+    /// player back a little.
+    /// </summary>
     public void GetAttackedByHeroIdle() {
-        throw new NotImplementedException();
+        KnockbackFromDuelingHeroes(5f);
+    }
+
+    private void KnockbackFromDuelingHeroes(float distance) {
+        foreach (Hero hero in Hero.instanceList) {
+            if (hero.IsDueling()) Knockback(hero.GetPosition(), distance);
+        }
     }
 
     public static void StopSoundFootsteps() {

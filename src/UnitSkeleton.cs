@@ -66,6 +66,18 @@ public class UnitSkeleton : MonoBehaviour {
         clipDic[UnitAnimType.Hero_Intro] = new Clip(20);
     }
 
+    /// <summary>
+    /// Seconds from a clip's start to its first event (its hit), at frameRateMod 1.
+    /// </summary>
+    public static float GetFirstEventTime(UnitAnimType unitAnimType) {
+        if (clipDic == null) Init_Static();
+        Clip clip;
+        if (!clipDic.TryGetValue(unitAnimType, out clip) || clip.events.Count == 0) return 0f;
+        int first = clip.frameCount;
+        foreach (int frame in clip.events.Keys) first = Mathf.Min(first, frame);
+        return first / FRAME_RATE;
+    }
+
     private static Clip GetClip(UnitAnim unitAnim) {
         if (clipDic == null) Init_Static();
         Clip clip;
