@@ -94,11 +94,11 @@ public static class Commands {
         foreach (GameObject c in EngineLoop.Children(g)) Walk(c, lines, windows);
     }
 
-    // A window: an object named Window_* or holding a behaviour of a Window_* class.
+    // A window: an object named Window_* or holding a behaviour of a Window_* or OvermapWindow_* class.
     static bool IsWindow(GameObject g) {
         if (g.name.StartsWith("Window_")) return true;
         foreach (MonoBehaviour b in EngineLoop.Components<MonoBehaviour>(g)) {
-            if (b.GetType().Name.StartsWith("Window_")) return true;
+            if (b.GetType().Name.StartsWith("Window_") || b.GetType().Name.StartsWith("OvermapWindow_")) return true;
         }
         return false;
     }
