@@ -26,7 +26,7 @@ namespace UnityEngine {
         static List<Routine> routines = new List<Routine>();
         static int buildDepth, frame;
         static List<MonoBehaviour> built = new List<MonoBehaviour>();
-        static Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+        static Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
 
         class Routine { public MonoBehaviour owner; public IEnumerator e; public int frame; }
 
@@ -206,7 +206,7 @@ namespace UnityEngine {
         // ---- messages ----
 
         internal static void Call(MonoBehaviour b, string message) {
-            Invoke(b, message, Message(b.GetType(), message), null);
+            Invoke(b, message, MessageWith(b.GetType(), message, 0), null);
         }
 
         // A message with arguments, to the most-derived declaration taking that many.
@@ -223,13 +223,17 @@ namespace UnityEngine {
             return r;
         }
 
+        // The most-derived declaration of a message taking argCount arguments (any count for -1), any
+        // accessibility; looked up once per type.
         static MethodInfo MessageWith(Type t, string name, int argCount) {
-            for (Type k = t; k != null && k != typeof(MonoBehaviour); k = k.BaseType) {
+            if (messages.TryGetValue((t, name, argCount), out MethodInfo found)) return found;
+            for (Type k = t; k != null && k != typeof(MonoBehaviour) && found == null; k = k.BaseType) {
                 foreach (MethodInfo m in k.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-                    if (m.Name == name && (argCount < 0 || m.GetParameters().Length == argCount)) return m;
+                    if (m.Name == name && (argCount < 0 || m.GetParameters().Length == argCount)) { found = m; break; }
                 }
             }
-            return null;
+            messages[(t, name, argCount)] = found;
+            return found;
         }
 
         static void Invoke(MonoBehaviour b, string message, MethodInfo m, object[] args) {
@@ -246,17 +250,6 @@ namespace UnityEngine {
         // A message to the live behaviours on g (a camera's OnPostRender).
         internal static void Send(GameObject g, string message) {
             foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour b && Eligible(b)) Call(b, message);
-        }
-
-        // The most-derived declaration of a parameterless message, any accessibility.
-        static MethodInfo Message(Type t, string name) {
-            if (messages.TryGetValue((t, name), out MethodInfo m)) return m;
-            for (Type k = t; k != null && k != typeof(MonoBehaviour); k = k.BaseType) {
-                m = k.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (m != null) break;
-            }
-            messages[(t, name)] = m;
-            return m;
         }
 
         static void DoAwake(MonoBehaviour b) {
