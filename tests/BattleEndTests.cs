@@ -188,6 +188,22 @@ public class BattleEndTests : IDisposable {
         Assert.True(OvermapControls.isEnabled);
     }
 
+    // Issue 17: the hideout and the start lie in region 0's home strip, below its roam area.
+    [Fact]
+    public void AnArmyCatchingTheKnightAtTheHideoutStartsItsBattleInRegionZero() {
+        AfterTheFirstRaid(23);
+        Overmap.overmapPlayer.position = Overmap.overmapNodePlayerHideout.position;
+        Overmap_Roamer roamer = Overmap.roamerList.Find(r => r.IsEnemy() && r.state == Overmap_Roamer.State.Roaming);
+        roamer.position = Overmap.overmapPlayer.position + new Vector2(8f, 0f);
+        EngineLoop.SetKey(KeyCode.F, true);
+        Assert.True(Play.Until(OvermapWindow_Battle.IsVisible_Static, 5f));
+        EngineLoop.SetKey(KeyCode.F, false);
+        Keys(KeyCode.Space);
+        Assert.True(Play.Until(() => Application.loadedLevelName == "GameScene" && Player.instance != null, 2f));
+        Assert.True(Overmap.regionList[0].IsNodeInRegion(GameHandler.overmapNode));
+        Assert.True(NoException());
+    }
+
     [Fact]
     public void ArmiesMeetingOnTheMapFightItOutBySoldierCount() {
         AfterTheFirstRaid(50);

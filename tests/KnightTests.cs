@@ -198,7 +198,7 @@ public class KnightTests : IDisposable {
         // A fight with a roaming enemy army, a small friendly one beside it.
         CampaignBattleTests.AfterTheFirstRaid(50);
         Overmap_Roamer enemy = Overmap.roamerList.Find(r => r.IsEnemy());
-        CampaignBattleTests.WalkTo(enemy.position + new Vector2(0f, -12f));
+        Overmap.overmapPlayer.position = enemy.position + new Vector2(0f, -12f);
         Overmap_Roamer friend = FriendlyRoamer(enemy.position + new Vector2(6f, 6f));
         CampaignBattleTests.Attack();
         // The campaign runs on, slowed; the prompt offers the friendly army.

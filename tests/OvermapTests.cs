@@ -130,17 +130,18 @@ public class OvermapTests {
         Assert.True(GameState.GetGold() > 0);
         Assert.Equal("" + GameState.GetGold(), Play.Get<Text>("Canvas/OvermapWindow_Info/GoldAmountText").text);
 
-        // The knight walks up from the start at the upgrade speed, 30 a second, and at 65% once deep
-        // in region 0 (enemy land on every side); the marker and the camera follow.
+        // The knight walks down from the start at 65% of the upgrade speed (30 a second), deep in
+        // region 0 (enemy land on every side, its home strip too), and at full speed once near the
+        // map's edge; the marker and the camera follow.
         Assert.Equal(new Vector2(385.5f, 55f), Overmap.overmapPlayer.position);
-        EngineLoop.SetKey(KeyCode.UpArrow, true);
+        EngineLoop.SetKey(KeyCode.DownArrow, true);
         Play.Until(() => false, 2f / 30f);
-        Assert.Equal(55f + 2f, Overmap.overmapPlayer.position.y, 3);
-        Play.Until(() => Region.IsPositionDeepInEnemyTerritory(Overmap.overmapPlayer.position), 3f);
+        Assert.Equal(55f - 2f * .65f, Overmap.overmapPlayer.position.y, 3);
+        Play.Until(() => !Region.IsPositionDeepInEnemyTerritory(Overmap.overmapPlayer.position), 3f);
         float y = Overmap.overmapPlayer.position.y;
         Play.Until(() => false, 2f / 30f);
-        Assert.Equal(y + 2f * .65f, Overmap.overmapPlayer.position.y, 3);
-        EngineLoop.SetKey(KeyCode.UpArrow, false);
+        Assert.Equal(y - 2f, Overmap.overmapPlayer.position.y, 3);
+        EngineLoop.SetKey(KeyCode.DownArrow, false);
         Play.Until(() => false, 1f / 30f);
         // Walking ran the world too, at normal speed.
         Assert.True(hideout.GetArmy().soldierAmount > 7);

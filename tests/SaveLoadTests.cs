@@ -81,7 +81,7 @@ public class SaveLoadTests : System.IDisposable {
         Vector2 start = Overmap.overmapPlayer.position;
         SaveByHand();
         Assert.Equal(new[] { name + ".svg" }, SaveFiles());
-        Walk(KeyCode.UpArrow, 3f);
+        Walk(KeyCode.UpArrow, 4f);
         Walk(KeyCode.F, 2f);
         string saved = SaveByHand();
         Assert.Equal(new[] { name + ".svg", name + "_2.svg" }, SaveFiles());
