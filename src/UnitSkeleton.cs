@@ -13,6 +13,10 @@ public class UnitSkeleton : MonoBehaviour {
     /// Clip frames per second at frameRateMod 1.
     /// </summary>
     private const float FRAME_RATE = 10f;
+    /// <summary>
+    /// World units across and up a unit's quad.
+    /// </summary>
+    private const float SIZE = 10f;
 
     /// <summary>
     /// A clip: its length in frames and the events fired when a frame is reached.
@@ -113,8 +117,8 @@ public class UnitSkeleton : MonoBehaviour {
     }
 
     /// <summary>
-    /// A unit quad standing on its origin, mapped on the tiles' rectangle of the 1024 sheet; the
-    /// empty tiles map the whole sheet.
+    /// A SIZE square quad standing on its origin, mapped on the tiles' rectangle of the 1024 sheet;
+    /// the empty tiles map the whole sheet.
     /// </summary>
     private Mesh BuildMesh() {
         float u0 = 0f, v0 = 0f, u1 = 1f, v1 = 1f;
@@ -125,7 +129,7 @@ public class UnitSkeleton : MonoBehaviour {
             v1 = (spriteTiles.y + spriteTiles.height) / 1024f;
         }
         Mesh mesh = new Mesh();
-        mesh.vertices = new Vector3[] { new Vector3(-.5f, 0), new Vector3(-.5f, 1), new Vector3(.5f, 1), new Vector3(.5f, 0) };
+        mesh.vertices = new Vector3[] { new Vector3(-SIZE / 2, 0), new Vector3(-SIZE / 2, SIZE), new Vector3(SIZE / 2, SIZE), new Vector3(SIZE / 2, 0) };
         mesh.uv = new Vector2[] { new Vector2(u0, v0), new Vector2(u0, v1), new Vector2(u1, v1), new Vector2(u1, v0) };
         mesh.triangles = new int[] { 0, 1, 2, 0, 2, 3 };
         return mesh;

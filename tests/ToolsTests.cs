@@ -1,5 +1,6 @@
 // Issue 13: the capture tools, the promo scenes, the mesh makers and the UI helpers (J30-J41).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using UnityEngine;
@@ -51,6 +52,14 @@ public class ToolsTests {
         // The first pixel is the camera's clear colour, read back from what it rendered.
         Assert.Equal(new byte[] { 49, 77, 121 }, rows[1..4]);
         Assert.Null(EngineLoop.Find("Main Camera"));
+        // The loop is in view: the figures (white) in every frame, moving from one to the next.
+        HashSet<string> frames = new HashSet<string>();
+        for (int i = 0; i < 26; i++) {
+            byte[] frame = Png(Path.Combine(dir, "CameraSaveFrames", "CameraSaveFrames_" + i + ".png"), 250, 250);
+            Assert.Contains((byte)255, frame);
+            frames.Add(Convert.ToBase64String(frame));
+        }
+        Assert.InRange(frames.Count, 20, 26);
     }
 
     [Fact]
@@ -62,6 +71,17 @@ public class ToolsTests {
         byte[] rows = Png(Path.Combine(dir, "RenderTextureSpriteSheet.png"), 512, 512);
         Assert.Equal(512 * (1 + 512 * 4), rows.Length);
         Assert.Single(Play.lines, line => line == "log: Saved RenderTextureSpriteSheet.png");
+        // The hero and his nine followers each show (white) at their places, the clear colour between.
+        List<Transform> units = new List<Transform> { Play.Get<Transform>("Website_HeroFollowers/HeroSkeleton") };
+        foreach (string row in new[] { "Minions", "Arrows", "Shielders" }) {
+            foreach (Transform unit in Play.Get<Transform>("Website_HeroFollowers/" + row)) units.Add(unit);
+        }
+        Func<Vector3, byte> red = position => {
+            Vector3 pixel = Camera.main.WorldToScreenPoint(position);
+            return rows[(511 - (int)pixel.y) * (1 + 512 * 4) + 1 + (int)pixel.x * 4];
+        };
+        Assert.All(units, unit => Assert.Equal(255, red(unit.position + new Vector3(0f, 5f))));
+        Assert.Equal(49, red(new Vector3(-20f, 20f)));
     }
 
     [Fact]

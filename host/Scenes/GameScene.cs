@@ -100,7 +100,7 @@ public static class GameScene {
         gameHandler.m_pfHero = Knight();
 
         Player player = Make.Add<Player>("Player");
-        Make.Obj("Body", player.transform).transform.localScale = new Vector3(10f, 10f, 1f);
+        Make.Obj("Body", player.transform);
         gameHandler.PlayerInstance = player;
 
         Camera cameraMap = Make.Add<Camera>("CameraMap");
@@ -161,7 +161,7 @@ public static class GameScene {
         g.AddComponent<UnitAnimation_Hero>();
         g.AddComponent<UnitWalker>();
         g.AddComponent<Seeker>();
-        Make.Obj("Body", g.transform).transform.localScale = new Vector3(10f, 10f, 1f);
+        Make.Obj("Body", g.transform);
         return g.transform;
     }
 
@@ -185,7 +185,7 @@ public static class GameScene {
         g.AddComponent<TAnimation>();
         g.AddComponent<UnitWalker>();
         g.AddComponent<Seeker>();
-        Make.Obj("Body", g.transform).transform.localScale = new Vector3(10f, 10f, 1f);
+        Make.Obj("Body", g.transform);
         SpriteRenderer stopped = Make.Add<SpriteRenderer>("VisualUnit_Stopped", g.transform);
         stopped.gameObject.layer = LayerStopped;
         stopped.sprite = UnityEngine.Sprite.Create(Make.Texture(), new Rect(0, 0, 4, 4), new Vector2(.5f, .5f), .5f);

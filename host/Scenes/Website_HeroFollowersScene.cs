@@ -1,6 +1,7 @@
 // Scene "Website_HeroFollowers" (a promo still that nothing loads by name): the hero part sheets, the
 // camera that renders into a texture and saves it once as RenderTextureSpriteSheet.png in the
-// working folder, the hero, and a row each of minions and archers behind him and shielders facing him.
+// working folder, framing them all, the hero, and a row each of minions and archers behind him and
+// shielders facing him.
 using UnityEngine;
 
 public static class Website_HeroFollowersScene {
@@ -8,6 +9,8 @@ public static class Website_HeroFollowersScene {
     public static void Build() {
         Make.HeroArt();
         Camera cam = Make.Add<Camera>("Main Camera");
+        cam.transform.position = new Vector3(-20f, 5f, -10f);
+        cam.orthographicSize = 70f;
         cam.targetTexture = new RenderTexture(512, 512, 24);
         cam.gameObject.AddComponent<RenderTextureToPNG>();
 
