@@ -188,7 +188,7 @@ public static class GameScene {
         Make.Obj("Body", g.transform);
         SpriteRenderer stopped = Make.Add<SpriteRenderer>("VisualUnit_Stopped", g.transform);
         stopped.gameObject.layer = LayerStopped;
-        stopped.sprite = UnityEngine.Sprite.Create(Make.Texture(), new Rect(0, 0, 4, 4), new Vector2(.5f, .5f), .5f);
+        stopped.sprite = Make.Sprite(4, 4, .5f);
         stopped.color = typeof(Enemy).IsAssignableFrom(typeof(TUnit)) ? new Color(1f, 0f, 0f) : new Color(0f, 1f, 0f);
         return g.transform;
     }

@@ -34,8 +34,8 @@ public static class Make {
         return new Texture2D(width, height);
     }
 
-    public static Sprite Sprite(int width = 4, int height = 4) {
-        return UnityEngine.Sprite.Create(Texture(width, height), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
+    public static Sprite Sprite(int width = 4, int height = 4, float pixelsPerUnit = 100f) {
+        return UnityEngine.Sprite.Create(Texture(width, height), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), pixelsPerUnit);
     }
 
     public static AudioClip Clip() {

@@ -27,7 +27,7 @@ public static class Website_GreenlightGifScene {
     static void Animation(string name, Transform parent, float size) {
         GameObject g = Make.Obj(name, parent);
         g.AddComponent<SpriteRenderer>();
-        Sprite frame = Sprite.Create(Make.Texture(), new Rect(0, 0, 4, 4), new Vector2(.5f, .5f), 4f / size);
+        Sprite frame = Make.Sprite(4, 4, 4f / size);
         g.AddComponent<SpriteAnimator>().frameArray = new Sprite[] { frame, frame, frame };
     }
 }
