@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Loads scenes by name. Callers may ask every frame until the scene changes; the engine loads it
-/// once, at the end of the frame. The windows of the scene left never unsubscribe from
-/// InputHandler.onChangeInput, so their handlers are dropped here.
+/// once, at the end of the frame. The handlers of InputHandler.onChangeInput go with the scene
+/// left.
 /// </summary>
 public static class Loader {
 

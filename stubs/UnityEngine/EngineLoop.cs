@@ -325,6 +325,7 @@ namespace UnityEngine {
                 g.parentGo = null;
                 Kill(g);
             } else if (o is Component c && !(c is Transform)) {
+                if (c is MonoBehaviour b && b.awoken) Call(b, "OnDestroy");
                 c.destroyed = true;
                 c.go.components.Remove(c);
             } else if (!(o is Component)) {
@@ -332,7 +333,9 @@ namespace UnityEngine {
             }
         }
 
+        // OnDestroy goes to each behaviour that woke, while it is still alive.
         static void Kill(GameObject g) {
+            foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour b && b.awoken && !b.destroyed) Call(b, "OnDestroy");
             g.destroyed = true;
             foreach (Component c in g.components) c.destroyed = true;
             foreach (GameObject c in g.children) Kill(c);
