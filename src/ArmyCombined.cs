@@ -140,8 +140,9 @@ public class ArmyCombined_ArmyHolder : IArmyHolder {
 		return isEnemy;
 	}
 	
+	// The combined army is the player's when it holds the player's army.
 	public bool IsPlayer() {
-		return army.IsPlayer();
+		return armyCombined.ContainsArmy(GameState.playerInfo.GetArmy());
 	}
 	
 	public bool IsDead() {

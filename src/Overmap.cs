@@ -372,7 +372,7 @@ public static class Overmap {
         foreach (Region region in regionList) {
             region.RemoveTemporaryNode(overmapNode);
         }
-        temporaryNodeList.Add(overmapNode);
+        temporaryNodeList.Remove(overmapNode);
     }
 
     //Get all units in this Overmap

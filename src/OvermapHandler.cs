@@ -320,9 +320,8 @@ public class OvermapHandler : MonoBehaviour
 
         foreach (global::OvermapHandler_Hero overmapHandlerHero in overmapHandlerHeroList)
         {
-            // This does not skip heroes with no soldiers, though the A button ignores them. A
-            // soldierless enemy hero in range returns true here, but pressing A does nothing.
-            if (!overmapHandlerHero.overmapHero.IsEnemy())
+            // Heroes with no soldiers are skipped, as the A button ignores them.
+            if (!overmapHandlerHero.overmapHero.IsEnemy() || overmapHandlerHero.GetArmy().soldierAmount <= 0)
             {
                 // Friendly, ignore
             }

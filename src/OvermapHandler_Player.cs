@@ -46,6 +46,10 @@ public class OvermapHandler_Player: MonoBehaviour {
         OnChangeInput();
     }
 
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     private void OnChangeInput() {
         buttonSpriteRenderer.sprite = InputHandler.GetSprite(InputHandler.ButtonAction.Overmap_A);
     }

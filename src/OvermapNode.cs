@@ -218,10 +218,9 @@ public class OvermapNode {
 			goldAmount = overmapNodeInfo.goldAmount;
 
 			OvermapNode_Info.HeroRecruitInfoData heroData = overmapNodeInfo.heroRecruitInfoData;
-			// Random.Range is re-evaluated on every loop check, so the hero count is not a single
-			// fixed roll between amountMin and amountMax. With int arguments the upper bound is
-			// exclusive.
-			for (int i = 0; i < UnityEngine.Random.Range(heroData.amountMin, heroData.amountMax); i++) {
+			// One roll of the hero count; with int arguments the upper bound is exclusive.
+			int heroAmount = UnityEngine.Random.Range(heroData.amountMin, heroData.amountMax);
+			for (int i = 0; i < heroAmount; i++) {
 				heroRecruitInfoList.Add(new Hero_Recruit_Info(
 					false, 
 					UnityEngine.Random.Range(heroData.levelMin, heroData.levelMax),
@@ -246,12 +245,13 @@ public class OvermapNode {
 		maxRoamerAmount = overmapNodeInfo.maxRoamerAmount;
 		goldGenerateTimerMax = overmapNodeInfo.goldGenerateTimerMax.GetUpgradeLevel(upgradeLevel);
 		soldierSpawnTimerMax = overmapNodeInfo.soldierSpawnTimerMax.GetUpgradeLevel(upgradeLevel);
-		// Node heroes are rebuilt from the preset for each level, so any heroes added at runtime
-		// with AddNodeHero are lost when the level changes.
+		// Node heroes are rebuilt from the preset for each level, on the node's side, so any heroes
+		// added at runtime with AddNodeHero are lost when the level changes.
 		nodeHeroList = new List<Hero_Info>();
 		foreach (Hero_Info.Preset_Hero presetHero in overmapNodeInfo.nodeHeroes.GetUpgradeLevel(upgradeLevel)) {
-
-			AddNodeHero(Hero_Info.GetPresetHero(presetHero));
+			Hero_Info nodeHero = Hero_Info.GetPresetHero(presetHero);
+			nodeHero.isEnemy = IsEnemy();
+			AddNodeHero(nodeHero);
 		}
 
 		// Convoy and roamer sizes depend on the caps set above, so these calls must come after
@@ -364,7 +364,6 @@ public class OvermapNode {
 	public void UpgradeRecruitSpeed(float newSoldierSpawnTimerMax) {
 		//Update army spawn speed
 		soldierSpawnTimerMax = newSoldierSpawnTimerMax;
-		soldierSpawnTimerMax = .1f;
 	}
 
 	public void UpgradeGoldGenerateSpeed(float newGoldGenerateSpeed) {
@@ -990,8 +989,7 @@ public class OvermapNode {
 		}
 
 		// A team change resets the upgrade level to 0. That reapplies the level-0 caps and
-		// rebuilds the node heroes, so the isEnemy values set above are not kept for the rebuilt
-		// heroes.
+		// rebuilds the node heroes on the new side.
 		SetOvermapUpgradeLevel(0);
 	}
 

@@ -53,6 +53,10 @@ public class OvermapWindow_Battle : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     private void Update() {
         if(InputHandler.GetButtonDown(InputHandler.ButtonAction.Overmap_A)) {
             BeginBattle();

@@ -497,6 +497,9 @@ public class Overmap_Hero : IArmyHolder, IGoingToReinforce, IOvermapBattleable, 
         overmapBattle = null;
         if (!IsPlayer()) {
             if (GetArmy().IsDepleted() || GetArmy().soldierAmount < initialSoldierAmount * 0.50f) {
+                // Roaming first: with no friendly castle GoGrabReinforcements changes nothing, and
+                // Roaming tries it again.
+                state = State.Roaming;
                 GoGrabReinforcements();
             } else {
                 state = State.Roaming;

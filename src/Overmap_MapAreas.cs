@@ -54,7 +54,7 @@ public class Overmap_MapAreas : MonoBehaviour {
         // Black out all edge colliders
         foreach (Transform parent in transform.parent) {
             // Children of every group except this camera and Blockers get the white material, then
-            // each group is hidden so areas can be shown one at a time during sampling.
+            // each group is hidden until it is sampled; the Special areas are shown one at a time.
             if (parent != transform && parent.name != "Blockers") {
                 foreach (Transform trans in parent) {
                     // Base
@@ -68,7 +68,7 @@ public class Overmap_MapAreas : MonoBehaviour {
                                 childRenderer.material = whiteMat;
                             }
                         }
-                        trans.gameObject.SetActive(false);
+                        trans.gameObject.SetActive(parent.name != "Special");
                     }
                 }
                 parent.gameObject.SetActive(false);

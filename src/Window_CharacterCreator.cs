@@ -170,8 +170,8 @@ public class Window_CharacterCreator : MonoBehaviour {
     void Update() {
         cursorMenu.Update();
 
-        // animTimer is never decreased in the shown code, so this auto-rotate branch only runs
-        // while it stays at or below zero.
+        // The idle preview turns every .7 seconds.
+        animTimer -= Time.deltaTime;
         if (animTimer <= 0) {
             animTimer += .7f;
             // Modulo wraps the facing index from 3 back to 0.

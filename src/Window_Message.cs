@@ -45,6 +45,10 @@ public class Window_Message : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     private void Update() {
         // Without an auto-close condition, the menu select or overmap A press closes the message.
         if (autoClickFunc == null) {

@@ -50,6 +50,10 @@ public class Window_NodeInfo : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     /// <summary>
     /// Stats refresh every frame while open, since the node's army and gold can change meanwhile.
     /// </summary>
@@ -128,9 +132,9 @@ public class Window_NodeInfo : MonoBehaviour {
         defenseText.text = "" + (overmapNode.difficulty + 1);
         upgradeImage.sprite = SpriteHolder.GetOvermapNodeUpgradeLevelSprite(overmapNode.upgradeLevel);
 
-        // On neutral nodes the upgrade button is never set active here, so it keeps whatever
-        // visibility it had from the last node shown.
+        // On neutral nodes the upgrade button hires mercenaries.
         if (overmapNode.type == OvermapNode.Type.Neutral) {
+            transform.Find("ButtonUpgrade").gameObject.SetActive(true);
             upgradeButtonText.text = "(20) HIRE MERCENARIES";
         } else {
             if (overmapNode.CanUpgrade()) {

@@ -57,9 +57,11 @@ public class Window_PlayerUpgrades : MonoBehaviour {
 	}
 
 	private void Start() {
-		// This subscribes with no matching unsubscribe, so the handler lives as long as the event
-		// source keeps it.
 		InputHandler.onChangeInput += OnChangeInput;
+	}
+
+	void OnDestroy() {
+		InputHandler.onChangeInput -= OnChangeInput;
 	}
 
 	private MyUtils.DelVoid SetBackgroundVisibility(string transformName, bool visibility) {

@@ -60,6 +60,10 @@ public class Window_RecruitHero : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     private void Event_Callback(Event_Trigger trigger, System.Object obj) {
         switch (trigger) {
             case Event_Trigger.GameState_GoldChanged:

@@ -148,8 +148,9 @@ public class Window_Upgrades : MonoBehaviour {
 
     private void MoveCursor (Dir dir) {
         // Set even when there is no neighbour, so a blocked direction still waits for the stick to
-        // be released.
+        // be released. Until a stop is selected there is no neighbour in any direction.
         ignoreNextMovement = true;
+        if (cursorAction == null) return;
         switch(dir){
             case Dir.Left: if (cursorAction.left != null) SelectCursorAction(cursorAction.left); break;
             case Dir.Right: if (cursorAction.right != null) SelectCursorAction(cursorAction.right); break;

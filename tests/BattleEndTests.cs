@@ -226,6 +226,7 @@ public class BattleEndTests : IDisposable {
         // up leaves the map.
         Assert.True(Play.Until(() => !Overmap_Battle.instanceList.Contains(battle), 30f));
         EngineLoop.SetKey(KeyCode.F, false);
+        Assert.DoesNotContain(battle.battleLocationOvermapNode, Overmap.temporaryNodeList);
         Assert.True(enemy.IsDead() || friend.IsDead());
         Assert.Equal((!friend.IsDead(), !enemy.IsDead()), (Overmap.roamerList.Contains(friend), Overmap.roamerList.Contains(enemy)));
     }

@@ -71,6 +71,11 @@ public class CampaignActionsTests {
         Assert.Equal((1, 50), (castle.upgradeLevel, GameState.GetGold()));
         foreach (string line in new[] { "Defense: 3", "Army: 0/80", "Gold: 100/300", "ButtonUpgrade/Text: (400) UPGRADE" }) Assert.True(Shows("Canvas/Window_NodeInfo/" + line), line);
         Assert.Same(SpriteHolder.GetOvermapNodeUpgradeLevelSprite(1), Play.Get<Image>("Canvas/Window_NodeInfo/UpgradeIcon").sprite);
+        // Level 2 brings the castle's knight, on the player's side.
+        GameState.AddGold(400);
+        Keys(KeyCode.Space);
+        Assert.Equal((2, 1), (castle.upgradeLevel, castle.nodeHeroList.Count));
+        Assert.False(castle.nodeHeroList[0].isEnemy);
     }
 
     [Fact]
@@ -140,6 +145,22 @@ public class CampaignActionsTests {
         Overmap_Hero knight = Recruit(castle);
         Assert.False(knight.IsEnemy());
         Assert.Same(knight, EngineLoop.FindAll<OvermapHandler_Hero>().Find(marker => marker.overmapHero == knight).overmapHero);
+    }
+
+    [Fact]
+    public void AKnightBeatenOnTheMapWithNoCastleLeftRoamsOn() {
+        OvermapNode castle = AtTheCastle();
+        Keys(KeyCode.PageDown);
+        Overmap_Hero knight = Recruit(castle);
+        // The castle lost again: no castle to refill at.
+        castle.region.CastleTakenOver(true);
+        Overmap_Roamer enemy = Overmap.roamerList.Find(r => r.IsEnemy() && r.state == Overmap_Roamer.State.Roaming);
+        enemy.GetArmy().soldierAmount = 100;
+        Overmap_Battle battle = Overmap_Battle.BeginBattle(enemy, knight);
+        EngineLoop.SetKey(KeyCode.F, true);
+        Assert.True(Play.Until(() => !Overmap_Battle.instanceList.Contains(battle), 20f));
+        EngineLoop.SetKey(KeyCode.F, false);
+        Assert.Equal(Overmap_Hero.State.Roaming, knight.state);
     }
 
     [Fact]
