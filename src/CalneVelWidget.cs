@@ -75,9 +75,9 @@ public class CalneVelWidget : MonoBehaviour {
 				timedCarousel = false;
 			}
 		};
-		// Stays hidden until the download finishes and shows whether there are more than three
-		// games.
-		transform.Find("NextGames").gameObject.SetActive(false);
+		// Stays hidden until a download (this instance's or an earlier one's) has finished, then
+		// shows whether there are more than three games.
+		transform.Find("NextGames").gameObject.SetActive(alreadyDownloaded && CalneVelWidget_Games.Count > 3);
 		if (CalneVelWidget_Games == null) {
 			CalneVelWidget_Games = new List<CalneVelWidget_Game>();
 			CalneVelWidget_Games.Add( new CalneVelWidget_Game( "Blueprint Tycoon", "http://www.first-title.example/",
@@ -169,6 +169,7 @@ public class CalneVelWidget : MonoBehaviour {
 		
 		base.transform.Find("NextGames").gameObject.SetActive(CalneVelWidget_Games.Count > 3);
 		
+		pageIndex = 0;
 		CalneVelWidget_SetupGameArray(CalneVelWidget_Games);
 		
 		selectedCarousel = 0;

@@ -25,7 +25,7 @@ public class CameraSaveFrames : MonoBehaviour {
     }
 
     private void OnPostRender() {
-        // A new texture is made each frame and never released.
+        // A texture is made each frame and destroyed once its PNG is written.
         Texture2D renderResult = new Texture2D(target.width, target.height, TextureFormat.RGB24, false);
         Rect rect = new Rect(0, 0, target.width, target.height);
         renderResult.ReadPixels(rect, 0, 0, true);
@@ -35,6 +35,7 @@ public class CameraSaveFrames : MonoBehaviour {
         
         // save it using file system
         File.WriteAllBytes("CameraSaveFrames/CameraSaveFrames_" + frame + ".png", bytes);
+        Destroy(renderResult);
         frame++;
     }
 

@@ -1231,6 +1231,7 @@ public static class GameState {
 		}
 
 		public void ReBuildSpriteSheet() {
+			Object.Destroy(spriteSheet);
 			BuildSpriteSheet();
 		}
 

@@ -58,6 +58,7 @@ public static class InputHandler {
 		if(isInit){
 			return;
 		}
+		isInit = true;
 		PlatformKeys = new Dictionary<string, string>();
 		string platformChar = string.Empty;
 		// Windows and unlisted platforms use the bare names, Linux prefixes "L_" and macOS "M_",

@@ -3,7 +3,7 @@ using System;
 using System.IO;
 
 /// <summary>
-/// Saves are base-64 text of CLZF2-compressed ASCII, stored as .svg files in the save folder.
+/// Saves are base-64 text of CLZF2-compressed UTF-8, stored as .svg files in the save folder.
 /// </summary>
 public class Save_Load_Handler 
 {
@@ -180,7 +180,7 @@ public class Save_Load_Handler
 		
 		for(int i = 0; i < info.Length; i++)
 		{
-			if(info[i].Name == fileName)
+			if(string.Equals(info[i].Name, fileName, StringComparison.OrdinalIgnoreCase))
 			{
 				return true;
 			}
@@ -220,14 +220,12 @@ public class Save_Load_Handler
 	// Should work on all platforms
 	public static string GetCompressedString(string save)
 	{
-		// ASCII encoding turns any non-ASCII character into '?', and it does not come back on
-		// load.
-		return Convert.ToBase64String(CLZF2.Compress(System.Text.Encoding.ASCII.GetBytes(save)));
+		return Convert.ToBase64String(CLZF2.Compress(System.Text.Encoding.UTF8.GetBytes(save)));
 	}
 	
 	// Should work on all platforms
 	public static string GetUnCompressedString(string save)
 	{
-		return System.Text.Encoding.ASCII.GetString(CLZF2.Decompress(Convert.FromBase64String(save)));
+		return System.Text.Encoding.UTF8.GetString(CLZF2.Decompress(Convert.FromBase64String(save)));
 	}
 }

@@ -12,10 +12,13 @@ public class Window_Controls : MonoBehaviour {
     }
 
     private void Start() {
-        // Subscribed first and then run once, so the icons are right from the start. There is no
-        // unsubscribe on destroy.
+        // Subscribed first and then run once, so the icons are right from the start.
         InputHandler.onChangeInput += OnChangeInput;
         OnChangeInput();
+    }
+
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
     }
 
 }

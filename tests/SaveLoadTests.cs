@@ -77,6 +77,8 @@ public class SaveLoadTests : System.IDisposable {
     [Fact]
     public void SavedByHandTwiceThenContinuedInANewRunWithTheFogExplored() {
         OnTheMap();
+        // A name beyond ASCII comes back from the save as it was.
+        GameState.playerInfo.playerName = "Sir Zoë";
         string name = GameState.playerInfo.playerName.Replace(" ", "_");
         Vector2 start = Overmap.overmapPlayer.position;
         SaveByHand();
@@ -95,6 +97,7 @@ public class SaveLoadTests : System.IDisposable {
         Assert.Contains("log: Loading: " + name + "_2.svg", Play.lines);
         Assert.Equal("Overmap", Application.loadedLevelName);
         Assert.Equal(saved, Campaign());
+        Assert.Equal("Sir Zoë", GameState.playerInfo.playerName);
         Assert.Equal(knight, Overmap.overmapPlayer.position);
         Assert.Equal("" + GameState.GetGold(), Play.Get<Text>("Canvas/OvermapWindow_Info/GoldAmountText").text);
         // The fog where the knight started, far from him now, came back from the save.
