@@ -963,7 +963,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
     public void Show() {
         OnChangeInput();
         transform.gameObject.SetActive(true);
-        ApplyClickFunc = BackButton; // Assigns normal Back button function
+        VideoOptionsChangedFunc(false); // Assigns normal Back button function, no pending change
         ShowMenu(Menu.Video);
     }
     public void Hide() {
