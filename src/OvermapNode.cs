@@ -218,9 +218,10 @@ public class OvermapNode {
 			goldAmount = overmapNodeInfo.goldAmount;
 
 			OvermapNode_Info.HeroRecruitInfoData heroData = overmapNodeInfo.heroRecruitInfoData;
-			// One roll of the hero count; with int arguments the upper bound is exclusive.
-			int heroAmount = UnityEngine.Random.Range(heroData.amountMin, heroData.amountMax);
-			for (int i = 0; i < heroAmount; i++) {
+			// Random.Range is re-evaluated on every loop check, so the hero count is not a single
+			// fixed roll between amountMin and amountMax. With int arguments the upper bound is
+			// exclusive.
+			for (int i = 0; i < UnityEngine.Random.Range(heroData.amountMin, heroData.amountMax); i++) {
 				heroRecruitInfoList.Add(new Hero_Recruit_Info(
 					false, 
 					UnityEngine.Random.Range(heroData.levelMin, heroData.levelMax),
