@@ -92,6 +92,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
                             
                             DestroySelf();
                             GameHandler.counterList.Remove(this);
+                            return;
                         }
                         // The Counterable marker shows only while the arrow is within 40 units of
                         // the player.
@@ -99,9 +100,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
                     }
                 }
 
-                // Several of the checks below can run in the same frame after DestroySelf, because
-                // Destroy is not immediate and the loops do not stop; one arrow can then damage
-                // more than one thing.
+                // Destroy is not immediate, so each hit returns at once; one arrow damages one thing.
                 List<Unit> unitList = from.IsEnemy() ? Unit.friendlyList : Unit.enemyList;
                 foreach (ITargetable unit in unitList) {
                     if (Vector3.Distance(transform.position, unit.GetPosition()) < 5f) {
@@ -109,7 +108,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
                         unit.Damage(this, from.damageInfo);
                         DestroySelf();
                         GameHandler.counterList.Remove(this);
-                        break;
+                        return;
                     }
                 }
 
@@ -122,7 +121,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
                                 hero.Damage(this, 1);
                                 DestroySelf();
                                 GameHandler.counterList.Remove(this);
-                                break;
+                                return;
                             }
                         }
                     }

@@ -86,6 +86,7 @@ public class Object_MiniTurretProjectile : MonoBehaviour, ICounterable, ITargeta
                                 Player.instance.GetStunned();
                                 DestroySelf();
                                 GameHandler.counterList.Remove(this);
+                                return;
                             }
                             // The counter hint shows only while the player is within
                             // GetMaxCounterDistance, which is 40 units.

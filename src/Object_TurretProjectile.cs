@@ -88,6 +88,7 @@ public class Object_TurretProjectile : MonoBehaviour, ICounterable, ITargetableO
                                 Player.instance.GetStunned();
                                 DestroySelf();
                                 GameHandler.counterList.Remove(this);
+                                return;
                             }
                             transform.Find("Counterable").gameObject.SetActive(playerDistance < GetMaxCounterDistance());
                         }
@@ -99,7 +100,7 @@ public class Object_TurretProjectile : MonoBehaviour, ICounterable, ITargetableO
                                 target.Damage(this, from.damageInfo);
                                 DestroySelf();
                                 GameHandler.counterList.Remove(this);
-                                break;
+                                return;
                             }
                         }
 

@@ -75,6 +75,31 @@ public class KnightTests : IDisposable {
         Assert.True(CampaignBattleTests.NoException());
     }
 
+    // An archer's arrow and the turret's shot that reach the knight with a soldier beside him hurt
+    // the knight alone (a swordsman: a shielder would turn them back).
+    [Fact]
+    public void AShotThatHitsTheKnightSparesTheSoldierBesideHim() {
+        CampaignBattleTests.AfterTheFirstRaid(50);
+        Player knight = Outpost(10);
+        Assert.True(Play.Until(() => Unit.enemyList.Count > 0 && Unit.friendlyList.Count > 0, 2f));
+        Unit archer = Unit.enemyList[0], soldier = Unit.friendlyList.Find(unit => unit is Friendly_Minion);
+        Building turret = Building.instanceList.Find(building => building is Building_Turret);
+        FieldInfo soldierHealth = typeof(Unit).GetField("health", BindingFlags.NonPublic | BindingFlags.Instance);
+        foreach (Func<ITargetableObject> shoot in new Func<ITargetableObject>[] {
+                () => { Object_Arrow.Spawn(archer, knight); return Object_Arrow.instanceList[Object_Arrow.instanceList.Count - 1]; },
+                () => { Object_TurretProjectile.Spawn(turret, knight, false); return Object_TurretProjectile.instanceList[Object_TurretProjectile.instanceList.Count - 1]; } }) {
+            int health = Field<int>("health"), soldierBefore = (int)soldierHealth.GetValue(soldier);
+            ITargetableObject shot = shoot();
+            // Both stand where the shot's next step ends.
+            Vector3 spot = shot.GetPosition() + (knight.GetPosition() - shot.GetPosition()).normalized * 4f;
+            knight.transform.position = spot;
+            soldier.transform.position = spot;
+            EngineLoop.Frame();
+            Assert.Equal((true, soldierBefore), (Field<int>("health") < health, (int)soldierHealth.GetValue(soldier)));
+        }
+        Assert.True(CampaignBattleTests.NoException());
+    }
+
     static readonly Dictionary<Player.Combo, KeyCode[]> comboKeys = new Dictionary<Player.Combo, KeyCode[]> {
         { Player.Combo.Spike, new[] { KeyCode.X, KeyCode.X, KeyCode.X, KeyCode.X } },
         { Player.Combo.Whirlwind, new[] { KeyCode.C, KeyCode.C, KeyCode.C, KeyCode.C } },
