@@ -152,11 +152,11 @@ public class Building : MonoBehaviour, ITargetable {
     }
 
     /// <summary>
-    /// Relies on Unity's overloaded null check, which reports true once the GameObject has been
-    /// destroyed.
+    /// Relies on Unity's overloaded null check on this component, which reports true once it has
+    /// been destroyed (its gameObject would throw then).
     /// </summary>
     public bool IsDemolished() {
-        return gameObject == null;
+        return this == null;
     }
 
     public bool CanBeTargeted() {
@@ -167,7 +167,7 @@ public class Building : MonoBehaviour, ITargetable {
     #region ITargetable Interactions
     public Vector3 GetPosition() {
         // Same Unity null check; a destroyed building reports the origin rather than throwing.
-        if (transform == null) {
+        if (this == null) {
             return Vector3.zero;
         }
         return transform.position;
@@ -187,13 +187,13 @@ public class Building : MonoBehaviour, ITargetable {
     /// </summary>
     public void Damage(ITargetable target, Damage_Info damageInfo) {
         health -= damageInfo.building;
-        if (health <= 0) { health = 0; DamagedToDeath(); }
+        if (health <= 0) { health = 0; if (!dead) DamagedToDeath(); }
         UpdateVisualHealth();
     }
 
     public void Damage(ITargetableObject targetObject, Damage_Info damageInfo) {
         health -= damageInfo.building;
-        if (health <= 0) { health = 0; DamagedToDeath(); }
+        if (health <= 0) { health = 0; if (!dead) DamagedToDeath(); }
         UpdateVisualHealth();
     }
 
