@@ -28,8 +28,7 @@ public class Building_ExtraCapturePointTurret : Building, IJammable {
 
     public override void Setup(bool m_isEnemy) {
         target = null;
-        // Overwritten by nothing later in Setup, but Update fires every 0.5 s regardless of this
-        // value.
+        // Update fires at this interval while a target is held.
         if (m_isEnemy) { fireRate = .5f; } else { fireRate = .75f; }
         playerIsJamming = false;
 
@@ -56,8 +55,8 @@ public class Building_ExtraCapturePointTurret : Building, IJammable {
         if (dead || playerIsJamming)
             return;
 
-        // Targets beyond 100 units are dropped even though new ones are searched up to 160 units
-        // away.
+        // Targets are searched up to 160 units away and dropped beyond 170, a 10-unit margin as
+        // with the other turrets.
         if (target != null && IsTargetDeadOrTooFar(target))
             target = null;
 
@@ -78,16 +77,16 @@ public class Building_ExtraCapturePointTurret : Building, IJammable {
 
         if (Time.time >= attackTimer) {
             if (target != null) {
-                attackTimer = Time.time + .5f;
-                // Shots go out every 0.5 s while a target is held; jamming or death stops both
-                // targeting and firing.
+                attackTimer = Time.time + fireRate;
+                // Shots go out every fireRate seconds while a target is held; jamming or death
+                // stops both targeting and firing.
                 Object_TurretProjectile.Spawn(this, target, true);
             }
         }
     }
 
     protected bool IsTargetDeadOrTooFar(ITargetable target) {
-        return target == null || target.IsDead() || Vector3.Distance(target.GetPosition(), GetPosition()) > 100f;
+        return target == null || target.IsDead() || Vector3.Distance(target.GetPosition(), GetPosition()) > 170f;
     }
 
     #region Jamming

@@ -52,13 +52,13 @@ public class EnemySquadAI {
                             break;
                         case Behaviour.Defend:
                             //Check if capture point still needs defending
-                            if (!activeSquadAIOrder.capturePoint.NeedsDefending()) { //Things changed?
+                            if (activeSquadAIOrder.capturePoint == null || !activeSquadAIOrder.capturePoint.NeedsDefending()) { //No order yet, or things changed?
                                 ActivateSquadAIOrder(enemyAI.SquadRequestOrder(this));
                             }
                             break;
                         case Behaviour.Attack:
                             //Check if capture point is not our color
-                            if (activeSquadAIOrder.capturePoint.IsEnemy() == IsEnemy()) { //Things changed?
+                            if (activeSquadAIOrder.capturePoint == null || activeSquadAIOrder.capturePoint.IsEnemy() == IsEnemy()) { //No order yet, or things changed?
                                 ActivateSquadAIOrder(enemyAI.SquadRequestOrder(this));
                             }
                             break;

@@ -1215,10 +1215,9 @@ public class GameHandler : MonoBehaviour {
      * */
     private void SpawnFriendly() {
         Unit.Type type = GetRandomFriendlyType();
-        // Each axis picks one of two ranges. Range(-135, 50) and Range(50, 135) overlap only at
-        // 50, so y is not symmetric about zero.
+        // Each axis picks one of two ranges, mirrored about zero.
         int x = UnityEngine.Random.Range(0, 2) == 0 ? UnityEngine.Random.Range(-245, -50) : UnityEngine.Random.Range(50, 245);
-        int y = UnityEngine.Random.Range(0, 2) == 0 ? UnityEngine.Random.Range(-135, 50) : UnityEngine.Random.Range(50, 135);
+        int y = UnityEngine.Random.Range(0, 2) == 0 ? UnityEngine.Random.Range(-135, -50) : UnityEngine.Random.Range(50, 135);
         SpawnUnit(type, new Vector3(x, y, 0f));
     }
 

@@ -98,7 +98,7 @@ public class Headquarters {
                     int angleStep = 360 / spawnAmount;
                     for (int i = 0; i < spawnAmount; i++) {
                         Vector3 spawnDirection = MyUtils.ApplyRotationToVector(dir, angleStep * i);
-                        Vector3 position = this.position + spawnDirection * 450f;
+                        Vector3 position = spawnDirection * 450f;
                         spawnPositionList.Add(position);
                     }
                 } else {
