@@ -117,15 +117,15 @@ public static class MapResults {
         enemyKills = friendlyDeaths + playerDeaths;
         friendlyKills = enemyDeaths - playerKills;
         
-        // Enemy hero kills count against the enemy total; player-side hero kills count toward it
-        // and their deaths count against friendly kills.
+        // A hero's kills count against his own side's total and his deaths toward the other's, as
+        // the player's do.
         foreach(HeroStats heroStats in heroStatsList) {
             if (heroStats.overmapHero.IsEnemy()) {
                 enemyKills -= heroStats.kills;
                 friendlyKills += heroStats.deaths;
             } else {
-                enemyKills += heroStats.kills;
-                friendlyKills -= heroStats.deaths;
+                friendlyKills -= heroStats.kills;
+                enemyKills += heroStats.deaths;
             }
         }
 

@@ -241,6 +241,18 @@ public class KnightTests : IDisposable {
         return MyUtils.GetVectorFromAngle((int)knight.transform.Find("InvulnerableAngle").localEulerAngles.z);
     }
 
+    // From behind it, the right button (C or X, as the icon shows) takes one off; a finished row
+    // costs it 10 health and a new row comes, until it falls.
+    static void StrikeDown(Hero knight) {
+        Transform player = Player.instance.GetTransform();
+        for (int i = 0; i < 200 && !knight.IsDead(); i++) {
+            player.position = knight.GetPosition() - ShieldDir(knight) * 20f;
+            int left = ButtonsLeft(knight);
+            Keys(KeyCode.C);
+            if (ButtonsLeft(knight) == left) Keys(KeyCode.X);
+        }
+    }
+
     [Fact]
     public void EnemyKnightsIntroThenItsButtonsFallFromOutsideItsShieldUntilItDiesAndComesBackWhileAnAlliedKnightFights() {
         // A roaming enemy knight already fighting a knight of the player's side: the player joins
@@ -270,14 +282,7 @@ public class KnightTests : IDisposable {
         Assert.Equal(25f, Vector3.Distance(player.position, knight.GetPosition()), 1);
         Assert.Equal(left, ButtonsLeft(knight));
 
-        // From behind it, the right button (C or X, as the icon shows) takes one off; a finished
-        // row costs it 10 health and a new row comes, until it falls.
-        for (int i = 0; i < 200 && !knight.IsDead(); i++) {
-            player.position = knight.GetPosition() - ShieldDir(knight) * 20f;
-            left = ButtonsLeft(knight);
-            Keys(KeyCode.C);
-            if (ButtonsLeft(knight) == left) Keys(KeyCode.X);
-        }
+        StrikeDown(knight);
         Assert.True(knight.IsDead());
         // Fallen, it waits at its spawn, hidden, and comes back whole after 10 s.
         Vector3 spawn = knight.GetPosition();
@@ -288,6 +293,18 @@ public class KnightTests : IDisposable {
         // The allied knight strikes down enemy soldiers on his own.
         MapResults.HeroStats allyStats = MapResults.heroStatsList.Find(stats => stats.overmapHero == ally);
         Assert.True(Play.Until(() => allyStats.kills > 0, 60f));
+
+        // Won, the enemy knight down again: the results' kills (soldiers', the player's, each
+        // knight's) add up to each side's losses.
+        StrikeDown(knight);
+        GameHandler.mapArmiesFighting.GetArmy(true).soldierAmount = 0;
+        Assert.True(Play.Until(() => {
+            foreach (Unit unit in Unit.enemyList.ToArray()) unit.Damage(Player.instance, new Damage_Info(0, 99, 99, 99, 99, 99));
+            return MapResults.IsMapOver();
+        }, 1f));
+        MapResults.HeroStats enemyStats = MapResults.heroStatsList.Find(stats => stats.overmapHero == enemy);
+        Assert.Equal((MapResults.enemyDeaths + enemyStats.deaths, MapResults.friendlyDeaths + MapResults.playerDeaths + allyStats.deaths),
+            (MapResults.friendlyKills + MapResults.playerKills + allyStats.kills, MapResults.enemyKills + enemyStats.kills));
         Assert.True(CampaignBattleTests.NoException());
     }
 }
