@@ -79,6 +79,9 @@ public class Window_Map : MonoBehaviour {
     void Start() {
         InputHandler.onChangeInput += OnChangeInput;
     }
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
     void Event_Callback(Event_Trigger trigger, object obj) {
         // Countdowns only refresh while the map is open.
         if(!IsVisible()) { return; }
@@ -292,9 +295,11 @@ public class Window_Map : MonoBehaviour {
         instance.Hide_Instance();
     }
     /// <summary>
-    /// The minimap is shown again whenever the map is hidden, including the first hide in Awake.
+    /// The minimap is shown again whenever the map is hidden, including the first hide in Awake, and
+    /// the cursor's time-scale effect goes however the map is closed.
     /// </summary>
     private void Hide_Instance() {
+        TimeScaleManager.RemoveEffect(TimeScaleManager.Effect.Window_Map);
         Window_Minimap.Show();
         gameObject.SetActive(false);
         cameraMapGameObject.SetActive(false);

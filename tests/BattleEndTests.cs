@@ -284,9 +284,11 @@ public class BattleEndTests : IDisposable {
         OvermapNode villageNode = GameHandler.overmapNode;
         Wipe(true);
         Assert.False(MapResults.IsMapOver());
+        // It ends with the battle map open and its cursor on: the results run at full speed.
+        Keys(KeyCode.Backspace, KeyCode.F);
         Wipe(false);
         Assert.True(MapResults.IsMapOver());
-        Assert.Equal("DEFEAT", Results("TitleText"));
+        Assert.Equal(("DEFEAT", 1f), (Results("TitleText"), Time.timeScale));
         Leave();
         Assert.False(villageNode.IsDead());
         Keys(KeyCode.Return);
