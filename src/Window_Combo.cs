@@ -22,8 +22,11 @@ public class Window_Combo : MonoBehaviour {
 
     private void Awake() {
         // Skips setup entirely unless the overmap init has run; instance then stays unset and the
-        // static calls would fail.
-        if (!Overmap.AlreadyRanInit()) return;
+        // static calls would fail, and the window is hidden so its Update does not run.
+        if (!Overmap.AlreadyRanInit()) {
+            gameObject.SetActive(false);
+            return;
+        }
 
         instance = this;
 
@@ -86,6 +89,10 @@ public class Window_Combo : MonoBehaviour {
 
     private void Start() {
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
     }
 
     private void Update() {

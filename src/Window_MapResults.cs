@@ -43,8 +43,11 @@ public class Window_MapResults : MonoBehaviour {
 
     private void Awake() {
         // Skips all setup when the overmap has not been initialised, leaving instance unset and
-        // the window active.
-        if (!Overmap.AlreadyRanInit()) return;
+        // the window hidden.
+        if (!Overmap.AlreadyRanInit()) {
+            gameObject.SetActive(false);
+            return;
+        }
 
         instance = this;
 
@@ -86,6 +89,10 @@ public class Window_MapResults : MonoBehaviour {
 
     private void Start() {
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
     }
 
     /// <summary>

@@ -40,6 +40,10 @@ public class Window_Reinforcements : MonoBehaviour {
         CheckIncomingReinforcements();
     }
 
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     private void Update() {
         // Checked about once a second, not every frame, since the prompt does several node
         // queries.

@@ -50,6 +50,10 @@ public class Window_Tutorial : MonoBehaviour {
         InputHandler.onChangeInput += OnChangeInput;
     }
 
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+    }
+
     private void Show_Instance(State state) {
         OnChangeInput();
         gameObject.SetActive(true);
