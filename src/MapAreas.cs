@@ -172,6 +172,10 @@ public class MapAreas : MonoBehaviour {
         Transform specialAreasT = transform.parent.Find("SpecialAreas");
         if (specialAreasT != null) {
             specialAreasT.gameObject.SetActive(true);
+            // Areas with their own mesh were left active by the first loop; each is sampled alone.
+            foreach (Transform child in specialAreasT) {
+                child.gameObject.SetActive(false);
+            }
             foreach (Transform child in specialAreasT) {
                 specialAreasDic[child.name] = GetTransformPositions(child);
             }

@@ -82,7 +82,7 @@ public class Window_CinematicBars : MonoBehaviour {
         if (state == State.Hide) {
             // When hiding, the passed maxSize is replaced by the negated current height, e.g. bars
             // at 150 with timer 0.5 shrink at -300 per second.
-            maxSize = -this.maxSize;
+            maxSize = -sizeDelta.y;
         }
 
         this.timer = timer;
