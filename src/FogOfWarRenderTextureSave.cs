@@ -33,6 +33,7 @@ public class FogOfWarRenderTextureSave : MonoBehaviour {
 		// ReadPixels reads from the active render texture, so it is swapped in and restored
 		// afterwards.
 		RenderTexture.active = renderTexture;
+		Destroy(texture2D);
 		texture2D = new Texture2D(renderTexture.width, renderTexture.height, TextureFormat.RGB24, false);
 
 		Rect rect = new Rect(0, 0, renderTexture.width, renderTexture.height);

@@ -16,6 +16,7 @@ public class FogOfWar_SaveLoad : MonoBehaviour {
 		RenderTexture currentTexture = RenderTexture.active;
 		RenderTexture rt = (RenderTexture)transform.GetComponent<MeshRenderer>().material.mainTexture;
 		RenderTexture.active = rt;
+		Destroy(texture2D);
 		texture2D = new Texture2D(rt.width, rt.height, TextureFormat.RGB24, false);
 
 		Rect rect = new Rect(0, 0, rt.width, rt.height);
@@ -49,8 +50,8 @@ public class FogOfWar_SaveLoad : MonoBehaviour {
 		}
 
 		Vector3 start = new Vector3(-6f, -136f);
-		// Each sample covers 160/1024*5 = 0.78125 world units, so the map spans 160 units starting
-		// at (-6, -136).
+		// Each fog pixel covers 160/1024*5 = 0.78125 world units, so the 1024 pixels span the 800
+		// units of the map starting at (-6, -136); a sample's column and row times 5 give its pixel.
 		float size = 160f / 1024 * 5;
 		float div = 5f;
 		for (int i = 0; i < save.Length; i++) {
