@@ -28,10 +28,11 @@ public class OvermapHandler : MonoBehaviour
     private void Awake()
     {
         // This returns before instance is set when the overmap has not run its init. The static
-        // helpers, event handlers and Spawn methods all dereference instance, so they must not run
-        // in that case.
+        // helpers, event handlers, Spawn methods and Update all dereference what is set below, so
+        // they must not run in that case.
         if (!Overmap.AlreadyRanInit())
         {
+            enabled = false;
             return;
         }
         instance = this;
