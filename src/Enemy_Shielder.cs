@@ -132,6 +132,7 @@ public class Enemy_Shielder: Enemy
 
 			case State.Chasing:
 			if(IsTargetDeadOrTooFar(target)) {
+				if(!IsTargetDead(target)) target.RemAttacker();
 				target = null;
 				state = State.LookingForTarget;
 				break;
@@ -284,7 +285,7 @@ public class Enemy_Shielder: Enemy
 	public void OnAnimComplete(UnitAnimType unitAnimtype) {
 		switch(unitAnimtype) {
 			case UnitAnimType.Shielder_Attack:
-			state = State.Chasing;
+			if(state != State.Dead) state = State.Chasing;
 			break;
 		}
 	}

@@ -265,7 +265,7 @@ public class Friendly_Arrow : Friendly {
     public void OnAnimComplete(UnitAnimType unitAnimtype) {
         switch (unitAnimtype) {
             case UnitAnimType.Arrow_Attack: {
-                state = State.Chasing;
+                if (state != State.Dead) state = State.Chasing;
                 break;
             }
         }

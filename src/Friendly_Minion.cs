@@ -212,7 +212,7 @@ public class Friendly_Minion : Friendly {
     public void OnAnimComplete(UnitAnimType unitAnimtype) {
         switch (unitAnimtype) {
             case UnitAnimType.Minion_Attack: {
-                state = State.Chasing;
+                if (state != State.Dead) state = State.Chasing;
                 break;
             }
         }

@@ -188,7 +188,7 @@ public class Friendly_Shielder : Friendly {
                     state = State.LookingForTarget;
                 } else {
                     // Animation
-                    if (Vector3.Distance(target.GetPosition(), transform.position) > 30f) {
+                    if (Vector3.Distance(target.GetPosition(), transform.position) > target.GetSize() + 30f) {
                         CancelAttack();
                     } else {
                         Vector3 diff = target.GetPosition() - transform.position;
@@ -295,7 +295,7 @@ public class Friendly_Shielder : Friendly {
 	public void OnAnimComplete(UnitAnimType unitAnimtype) {
 		switch (unitAnimtype) {
 		case UnitAnimType.Shielder_Attack:
-			this.state = State.Chasing;
+			if (state != State.Dead) this.state = State.Chasing;
 			break;
 		}
 	}

@@ -1569,6 +1569,7 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
                     // The target is dropped beyond 200, which is well past the 130 search radius,
                     // so it is not lost at the edge of detection.
                     if (IsTargetDeadOrTooFar(target)) {
+                        if (!IsTargetDead(target)) target.RemAttacker();
                         target = null;
                         state = State.LookingForTarget;
                     } else {

@@ -20,10 +20,10 @@ public class UnitAnimation_Hero : UnitAnimation_Base
 
     public Hero hero;
     /// <summary>
-    /// Multiplies frameRateMod only for Hero_Walk. It starts at 0 until SetWalkFrameRateModModifier
-    /// is called, so walk plays at rate 0 before then.
+    /// Multiplies frameRateMod only for Hero_Walk. It starts at 1 until SetWalkFrameRateModModifier
+    /// is called.
     /// </summary>
-    private float walkFrameRateModModifier;
+    private float walkFrameRateModModifier = 1f;
     
 
     static Vector3 vector3Zero = new Vector3(0,0);
@@ -221,9 +221,8 @@ public class UnitAnimation_Hero : UnitAnimation_Base
             activeAngle = angle;
             UnitAnim unitAnim = GetUnitAnim(activeAnim, activeAngle);
 
-            // Continues from the current frame at a fixed rate of 1. Neither frameRateMod nor the
-            // walk modifier applies on a direction change.
-            skeleton.PlayAnimContinueFrames(unitAnim, 1f);
+            // Continues from the current frame at the rate PlayAnimForced gives the type.
+            skeleton.PlayAnimContinueFrames(unitAnim, activeAnim == UnitAnimType.Hero_Walk ? frameRateMod * walkFrameRateModModifier : frameRateMod);
         }
         else
         {

@@ -141,9 +141,10 @@ public class UnitWalker : MonoBehaviour {
     }
 
     public void MoveToImmediate(Vector3 pos, DelOnPathArrived OnPathArrived, DelOnPathCalculated OnPathCalculated) {
-        // Targets closer than 5 units count as reached at once, with no search and no path, and
-        // OnPathCalculated is not called.
+        // Targets closer than 5 units count as reached at once: the walk under way stops, no
+        // search is made and OnPathCalculated is not called.
         if (Vector3.Distance(transform.position, pos) < 5f) {
+            StopMoving();
             if (OnPathArrived != null) OnPathArrived();
             return;
         }

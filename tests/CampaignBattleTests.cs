@@ -241,6 +241,25 @@ public class CampaignBattleTests : IDisposable {
         Assert.True(NoException());
     }
 
+    [Fact]
+    public void AShieldBearerStrikesAConvoyCartFromWhereItStops() {
+        // An unguarded convoy away from the nodes, and a shield bearer of the player's by a cart.
+        AfterTheFirstRaid(50);
+        Overmap.SpawnConvoy(Overmap.nodeList.Find(node => node.nodeMap == OvermapNode.NodeMap.Outpost_1), 0, 10);
+        Overmap_Convoy convoy = Overmap.convoyList[Overmap.convoyList.Count - 1];
+        convoy.position += new Vector2(0f, -40f);
+        Overmap.overmapPlayer.position = convoy.position + new Vector2(0f, -5f);
+        Play.Until(() => false, .1f);
+        Attack();
+        Building_Convoy cart = Building_Convoy.buildingConvoyList[0];
+        GameHandler.instance.SpawnUnit(Unit.Type.FShielder, cart.GetPosition() + new Vector3(0f, -45f), Unit.BehaviourType.Manual);
+        // It stops within the cart's size (25) and 15 and its blows land from there, while the
+        // squad is still far off.
+        Assert.True(Play.Until(() => cart.GetHealthRatio() < 1f, 5f));
+        Assert.True(Unit.friendlyList.TrueForAll(unit => unit is Friendly_Shielder || Vector3.Distance(unit.GetPosition(), cart.GetPosition()) > 200f));
+        Assert.True(NoException());
+    }
+
     // How far north the attackers have come.
     static float Front() {
         float front = -1000f;

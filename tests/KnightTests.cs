@@ -227,6 +227,46 @@ public class KnightTests : IDisposable {
         Assert.True(CampaignBattleTests.NoException());
     }
 
+    [Fact]
+    public void AnEnemyKnightThatLosesThePlayerGivesUpItsPlaceAmongHisAttackers() {
+        // A roaming enemy knight with one soldier, the player with one; past the knight's intro the
+        // player strikes the enemy soldier down.
+        CampaignBattleTests.AfterTheFirstRaid(1);
+        Overmap_Hero enemy = Overmap.heroList.Find(hero => hero.IsEnemy() && hero.GetArmy().soldierAmount == 50);
+        enemy.GetArmy().soldierAmount = 1;
+        Overmap.overmapPlayer.position = enemy.position + new Vector2(0f, -5f);
+        Play.Until(() => false, .1f);
+        CampaignBattleTests.Attack();
+        Player.instance.b_Invulnerable = true;
+        Hero knight = Hero.instanceList.Find(hero => hero.IsEnemy());
+        for (int i = 0; i < 100 && !Hero_Intro.IsActive(); i++) CampaignBattleTests.WalkInBattle(knight.GetPosition(), .1f);
+        Assert.True(Play.Until(() => !Hero_Intro.IsActive(), 2.5f));
+        Transform player = Player.instance.GetTransform();
+        for (int i = 0; i < 100 && Unit.enemyList.Count > 0; i++) {
+            player.position = Unit.enemyList[0].GetPosition() + new Vector3(0f, -15f);
+            Keys(KeyCode.C, KeyCode.X);
+        }
+
+        // Kept 100 from the knight, he becomes its target, one more attacker; 250 away the knight
+        // gives him up, and its place with him.
+        Assert.True(Play.Until(() => {
+            player.position = knight.GetPosition() + new Vector3(0f, 250f);
+            return knight.target != (ITargetable)Player.instance;
+        }, 20f));
+        int attackers = 0;
+        Assert.True(Play.Until(() => {
+            if (knight.target == (ITargetable)Player.instance) return true;
+            player.position = knight.GetPosition() + new Vector3(0f, 100f);
+            attackers = Field<int>("attackerCount");
+            return false;
+        }, 5f));
+        Assert.Equal(attackers + 1, Field<int>("attackerCount"));
+        player.position = knight.GetPosition() + new Vector3(0f, 250f);
+        Assert.True(Play.Until(() => knight.target != (ITargetable)Player.instance, 1f));
+        Assert.Equal(attackers, Field<int>("attackerCount"));
+        Assert.True(CampaignBattleTests.NoException());
+    }
+
     // The buttons still to press over a knight: those shown opaque.
     static int ButtonsLeft(Hero knight) {
         int left = 0;
