@@ -223,7 +223,7 @@ public class Enemy_Shielder: Enemy
 	}
 
 	/// <summary>
-	/// The three projectile types share one budget. Each loop stops as soon as the cap is reached,
+	/// The three projectile types share one budget. Scanning stops as soon as the cap is reached,
 	/// and the outer check skips all scanning once it is spent.
 	/// </summary>
 	private void TryDeflectArrows(){
@@ -237,10 +237,7 @@ public class Enemy_Shielder: Enemy
 				if(Vector3.Distance(arrow.GetPosition(), GetPosition()) < 20f) {
 					arrow.GetCountered();
 					arrowsDeflected++;
-					// This break leaves only this loop; the next loops are still entered but stop
-					// after their first deflection, since the count is already at or above the
-					// max.
-					if (arrowsDeflected >= arrowsDeflectedMax) break;
+					if (arrowsDeflected >= arrowsDeflectedMax) return;
 				}
 			}
 
@@ -251,7 +248,7 @@ public class Enemy_Shielder: Enemy
 				if(Vector3.Distance(arrow.GetPosition(), GetPosition()) < 20f) {
 					arrow.GetCountered();
 					arrowsDeflected++;
-					if (arrowsDeflected >= arrowsDeflectedMax) break;
+					if (arrowsDeflected >= arrowsDeflectedMax) return;
 				}
 			}
 
@@ -348,6 +345,9 @@ public class Enemy_Shielder: Enemy
 	}
 
 	public override void Damage(ITargetable attacker, Damage_Info damageInfo) {
+		if(state == State.Dead) {
+			return;
+		}
 		int damageAmount = damageInfo.shielder;
 		// A minion's hit does one extra point to this unit on top of the shielder damage value.
 		if(attacker is Enemy_Minion) {

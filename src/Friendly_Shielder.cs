@@ -111,7 +111,7 @@ public class Friendly_Shielder : Friendly {
 			}
 		    break;
 		case State.ForcedMovement:
-			unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), UnitAnimType.Walk);
+			unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), UnitAnimType.Shielder_Walk);
 			break;
 		case State.LookingForTarget:
 			if (target == null) {
@@ -232,7 +232,7 @@ public class Friendly_Shielder : Friendly {
 	                if (Vector3.Distance(arrow.GetPosition(), GetPosition()) < 20f) {
 	                    arrow.GetCountered();
 	                    arrowsDeflected++;
-	                    if (arrowsDeflected >= arrowsDeflectedMax) { break; }
+	                    if (arrowsDeflected >= arrowsDeflectedMax) { return; }
 	                }
 	            }
 	        }
@@ -247,7 +247,7 @@ public class Friendly_Shielder : Friendly {
 	                if (Vector3.Distance(item.GetPosition(), GetPosition()) < 20f) {
 	                    item.GetCountered();
 	                    arrowsDeflected++;
-	                    if (arrowsDeflected >= arrowsDeflectedMax) { break; }
+	                    if (arrowsDeflected >= arrowsDeflectedMax) { return; }
 	                }
 	            }
 	        }

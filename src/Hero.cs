@@ -257,6 +257,11 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
         ActivateOrder(RequestOrder());
     }
 
+    void OnDestroy() {
+        InputHandler.onChangeInput -= OnChangeInput;
+        Event_Speaker.Remove_Listener(Event_Callback, "Hero");
+    }
+
     /// <summary>
     /// Resets everything that a respawn must restore: full health, difficulty modifiers, the four
     /// duel vulnerability phases and a new health sequence. The phases are taken from the front of
@@ -558,7 +563,7 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
                     arrowsDeflected++;
 
                     if (arrowsDeflected >= arrowsDeflectedMax) {
-                        break;
+                        return;
                     }
                 }
             }
@@ -572,7 +577,7 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
                     arrowsDeflected++;
 
                     if (arrowsDeflected >= arrowsDeflectedMax) {
-                        break;
+                        return;
                     }
                 }
             }
@@ -1648,6 +1653,7 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
             case State.Dead: {
                     // Remove attacker
                     if (target != null) target.RemAttacker();
+                    target = null;
 
                     DestroySelf();
                     transform.localScale = Vector3.zero;
@@ -2140,6 +2146,7 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
             if (Vector3.Distance(GetPosition(), newTarget.GetPosition()) < Vector3.Distance(GetPosition(), target.GetPosition())) {
                 target.RemAttacker();
                 target = newTarget;
+                target.AddAttacker();
             }
         }
     }

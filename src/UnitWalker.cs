@@ -57,13 +57,13 @@ public class UnitWalker : MonoBehaviour {
         transform.position += (moveDir) * speed * Time.deltaTime;
 
         // On the last waypoint the reach radius drops to 5, so the unit gets closer to the end
-        // point. The serialized field is overwritten and never restored, so later paths also use
-        // 5.
+        // point.
+        float reachDistance = nextWaypointDistance;
         if(currentWaypoint + 1 >= path.vectorPath.Count) {
-            nextWaypointDistance = 5f;
+            reachDistance = 5f;
         }
 
-        if (Vector3.Distance(transform.position, path.vectorPath[currentWaypoint]) < nextWaypointDistance) {
+        if (Vector3.Distance(transform.position, path.vectorPath[currentWaypoint]) < reachDistance) {
             currentWaypoint ++;
             return;
         }
