@@ -111,7 +111,7 @@ public class Friendly_Shielder : Friendly {
 			}
 		    break;
 		case State.ForcedMovement:
-			unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), UnitAnimType.Walk);
+			unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), UnitAnimType.Shielder_Walk);
 			break;
 		case State.LookingForTarget:
 			if (target == null) {
@@ -188,7 +188,7 @@ public class Friendly_Shielder : Friendly {
                     state = State.LookingForTarget;
                 } else {
                     // Animation
-                    if (Vector3.Distance(target.GetPosition(), transform.position) > 30f) {
+                    if (Vector3.Distance(target.GetPosition(), transform.position) > target.GetSize() + 30f) {
                         CancelAttack();
                     } else {
                         Vector3 diff = target.GetPosition() - transform.position;
@@ -232,7 +232,7 @@ public class Friendly_Shielder : Friendly {
 	                if (Vector3.Distance(arrow.GetPosition(), GetPosition()) < 20f) {
 	                    arrow.GetCountered();
 	                    arrowsDeflected++;
-	                    if (arrowsDeflected >= arrowsDeflectedMax) { break; }
+	                    if (arrowsDeflected >= arrowsDeflectedMax) { return; }
 	                }
 	            }
 	        }
@@ -247,7 +247,7 @@ public class Friendly_Shielder : Friendly {
 	                if (Vector3.Distance(item.GetPosition(), GetPosition()) < 20f) {
 	                    item.GetCountered();
 	                    arrowsDeflected++;
-	                    if (arrowsDeflected >= arrowsDeflectedMax) { break; }
+	                    if (arrowsDeflected >= arrowsDeflectedMax) { return; }
 	                }
 	            }
 	        }
@@ -295,7 +295,7 @@ public class Friendly_Shielder : Friendly {
 	public void OnAnimComplete(UnitAnimType unitAnimtype) {
 		switch (unitAnimtype) {
 		case UnitAnimType.Shielder_Attack:
-			this.state = State.Chasing;
+			if (state != State.Dead) this.state = State.Chasing;
 			break;
 		}
 	}

@@ -57,13 +57,13 @@ public class UnitWalker : MonoBehaviour {
         transform.position += (moveDir) * speed * Time.deltaTime;
 
         // On the last waypoint the reach radius drops to 5, so the unit gets closer to the end
-        // point. The serialized field is overwritten and never restored, so later paths also use
-        // 5.
+        // point.
+        float reachDistance = nextWaypointDistance;
         if(currentWaypoint + 1 >= path.vectorPath.Count) {
-            nextWaypointDistance = 5f;
+            reachDistance = 5f;
         }
 
-        if (Vector3.Distance(transform.position, path.vectorPath[currentWaypoint]) < nextWaypointDistance) {
+        if (Vector3.Distance(transform.position, path.vectorPath[currentWaypoint]) < reachDistance) {
             currentWaypoint ++;
             return;
         }
@@ -141,9 +141,10 @@ public class UnitWalker : MonoBehaviour {
     }
 
     public void MoveToImmediate(Vector3 pos, DelOnPathArrived OnPathArrived, DelOnPathCalculated OnPathCalculated) {
-        // Targets closer than 5 units count as reached at once, with no search and no path, and
-        // OnPathCalculated is not called.
+        // Targets closer than 5 units count as reached at once: the walk under way stops, no
+        // search is made and OnPathCalculated is not called.
         if (Vector3.Distance(transform.position, pos) < 5f) {
+            StopMoving();
             if (OnPathArrived != null) OnPathArrived();
             return;
         }
