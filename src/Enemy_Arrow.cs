@@ -136,6 +136,7 @@ public class Enemy_Arrow : Enemy {
                 //Move towards target
                 if (IsTargetDeadOrTooFar(target)) {
                     //Target out of range
+                    if (!IsTargetDead(target)) target.RemAttacker();
                     target = null;
                     state = State.LookingForTarget;
                     break;
@@ -319,7 +320,7 @@ public class Enemy_Arrow : Enemy {
         switch (unitAnimtype) {
             case myNameSpace.UnitAnimType.Arrow_Attack:
                 //Attack animation completed
-                state = State.Chasing;
+                if (state != State.Dead) state = State.Chasing;
                 break;
         }
     }

@@ -109,6 +109,7 @@ public class Enemy_Minion: Enemy
 			// When the target is lost the reference is cleared so LookingForTarget searches anew
 			// instead of reusing it.
 			if(IsTargetDeadOrTooFar(target)) {
+				if(!IsTargetDead(target)) target.RemAttacker();
 				target = null;
 				state = State.LookingForTarget;
 			break;
@@ -227,7 +228,7 @@ public class Enemy_Minion: Enemy
 	public void OnAnimComplete(UnitAnimType unitAnimtype) {
 		switch(unitAnimtype) {
 			case UnitAnimType.Minion_Attack:
-			state = State.Chasing;
+			if(state != State.Dead) state = State.Chasing;
 			break;
 		}
 	}

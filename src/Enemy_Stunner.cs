@@ -88,6 +88,7 @@ public class Enemy_Stunner : Enemy {
 		case State.Chasing:
 			if (IsTargetDeadOrTooFar(target)) {
 				// Lost target
+				if (!IsTargetDead(target)) target.RemAttacker();
 				target = null;
 				state = State.LookingForTarget;
 			} else {
@@ -181,7 +182,7 @@ public class Enemy_Stunner : Enemy {
 	public void OnAnimComplete(UnitAnimType unitAnimtype) {
 		switch (unitAnimtype) {
 		case UnitAnimType.Stunner_Attack:
-			state = State.Chasing;
+			if (state != State.Dead) state = State.Chasing;
 			break;
 		}
 	}

@@ -86,6 +86,7 @@ public class Enemy_Trapper : Enemy {
 		case State.Chasing:
 			if (IsTargetDeadOrTooFar(target)) {
 				// Lost target
+				if (!IsTargetDead(target)) target.RemAttacker();
 				target = null;
 				state = State.LookingForTarget;
 			} else {

@@ -150,7 +150,7 @@ public class Friendly_Stunner : Friendly {
 	public void OnAnimComplete(UnitAnimType unitAnimtype) {
 		switch (unitAnimtype) {
 		case UnitAnimType.Stunner_Attack:
-			this.state = State.Chasing;
+			if (state != State.Dead) this.state = State.Chasing;
 			break;
 		}
 	}

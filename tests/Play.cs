@@ -13,9 +13,10 @@ public static class Play {
     public static void Start(string scene) {
         EngineLoop.Reset(1, Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId));
         Scenes.Register();
-        // As a program start: no campaign set up, and no asset cache (its prefabs went with the
-        // last engine).
+        // As a program start: no campaign set up, no battle's results showing, and no asset cache
+        // (its prefabs went with the last engine).
         Overmap.ResetInit();
+        MapResults.resultsVisible = false;
         Resource_Loader.loaded.Clear();
         InputHandler.ClearChangeInputFuncs();
         lines = new List<string>();
