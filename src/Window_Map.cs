@@ -26,8 +26,10 @@ public class Window_Map : MonoBehaviour {
 
     void Awake() {
         // instance is only set once Overmap init has run. Otherwise every static accessor below
-        // would dereference a null or stale instance.
+        // would dereference a null or stale instance, and the window is hidden so its Update does
+        // not run.
         if(!Overmap.AlreadyRanInit()) {
+            gameObject.SetActive(false);
             return;
         }
         instance = this;
