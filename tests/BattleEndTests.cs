@@ -1,5 +1,4 @@
-// Issue 12: a battle ends (jobs-battle.md J12, J16; jobs-overmap.md J10-J12, J20; jobs-menus.md
-// J22-J24): the results, the return to the campaign map with the outcome applied, castles changing
+// A battle ends: the results, the return to the campaign map with the outcome applied, castles changing
 // hands, ambushes, automatic battles on the map and the pause menu in battle.
 using System;
 using System.Collections.Generic;
@@ -188,7 +187,7 @@ public class BattleEndTests : IDisposable {
         Assert.True(OvermapControls.isEnabled);
     }
 
-    // Issue 17: the hideout and the start lie in region 0's home strip, below its roam area.
+    // The hideout and the start lie in region 0's home strip, below its roam area.
     [Fact]
     public void AnArmyCatchingTheKnightAtTheHideoutStartsItsBattleInRegionZero() {
         AfterTheFirstRaid(23);

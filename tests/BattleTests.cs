@@ -1,4 +1,4 @@
-// Issue 7: the battle scene and the opening tutorial (jobs-battle.md J14).
+// The battle scene and the opening tutorial.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

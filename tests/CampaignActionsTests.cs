@@ -1,4 +1,4 @@
-// Issue 8: on the campaign map: node info, upgrades, soldiers, recruiting, player upgrades, knights'
+// On the campaign map: node info, upgrades, soldiers, recruiting, player upgrades, knights'
 // orders, the pause menu and victory.
 using UnityEngine;
 using UnityEngine.UI;

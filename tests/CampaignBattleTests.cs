@@ -1,4 +1,4 @@
-// Issue 10: battles entered from the campaign map (jobs-battle.md J1, J5-J8, J10, J13, J15, J17, J18).
+// Battles entered from the campaign map.
 using System;
 using System.Collections.Generic;
 using System.IO;

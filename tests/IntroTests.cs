@@ -1,4 +1,4 @@
-// Issue 2: the studio intro (J1, J2) and the controller card (J3).
+// The studio intro and the controller card.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

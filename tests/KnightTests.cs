@@ -1,4 +1,4 @@
-// Issue 11: the player's knight in full (jobs-battle.md J2-J4, J9, J11; jobs-overmap.md J22, J23).
+// The player's knight in full.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Issue 3: from the intro to the title screen of the main menu (J5, J6).
+// From the intro to the title screen of the main menu.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

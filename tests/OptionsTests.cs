@@ -1,4 +1,4 @@
-// Issue 14: a resolution change left unanswered goes back to the size kept before it.
+// A resolution change left unanswered goes back to the size kept before it.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Issue 6: a new game opens the campaign map and the character creator; the campaign world runs.
+// A new game opens the campaign map and the character creator; the campaign world runs.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

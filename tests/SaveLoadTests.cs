@@ -1,4 +1,4 @@
-// Issue 9: saving the campaign by hand and on the return from a battle, Continue, Load Game, and
+// Saving the campaign by hand and on the return from a battle, Continue, Load Game, and
 // the explored fog kept.
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 13: the capture tools, the promo scenes, the mesh makers and the UI helpers (J30-J41).
+// The capture tools, the promo scenes, the mesh makers and the UI helpers.
 using System;
 using System.Collections.Generic;
 using System.IO;
