@@ -28,7 +28,6 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 
     private void OnTriggerEnter2D(Collider2D other) {
         if(other.transform.parent != null && other.transform.parent.GetComponent<Combo_Shield>() != null) {
-            Combo_Shield cs = other.transform.parent.GetComponent<Combo_Shield>();
             Debug.Log("Hit Shield!");
         }
     }
@@ -233,8 +232,8 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
     }
 
     public static void Spawn(Unit from, ITargetable target, bool leadTarget = false) {
-        Transform pfArrow = ((Transform)Object.Instantiate(GameHandler.pfObject_Arrow)).transform;
-        pfArrow.GetComponent<Object_Arrow>().Setup(from, target, leadTarget);
+        Transform arrowTransform = Object.Instantiate(GameHandler.pfObject_Arrow).transform;
+        arrowTransform.GetComponent<Object_Arrow>().Setup(from, target, leadTarget);
     }
 
 }

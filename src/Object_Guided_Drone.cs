@@ -161,8 +161,8 @@ public class Object_Guided_Drone : MonoBehaviour, ICounterable, ITargetableObjec
     }
 
     public static void Spawn(Unit from, ITargetable target) {
-        Transform pfArrow = ((Transform)Object.Instantiate(GameHandler.pfObject_Guided_Drone)).transform;
-        pfArrow.GetComponent<Object_Guided_Drone>().Setup(from, target);
+        Transform droneTransform = Object.Instantiate(GameHandler.pfObject_Guided_Drone).transform;
+        droneTransform.GetComponent<Object_Guided_Drone>().Setup(from, target);
     }
 
 }
