@@ -431,7 +431,7 @@ public class GameHandler : MonoBehaviour {
         }
 
         // The node map has to be set up before this line, because it chooses mapPrefab.
-        Transform map = (Transform)Instantiate(overmapNode.mapPrefab);
+        Transform map = Instantiate(overmapNode.mapPrefab);
 
         Transform wallContainer = transform.Find("WallContainer");
         Transform mapAreasContainer = transform.Find("MapAreas");
@@ -491,10 +491,10 @@ public class GameHandler : MonoBehaviour {
         for (int i = 1; i < 10; i++) {
             Transform convoySpawner = specialContainer.Find("Convoy_" + i);
             if (convoySpawner != null) {
-                Building_Convoy convoy = ((Transform)Instantiate(pfBuilding_Convoy, convoySpawner.position, Quaternion.identity)).GetComponent<Building_Convoy>();
+                Building_Convoy convoy = Instantiate(pfBuilding_Convoy, convoySpawner.position, Quaternion.identity).GetComponent<Building_Convoy>();
                 // The convoy is placed on the enemy side when the player is attacking.
-                bool IsEnemy = overmapNode.IsAttacking();
-                convoy.Setup(IsEnemy);
+                bool isEnemy = overmapNode.IsAttacking();
+                convoy.Setup(isEnemy);
                 // The placeholder transform is removed once the real convoy building stands in its
                 // place.
                 Destroy(convoySpawner.gameObject);
@@ -941,16 +941,16 @@ public class GameHandler : MonoBehaviour {
     /*
      * Returns the amount of units that are currently alive
      * */
-    public static int GetAliveUnitCount(bool IsEnemy) {
-        if (IsEnemy) {
+    public static int GetAliveUnitCount(bool isEnemy) {
+        if (isEnemy) {
             return Unit.enemyList.Count;
         } else {
             return Unit.friendlyList.Count;
         }
     }
 
-    public static List<Unit> GetAliveUnitList(bool IsEnemy) {
-        if (IsEnemy) {
+    public static List<Unit> GetAliveUnitList(bool isEnemy) {
+        if (isEnemy) {
             return Unit.enemyList;
         } else {
             return Unit.friendlyList;
@@ -1095,8 +1095,7 @@ public class GameHandler : MonoBehaviour {
      * */
     public Hero SpawnHero(Overmap_Hero overmapHero) {
         Vector3 pos = Headquarters.GetHeroSpawnPosition(overmapHero);
-        Transform transform = pfHero;
-        Transform trans = (Transform)Instantiate(transform);
+        Transform trans = Instantiate(pfHero);
         trans.position = pos;
         Hero hero = trans.GetComponent<Hero>();
         hero.SetSpawnPosition(pos);
@@ -1139,8 +1138,7 @@ public class GameHandler : MonoBehaviour {
 
     public Hero SpawnHero(Hero_Info heroInfo) {
         Vector3 pos = Headquarters.GetHeroSpawnPosition(heroInfo);
-        Transform transform = pfHero;
-        Transform trans = (Transform)Instantiate(transform);
+        Transform trans = Instantiate(pfHero);
         trans.position = pos;
         Hero hero = trans.GetComponent<Hero>();
         hero.SetSpawnPosition(pos);
@@ -1181,8 +1179,7 @@ public class GameHandler : MonoBehaviour {
     public Unit SpawnUnit(Unit.Type type, Vector3 pos, Unit.BehaviourType behaviourType) {
         // Units are kept on the z = 0 plane whatever z the caller passes.
         pos.z = 0f;
-        Transform transform = Unit.GetPrefab(type);
-        Transform trans = (Transform)Instantiate(transform);
+        Transform trans = Instantiate(Unit.GetPrefab(type));
         trans.GetComponent<Unit>().SetBehaviourType(behaviourType);
         trans.position = pos;
 
@@ -1203,8 +1200,7 @@ public class GameHandler : MonoBehaviour {
      * */
     public Unit SpawnUnit(Unit.Type type, Vector3 pos) {
         pos.z = 0f;
-        Transform transform = Unit.GetPrefab(type);
-        Transform trans = (Transform)Instantiate(transform);
+        Transform trans = Instantiate(Unit.GetPrefab(type));
         trans.position = pos;
 
         return trans.GetComponent<Unit>();
