@@ -29,17 +29,17 @@ public class AngleMeshMaker : MonoBehaviour {
         var angle = setupAngle * Mathf.PI * 2 / 360;
         // With x = sin and y = cos, starting at 90 degrees minus half the angle centres the arc on
         // +x.
-        var v1 = Mathf.PI / 2 - angle / 2;
-        var v0 = angle / RaysToShoot;
+        var rayAngle = Mathf.PI / 2 - angle / 2;
+        var stepSize = angle / RaysToShoot;
         i = 0;
 
         while (i < RaysToShoot) {
-            var cosA = Mathf.Sin(v1);
-            var sinX = Mathf.Cos(v1);
+            var sinA = Mathf.Sin(rayAngle);
+            var cosA = Mathf.Cos(rayAngle);
 
-            v1 += v0;
+            rayAngle += stepSize;
 
-            Vector3 dir = new Vector3(cosA, sinX);
+            Vector3 dir = new Vector3(sinA, cosA);
             Vector3 p = dir * distance;
             vertices2d[i] = new Vector2(p.x, p.y);
             i++;

@@ -27,13 +27,13 @@ public class CircleMeshMaker : MonoBehaviour {
 
         // Steps of 2π/128, about 2.8 degrees, cover a full circle starting along +z.
         for (i = 0; i < RaysToShoot; i++) {
-            float cosA = Mathf.Sin(angle);
-            float sinX = Mathf.Cos(angle);
+            float sinA = Mathf.Sin(angle);
+            float cosA = Mathf.Cos(angle);
 
             angle += stepSize;
 
             // setup vertices
-            Vector3 dir = new Vector3(cosA, 0, sinX);
+            Vector3 dir = new Vector3(sinA, 0, cosA);
             // The world point is converted back to local space, so the disc measures 0.75 world
             // units across the radius at the object's scale at Start.
             Vector3 p = transform.InverseTransformPoint(transform.position + dir * distance);
