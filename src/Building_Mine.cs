@@ -62,9 +62,9 @@ public class Building_Mine : Building {
     public static void Spawn(Vector3 pos, CapturePoint capturePoint) {
         Transform transform = Instantiate(GameHandler.pfBuilding_Mine, pos, Quaternion.identity).transform;
 
-        Building_Mine building_Info = transform.GetComponent<Building_Mine>();
+        Building_Mine building_Mine = transform.GetComponent<Building_Mine>();
         // The capture point is set before Setup, since its side decides the mine's team.
-        building_Info.SetCapturePoint(capturePoint);
-        building_Info.Setup(capturePoint.IsEnemy());
+        building_Mine.SetCapturePoint(capturePoint);
+        building_Mine.Setup(capturePoint.IsEnemy());
     }
 }

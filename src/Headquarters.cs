@@ -32,7 +32,7 @@ public class Headquarters {
     private int unitsMaxPerCapturePoint;
     private int unitsPerSpawnWave;
 
-    private int heroSquad;
+    private int heroSquadIndex;
 
     private float capturePointDefendersSpawnTimer;
     private float capturePointDefendersSpawnTimerMax;
@@ -125,7 +125,7 @@ public class Headquarters {
         unitsMax = GameHandler.overmapNode.GetUnitsMaxAtOnce(IsEnemy());
         unitsPerSpawnWave = GameHandler.overmapNode.GetUnitsToSpawnPerWave(IsEnemy());
 
-        heroSquad = 0;
+        heroSquadIndex = 0;
         nextSpawnPosition = 0;
         squadList = new List<Squad>();
         wildernessUnitList = new List<Unit>();
@@ -363,17 +363,17 @@ public class Headquarters {
                 commanderSquadTotalSize += squadSize;
             }
 
-            int buttonIndex = 0;
+            int squadIndex = 0;
             // This trims one unit at a time in round-robin order, never below 5. For example,
             // sizes 10 and 10 with unitsMax 16 end at 8 and 8. The loop ends because the total of
             // the minimums is at most squadCount * 5, which is at most unitsMax on this branch.
             while (commanderSquadTotalSize > unitsMax) {
-                if (squadSizeList[buttonIndex] > 5) {
-                    squadSizeList[buttonIndex]--;
+                if (squadSizeList[squadIndex] > 5) {
+                    squadSizeList[squadIndex]--;
                     commanderSquadTotalSize--;
                 }
 
-                buttonIndex = (buttonIndex + 1) % squadSizeList.Count;
+                squadIndex = (squadIndex + 1) % squadSizeList.Count;
             }
 
             for (int i = 0; i < squadList.Count; i++) {
@@ -720,9 +720,9 @@ public class Headquarters {
     }
 
     public Squad GetHeroSquad() {
-        Squad squad = squadList[heroSquad];
+        Squad squad = squadList[heroSquadIndex];
         // Hero squads are handed out round-robin. This requires at least one squad.
-        heroSquad = (heroSquad + 1) % squadList.Count;
+        heroSquadIndex = (heroSquadIndex + 1) % squadList.Count;
         return squad;
     }
 

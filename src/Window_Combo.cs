@@ -57,12 +57,12 @@ public class Window_Combo : MonoBehaviour {
                 text += "I";
             }
             comboItem.Find("Cost").GetComponent<Text>().text = text;
-            Player.GamepadButton[] combos = GameState.ComboInfo.GetComboButtons(combo);
+            Player.GamepadButton[] comboButtons = GameState.ComboInfo.GetComboButtons(combo);
             // Assumes every combo has at least four buttons.
             for(int i = 0; i < 4; i++) {
                 Image buttonImage = comboItem.Find("Button_" + (i + 1)).GetComponent<Image>();
                 InputHandler.ButtonAction inputButton;
-                switch (combos[i]) {
+                switch (comboButtons[i]) {
                     case Player.GamepadButton.X: 
                     default: inputButton = InputHandler.ButtonAction.Attack_X; break;
                     case Player.GamepadButton.Y: inputButton = InputHandler.ButtonAction.Attack_Y; break;

@@ -273,24 +273,24 @@ public class Window_Map : MonoBehaviour {
             go.GetComponent<RectTransform>().sizeDelta = new Vector2(30, 30);
 
             Image image = go.AddComponent<Image>();
-            InputHandler.ButtonAction closer;
+            InputHandler.ButtonAction buttonAction;
             switch(squad.GetGamepadButton()) {
                 // Any button not listed falls back to the X action.
                 default:
-                case Player.GamepadButton.X: closer = InputHandler.ButtonAction.Attack_X; break;
-                case Player.GamepadButton.Y: closer = InputHandler.ButtonAction.Attack_Y; break;
-                case Player.GamepadButton.A: closer = InputHandler.ButtonAction.Dash; break;
-                case Player.GamepadButton.B: closer = InputHandler.ButtonAction.Counter; break;
+                case Player.GamepadButton.X: buttonAction = InputHandler.ButtonAction.Attack_X; break;
+                case Player.GamepadButton.Y: buttonAction = InputHandler.ButtonAction.Attack_Y; break;
+                case Player.GamepadButton.A: buttonAction = InputHandler.ButtonAction.Dash; break;
+                case Player.GamepadButton.B: buttonAction = InputHandler.ButtonAction.Counter; break;
             }
             
             singleOnChangeInput += delegate() {
                 // Guards against the image being destroyed between rebuilds; a destroyed Unity
                 // object compares equal to null.
                 if(image != null) {
-                    image.sprite = InputHandler.GetSprite(closer);
+                    image.sprite = InputHandler.GetSprite(buttonAction);
                 }
             };
-            image.sprite = InputHandler.GetSprite(closer);
+            image.sprite = InputHandler.GetSprite(buttonAction);
         }
     }
     public static void Hide() {
