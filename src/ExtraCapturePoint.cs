@@ -64,7 +64,7 @@ public class ExtraCapturePoint {
 
 		// The listener is never removed here, so it stays subscribed until Reset_Listeners clears
 		// everything.
-		Event_Speaker.Add_Listener(new Event_Speaker.EventCallback(Event_Callback), "ExtraCapturePoint");
+		Event_Speaker.Add_Listener(Event_Callback, "ExtraCapturePoint");
 	}
 
 	public static void Init_Static() {

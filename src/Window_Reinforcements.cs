@@ -27,7 +27,7 @@ public class Window_Reinforcements : MonoBehaviour {
 
         container = transform.Find("Container");
         
-        Event_Speaker.Add_Listener(new Event_Speaker.EventCallback(Event_Callback), "Window_Reinforcements");
+        Event_Speaker.Add_Listener(Event_Callback, "Window_Reinforcements");
     }
 
     private void OnChangeInput() {
