@@ -16,7 +16,7 @@ public class MainMenuHandler : MonoBehaviour {
 		Credits
 	}
 	/// <summary>
-	/// Set in Awake, so ActiveWindow_Static is valid only after this object has woken.
+	/// Set in Awake, so ActivateWindow_Static is valid only after this object has woken.
 	/// </summary>
 	static MainMenuHandler instance;
 	WindowType activeWindowType;
@@ -60,7 +60,7 @@ public class MainMenuHandler : MonoBehaviour {
 		window_Credits.Hide ();
 		// Back from Options always returns to the Main window.
 		window_Options.SetBackFunc(()=>{
-			ActiveWindow_Static(WindowType.Main);
+			ActivateWindow_Static(WindowType.Main);
 		});
 		ActivateWindow (WindowType.PressAnyButton);
 
@@ -72,7 +72,7 @@ public class MainMenuHandler : MonoBehaviour {
 		}//End of switch
 	}
 
-	public static void ActiveWindow_Static(WindowType windowType){
+	public static void ActivateWindow_Static(WindowType windowType){
 		instance.ActivateWindow (windowType);
 	}
 	/// <summary>

@@ -26,7 +26,7 @@ public class Window_Credits : MonoBehaviour, IMainMenuWindow {
         cursorMenu.Update();
         if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Back)) {
             // Back returns to the main menu window.
-            MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Main);
+            MainMenuHandler.ActivateWindow_Static(MainMenuHandler.WindowType.Main);
         }
     }
 

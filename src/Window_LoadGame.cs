@@ -53,7 +53,7 @@ public class Window_LoadGame : MonoBehaviour, IMainMenuWindow {
         cursorMenu.Update();
         if(InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Back)) {
             //switch back to other window here
-            MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Play);
+            MainMenuHandler.ActivateWindow_Static(MainMenuHandler.WindowType.Play);
         }
     }
     /// <summary>

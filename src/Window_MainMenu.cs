@@ -54,16 +54,16 @@ public class Window_MainMenu : MonoBehaviour, IMainMenuWindow {
         cursorMenu.Update();
     }
     void Click_Play() {
-        MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Play);
+        MainMenuHandler.ActivateWindow_Static(MainMenuHandler.WindowType.Play);
     }
     void Click_Newsletter() {
         Application.OpenURL("http://www.game-newsletter.example/newsletter.html");
     }
     void Click_Credits() {
-        MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Credits);
+        MainMenuHandler.ActivateWindow_Static(MainMenuHandler.WindowType.Credits);
     }
     void Click_Options() {
-        MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Options);
+        MainMenuHandler.ActivateWindow_Static(MainMenuHandler.WindowType.Options);
     }
     /// <summary>
     /// The menu is hidden while the dialog is open. Yes goes on to the review-message window, and
@@ -73,7 +73,7 @@ public class Window_MainMenu : MonoBehaviour, IMainMenuWindow {
         gameObject.SetActive(false);
         Window_QuestionDialog.Show("Quit Hyper Knights?", Window_QuestionDialog.Buttons.YesNo,
             delegate () {
-                MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.ReviewMessage);
+                MainMenuHandler.ActivateWindow_Static(MainMenuHandler.WindowType.ReviewMessage);
             },
             delegate () {
                 gameObject.SetActive(true);

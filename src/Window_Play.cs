@@ -35,7 +35,7 @@ public class Window_Play : MonoBehaviour, IMainMenuWindow {
 		cursorMenu.Update();
 
 		if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Back)) {
-			MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Main);
+			MainMenuHandler.ActivateWindow_Static(MainMenuHandler.WindowType.Main);
 		}
 
 	}
@@ -61,7 +61,7 @@ public class Window_Play : MonoBehaviour, IMainMenuWindow {
 	}
 
 	private void Click_LoadGame() {
-		MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.LoadGame);
+		MainMenuHandler.ActivateWindow_Static(MainMenuHandler.WindowType.LoadGame);
 	}
 
 	private MyUtils.DelVoid SetBackgroundVisibility(string transformName, bool visibility) {

@@ -15,7 +15,7 @@ public class Window_PressAnyButton : MonoBehaviour, IMainMenuWindow {
 
 	private void Update() {
 		if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Select)) {
-			MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Main);
+			MainMenuHandler.ActivateWindow_Static(MainMenuHandler.WindowType.Main);
 		}
 	}
 
