@@ -142,7 +142,7 @@ public class CalneVelIntro : MonoBehaviour
 			// One copy every 0.02 s, or at most one per frame, so reaching 80 copies takes at
 			// least 1.6 s.
 			spamTimer += 0.02f;
-			Transform a = (Transform)Instantiate(CalneVel);
+			Transform a = Instantiate(CalneVel);
 			a.parent = this.transform;
 			a.localPosition = GetRandomPos();
 			++spamAmt;

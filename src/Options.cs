@@ -236,13 +236,13 @@ public static class Options
 		{
 			default:
 			case AudioType.Master: 
-				return (float)MasterVol / 10f;
+				return MasterVol / 10f;
 				
 			case AudioType.Music: 
-				return (float)MusicVol / 10f;
+				return MusicVol / 10f;
 				
 			case AudioType.Sound: 
-				return (float)SoundVol / 10f;
+				return SoundVol / 10f;
 		}
 	}
 	

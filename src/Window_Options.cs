@@ -94,7 +94,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
         resolutionsCursorMenu = new CursorMenu();
 
         for(int i = 0; i < resolutions.Length; i++) {
-            Transform resolutionItem = (Transform)Instantiate(pfWindow_Options_Item);
+            Transform resolutionItem = Instantiate(pfWindow_Options_Item);
             resolutionItem.SetParent(resolutionsContainer, false);
             // Items are laid out left to right in rows of maxX, 155 px apart horizontally and 35
             // px apart vertically.
