@@ -46,18 +46,18 @@ public class Window_GamepadKeyboard : MonoBehaviour {
 		};
 	}
 	private Transform BuildButton(Transform parent, Vector2 anchoredPosition, string text) {
-		GameObject buttonsObj = new GameObject();
-		buttonsObj.name = "Button";
-		RectTransform buttonsRect = buttonsObj.AddComponent<RectTransform>();
-		buttonsRect.SetParent(parent, false);
-		buttonsRect.anchoredPosition = anchoredPosition;
-		buttonsRect.sizeDelta = Vector2.zero;
-		buttonsObj.transform.localScale = Vector3.one;
+		GameObject buttonObj = new GameObject();
+		buttonObj.name = "Button";
+		RectTransform buttonRect = buttonObj.AddComponent<RectTransform>();
+		buttonRect.SetParent(parent, false);
+		buttonRect.anchoredPosition = anchoredPosition;
+		buttonRect.sizeDelta = Vector2.zero;
+		buttonObj.transform.localScale = Vector3.one;
 		
 		GameObject buttonBackgroundBlackObj = new GameObject();
 		buttonBackgroundBlackObj.name = "BackgroundBlack";
 		RectTransform buttonBackgroundBlackRect = buttonBackgroundBlackObj.AddComponent<RectTransform>();
-		buttonBackgroundBlackRect.SetParent(buttonsObj.transform, false);
+		buttonBackgroundBlackRect.SetParent(buttonObj.transform, false);
 		buttonBackgroundBlackRect.anchoredPosition = Vector2.zero;
 		buttonBackgroundBlackRect.sizeDelta = new Vector2(60, 60);
 		Image buttonBackgroundBlackImage = buttonBackgroundBlackObj.AddComponent<Image>();
@@ -66,7 +66,7 @@ public class Window_GamepadKeyboard : MonoBehaviour {
 		GameObject buttonBackgroundWhiteObj = new GameObject();
 		buttonBackgroundWhiteObj.name = "BackgroundWhite";
 		RectTransform buttonBackgroundWhiteRect = buttonBackgroundWhiteObj.AddComponent<RectTransform>();
-		buttonBackgroundWhiteRect.SetParent(buttonsObj.transform, false);
+		buttonBackgroundWhiteRect.SetParent(buttonObj.transform, false);
 		buttonBackgroundWhiteRect.anchoredPosition = Vector2.zero;
 		buttonBackgroundWhiteRect.sizeDelta = new Vector2(60, 60);
 		Image buttonBackgroundWhiteImage = buttonBackgroundWhiteObj.AddComponent<Image>();
@@ -76,7 +76,7 @@ public class Window_GamepadKeyboard : MonoBehaviour {
 		GameObject buttonTextObj = new GameObject();
 		buttonTextObj.name = "Text";
 		RectTransform buttonTextRect = buttonTextObj.AddComponent<RectTransform>();
-		buttonTextRect.SetParent(buttonsObj.transform, false);
+		buttonTextRect.SetParent(buttonObj.transform, false);
 		buttonTextRect.anchoredPosition = Vector2.zero;
 		buttonTextRect.sizeDelta = Vector2.zero;
 		Text buttonText = buttonTextObj.AddComponent<Text>();
@@ -87,7 +87,7 @@ public class Window_GamepadKeyboard : MonoBehaviour {
 		buttonText.verticalOverflow = VerticalWrapMode.Overflow;
 		buttonText.alignment = TextAnchor.MiddleCenter;
 
-		return buttonsObj.transform;
+		return buttonObj.transform;
 	}
 
 	private void Update() {
