@@ -1340,10 +1340,10 @@ public static class GameState {
 			Texture2D overmapSpriteSheet = new Texture2D(1024, 1024, TextureFormat.RGBA32, true);
 
 			// Get Pixels
-			Color[] rs = spriteSheet.GetPixels(0, 0, 1024, 1024);
+			Color[] spriteSheetPixels = spriteSheet.GetPixels(0, 0, 1024, 1024);
 
 			// Build Overmap Spritesheet
-			overmapSpriteSheet.SetPixels(0, 0, 1024, 1024, rs);
+			overmapSpriteSheet.SetPixels(0, 0, 1024, 1024, spriteSheetPixels);
 
 			// Clean overmap spritesheet
 			Color transparent = new Color(0f, 0f, 0f, 0f);

@@ -317,23 +317,23 @@ public static class Overmap {
      * */
     public static void Update(float deltaTime) {
         Overmap.deltaTime = deltaTime;
-        foreach (OvermapNode j_overmapNode in nodeList) {
-            j_overmapNode.Update();
+        foreach (OvermapNode overmapNode in nodeList) {
+            overmapNode.Update();
         }
         // Iterates over a copy, because a roamer's Update or its death can remove entries from
         // roamerList during the loop.
-        foreach (Overmap_Roamer j_overmapRoamer in new List<Overmap_Roamer>(roamerList)) {
-            j_overmapRoamer.Update();
-            if (j_overmapRoamer.IsDead()) {
-                roamerList.Remove(j_overmapRoamer);
+        foreach (Overmap_Roamer overmapRoamer in new List<Overmap_Roamer>(roamerList)) {
+            overmapRoamer.Update();
+            if (overmapRoamer.IsDead()) {
+                roamerList.Remove(overmapRoamer);
             }
         }
         // Iterates over a copy for the same reason, since convoys can leave convoyList while
         // updating.
-        foreach (Overmap_Convoy j_overmapRoamer in new List<Overmap_Convoy>(convoyList)) {
-            j_overmapRoamer.Update();
-            if (j_overmapRoamer.IsDead()) {
-                convoyList.Remove(j_overmapRoamer);
+        foreach (Overmap_Convoy overmapConvoy in new List<Overmap_Convoy>(convoyList)) {
+            overmapConvoy.Update();
+            if (overmapConvoy.IsDead()) {
+                convoyList.Remove(overmapConvoy);
             }
         }
         // heroList is iterated directly, so a hero's Update must not add or remove heroes.
@@ -662,9 +662,9 @@ public static class Overmap {
                 // nearest remaining castle sits at i. The result is sorted nearest first, with
                 // O(n²) comparisons over at most nine castles.
                 if(Vector3.Distance(position, candidateList[j].GetPosition()) < Vector3.Distance(position, candidateList[i].GetPosition())) {
-                    OvermapNode safe = candidateList[i];
+                    OvermapNode swap = candidateList[i];
                     candidateList[i] = candidateList[j];
-                    candidateList[j] = safe;
+                    candidateList[j] = swap;
                 }
             }
         }

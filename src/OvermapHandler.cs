@@ -81,13 +81,13 @@ public class OvermapHandler : MonoBehaviour
 
 
         // Create map overlay sprite
-        GameObject gameObject = new GameObject();
-        gameObject.transform.parent = mapContainer;
-        gameObject.transform.localPosition = Vector3.zero;
+        GameObject gameObjectMapOverlay = new GameObject();
+        gameObjectMapOverlay.transform.parent = mapContainer;
+        gameObjectMapOverlay.transform.localPosition = Vector3.zero;
         // This uses the same 70x scale and zero offset as the region line sprite below, so the two
         // overlays line up.
-        gameObject.transform.localScale = new Vector3(70, 70);
-        gameObject.AddComponent<SpriteRenderer>().sprite = Overmap.spriteRegionVisibleAreas;
+        gameObjectMapOverlay.transform.localScale = new Vector3(70, 70);
+        gameObjectMapOverlay.AddComponent<SpriteRenderer>().sprite = Overmap.spriteRegionVisibleAreas;
 
         // Create region line sprite
         GameObject gameObjectRegionOverlay = new GameObject();

@@ -485,11 +485,11 @@ public class OvermapNode {
 						roamer.GoToReinforceNode(reinforceNode);
 					} else {
 						//send roamer to castle instead?
-						OvermapNode castleFriendlyShithole = mainRegion.GetCastle();
-						if (castleFriendlyShithole.GetArmy().soldierAmount < castleFriendlyShithole.armySoldierAmountMax) {
+						OvermapNode castle = mainRegion.GetCastle();
+						if (castle.GetArmy().soldierAmount < castle.armySoldierAmountMax) {
 							RemoveSoldiers(armyRequirement);
 							Overmap_Roamer roamer = Overmap.SpawnRoamer(this, mainRegion.roamerAreas, armyRequirement);
-							roamer.GoToReinforceNode(castleFriendlyShithole);
+							roamer.GoToReinforceNode(castle);
 						}
 					}
 				}
@@ -994,8 +994,8 @@ public class OvermapNode {
 		SetOvermapUpgradeLevel(0);
 	}
 
-	public int GetUnitsMaxAtOnce(bool IsEnemy) {
-		int armyAmount = GameHandler.mapArmiesFighting.GetSoldierAmount(IsEnemy);
+	public int GetUnitsMaxAtOnce(bool isEnemy) {
+		int armyAmount = GameHandler.mapArmiesFighting.GetSoldierAmount(isEnemy);
 		return GetUnitsMaxAtOnce(armyAmount);
 	}
 
@@ -1016,8 +1016,8 @@ public class OvermapNode {
 		}
 	}
 
-	public int GetUnitsToSpawnPerWave(bool IsEnemy) {
-		int armyAmount = GameHandler.mapArmiesFighting.GetSoldierAmount(IsEnemy);
+	public int GetUnitsToSpawnPerWave(bool isEnemy) {
+		int armyAmount = GameHandler.mapArmiesFighting.GetSoldierAmount(isEnemy);
 		return GetUnitsToSpawnPerWave(armyAmount);
 	}
 

@@ -205,12 +205,12 @@ public class Overmap_Hero : IArmyHolder, IGoingToReinforce, IOvermapBattleable, 
                         moveDir.Normalize();
                         position += moveDir * speed * Overmap.deltaTime;
                     } else {
-                        const bool unused = false;
+                        const bool mergeIntoDestinationNode = false;
                         // Reached node!
                         state = State.EngagedInOvermapBattle;
                         // The state is set before the call, so the hero is already
                         // EngagedInOvermapBattle while Overmap handles the arrival.
-                        Overmap.HeroReinforcedNode(this, reinforceNode, unused);
+                        Overmap.HeroReinforcedNode(this, reinforceNode, mergeIntoDestinationNode);
                     }
                 }
                 break;
@@ -238,9 +238,9 @@ public class Overmap_Hero : IArmyHolder, IGoingToReinforce, IOvermapBattleable, 
                             // Unit engaged in battle, reinforce
                             Overmap_Battle overmapBattle = Overmap_Battle.GetBattleWithUnit(target);
 
-                            bool unused = false;
+                            bool mergeIntoDestinationNode = false;
                             state = State.EngagedInOvermapBattle;
-                            Overmap.HeroReinforcedNode(this, overmapBattle.battleLocationOvermapNode, unused);
+                            Overmap.HeroReinforcedNode(this, overmapBattle.battleLocationOvermapNode, mergeIntoDestinationNode);
                         } else {
                             // Start battle
                             Overmap_Battle.BeginBattle(this, target);
