@@ -159,7 +159,6 @@ public static class Overmap {
      * Build Overmap Map base on ID texture
      * */
     private static void BuildOvermap_Regions() {
-        Transform overmap_Map_Transform = SpriteHolder.instance.t_pfOvermap_Map;
         Texture2D tex_Lines = SpriteHolder.instance.tex_Regions_Lines;
         Texture2D tex_RegionColors = SpriteHolder.instance.tex_RegionsColorAreas;
 
@@ -206,7 +205,7 @@ public static class Overmap {
             region.regionLines = texLines;
             // The pivot is the bottom-left corner at 100 pixels per unit, matching the sprite
             // built in TintRegionColors.
-            region.regionLinesSprite = Sprite.Create(texLines, new Rect(0f, 0f, (float)texLines.width, (float)texLines.height), new Vector2(0f, 0f), 100f);
+            region.regionLinesSprite = Sprite.Create(texLines, new Rect(0f, 0f, texLines.width, texLines.height), new Vector2(0f, 0f), 100f);
         }
     }
 
@@ -257,7 +256,7 @@ public static class Overmap {
         }
         texRegionVisibleAreas.SetPixels(colorArray);
         texRegionVisibleAreas.Apply();
-        spriteRegionVisibleAreas = Sprite.Create(texRegionVisibleAreas, new Rect(0f, 0f, (float)texRegionVisibleAreas.width, (float)texRegionVisibleAreas.height), new Vector2(0f, 0f), 100f);
+        spriteRegionVisibleAreas = Sprite.Create(texRegionVisibleAreas, new Rect(0f, 0f, texRegionVisibleAreas.width, texRegionVisibleAreas.height), new Vector2(0f, 0f), 100f);
     }
 
     // Get The lower the faster the time needed to pass to gather information and receive reinforcements

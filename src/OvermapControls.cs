@@ -33,7 +33,7 @@ public static class OvermapControls
             {
                 // Deep in enemy territory the step is scaled to 65%. For example, speed 10 at sim
                 // speed 1 covers 6.5 units per second instead of 10.
-                if (Region.IsPositionDeepInEnemyTerritory((Vector3)Overmap.overmapPlayer.position))
+                if (Region.IsPositionDeepInEnemyTerritory(Overmap.overmapPlayer.position))
                 {
                     // The ray is exactly this frame's step long. If anything on the mask is hit,
                     // the whole step is skipped, so the player stops rather than sliding along the

@@ -62,7 +62,7 @@ public class OvermapHandler_Convoy : MonoBehaviour
     /// </summary>
     public static global::OvermapHandler_Convoy Spawn(Overmap_Convoy overmapConvoy)
     {
-        Transform convoy_transform = (Transform)UnityEngine.Object.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Convoy", null));
+        Transform convoy_transform = UnityEngine.Object.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Convoy", null));
         convoy_transform.parent = OvermapHandler.instance.transform;
         global::OvermapHandler_Convoy overmapHandlerConvoy = convoy_transform.GetComponent<global::OvermapHandler_Convoy>();
         overmapHandlerConvoy.Setup(overmapConvoy);

@@ -69,7 +69,7 @@ public class OvermapHandler_Hero : MonoBehaviour
     /// </summary>
     public static global::OvermapHandler_Hero Spawn(Overmap_Hero overmapHero)
     {
-        Transform hero_transform = (Transform)UnityEngine.Object.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Hero", null));
+        Transform hero_transform = UnityEngine.Object.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Hero", null));
         hero_transform.parent = OvermapHandler.instance.transform;
         global::OvermapHandler_Hero overmapHandlerHero = hero_transform.GetComponent<global::OvermapHandler_Hero>();
         overmapHandlerHero.Setup(overmapHero);

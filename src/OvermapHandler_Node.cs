@@ -130,7 +130,7 @@ public class OvermapHandler_Node : MonoBehaviour
     {
         // The marker is parented under OvermapHandler.instance, so Spawn must only run after the
         // handler's Awake has set instance.
-        Transform node_transform = (Transform)UnityEngine.Object.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Node", null));
+        Transform node_transform = UnityEngine.Object.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Node", null));
         node_transform.parent = OvermapHandler.instance.transform;
         global::OvermapHandler_Node overmapHandlerNode = node_transform.GetComponent<global::OvermapHandler_Node>();
         overmapHandlerNode.Setup(overmapNode);

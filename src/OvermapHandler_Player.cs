@@ -84,11 +84,11 @@ public class OvermapHandler_Player: MonoBehaviour {
     /// it.
     /// </summary>
     public static OvermapHandler_Player Spawn(Overmap_Hero overmapHero) {
-        Transform pfOvermapHandler_Player = ((Transform)GameObject.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Player", null))).transform;
-        pfOvermapHandler_Player.parent = OvermapHandler.instance.transform;
+        Transform playerTransform = GameObject.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Player", null)).transform;
+        playerTransform.parent = OvermapHandler.instance.transform;
 
 
-        OvermapHandler_Player overmapHandler_Player = pfOvermapHandler_Player.GetComponent<OvermapHandler_Player>();
+        OvermapHandler_Player overmapHandler_Player = playerTransform.GetComponent<OvermapHandler_Player>();
         overmapHandler_Player.Setup(overmapHero);
 
         return overmapHandler_Player;

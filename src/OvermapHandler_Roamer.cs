@@ -55,11 +55,11 @@ public class OvermapHandler_Roamer : MonoBehaviour {
     /// that transform.
     /// </summary>
     public static OvermapHandler_Roamer Spawn(Overmap_Roamer overmapRoamer) {
-        Transform pfOvermapHandler_Roamer = ((Transform)GameObject.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Roamer", null))).transform;
-        pfOvermapHandler_Roamer.parent = OvermapHandler.instance.transform;
+        Transform roamerTransform = GameObject.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Roamer", null)).transform;
+        roamerTransform.parent = OvermapHandler.instance.transform;
 
 
-        OvermapHandler_Roamer overmapHandler_Roamer = pfOvermapHandler_Roamer.GetComponent<OvermapHandler_Roamer>();
+        OvermapHandler_Roamer overmapHandler_Roamer = roamerTransform.GetComponent<OvermapHandler_Roamer>();
         overmapHandler_Roamer.Setup(overmapRoamer);
 
         return overmapHandler_Roamer;

@@ -93,7 +93,7 @@ public class OvermapNode {
 		// current layout.
 		foreach (string prevSaveVersion in GameHandler.GetPreviousSaveVersions()) { switch (prevSaveVersion) { 
 		case "0.01":
-			position = (Vector2)MyUtils.Load_Vector2(content[1]);
+			position = MyUtils.Load_Vector2(content[1]);
 			if (position.x == 525.4f && position.y == 342.2f) {
 				//OLD nodeMap: Castle_Small
 				Debug.Log("0.01 - Fix nodeMap, Castle_Small -> Outpost_1");
@@ -126,7 +126,7 @@ public class OvermapNode {
 		SetOvermapUpgradeLevel(nodeUpgradeLevel);
 
 		type = MyUtils.GetEnumFromString<OvermapNode.Type>(content[0]);
-		position = (Vector2)MyUtils.Load_Vector2(content[1]);
+		position = MyUtils.Load_Vector2(content[1]);
 		difficulty = int.Parse(content[2]);
 		goldAmount = int.Parse(content[3]);
 		goldAmountMin = int.Parse(content[4]);
@@ -314,7 +314,7 @@ public class OvermapNode {
 
 	public void SpawnRoamer(Vector3 position) {
 		Overmap_Roamer roamer = Overmap.SpawnRoamer_Silent(this, region.roamerAreas, roamerArmySize);
-		roamer.position = (Vector2)position;
+		roamer.position = position;
 
 		roamerList.Add(roamer);
 	}
@@ -1070,8 +1070,8 @@ public class OvermapNode {
 				hqInfoDefender = new Headquarters.Info(pfInfoInMap.Find("HQ_Defender").localPosition);
 				playerStartPosition_Attack = pfInfoInMap.Find("AttackerStart").localPosition;
 				playerStartPosition_Defend = pfInfoInMap.Find("DefenderStart").localPosition;
-				mapAreasMin = (Vector2)pfInfoInMap.Find("MapAreas_Min").localPosition;
-				mapAreasMax = (Vector2)pfInfoInMap.Find("MapAreas_Max").localPosition;
+				mapAreasMin = pfInfoInMap.Find("MapAreas_Min").localPosition;
+				mapAreasMax = pfInfoInMap.Find("MapAreas_Max").localPosition;
 			break;
 			case NodeMap.Castle_1: case NodeMap.Castle_Small: case NodeMap.Convoy_1: case NodeMap.Wilderness_1: case NodeMap.Wilderness_Small: 
 			case NodeMap.Wilderness_Medium: case NodeMap.Wilderness_Large: case NodeMap.Tutorial: 
@@ -1082,8 +1082,8 @@ public class OvermapNode {
 				hqInfoDefender = new Headquarters.Info(pfInfoInMap.Find("HQ_Defender").localPosition);
 				playerStartPosition_Attack = pfInfoInMap.Find("AttackerStart").localPosition;
 				playerStartPosition_Defend = pfInfoInMap.Find("DefenderStart").localPosition;
-				mapAreasMin = (Vector2)pfInfoInMap.Find("MapAreas_Min").localPosition;
-				mapAreasMax = (Vector2)pfInfoInMap.Find("MapAreas_Max").localPosition;
+				mapAreasMin = pfInfoInMap.Find("MapAreas_Min").localPosition;
+				mapAreasMax = pfInfoInMap.Find("MapAreas_Max").localPosition;
 			break;
 		}
 	}
@@ -1228,13 +1228,11 @@ public class OvermapNode {
 
 
 	public int TryGiveUnits(int amountToAdd) {
-		int amount = TryAddSoldiersAtMost(amountToAdd);
-		return amount;
+		return TryAddSoldiersAtMost(amountToAdd);
 	}
 
 	public int TryTakeUnits(int amountToGrab) {
-		int amount = TryRemoveSoldiersAtMost(amountToGrab);
-		return amount;
+		return TryRemoveSoldiersAtMost(amountToGrab);
 	}
 
 	//save

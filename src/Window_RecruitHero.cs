@@ -44,7 +44,7 @@ public class Window_RecruitHero : MonoBehaviour {
         
         skeletonCameraList = new List<Skeleton_Camera>();
         
-        Event_Speaker.Add_Listener(new Event_Speaker.EventCallback(Event_Callback), "Window_RecruitHero");
+        Event_Speaker.Add_Listener(Event_Callback, "Window_RecruitHero");
         
         // Starts hidden; Show_Instance is the only path that activates it and fills the list.
         Hide_Instance();
@@ -72,8 +72,7 @@ public class Window_RecruitHero : MonoBehaviour {
     }
 
     private void Update() {
-        Vector3 mov = new Vector3(0, 0);
-        mov = InputHandler.GetMovementVector();
+        Vector3 mov = InputHandler.GetMovementVector();
 
         // Input delay
         if (ignoreNextMovement) {

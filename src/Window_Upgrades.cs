@@ -84,9 +84,8 @@ public class Window_Upgrades : MonoBehaviour {
         Transform capturePointsContainer = transform.Find("CapturePoints");
         // Clears old rows so that running this again does not stack duplicates.
         MyUtils.DestroyChildren(capturePointsContainer);
-        CursorAction firstCursorAction = null;
         foreach (CapturePoint capturePoint in CapturePoint.instanceList){
-            Transform capturePointTransform = (Transform) Instantiate(pfWindow_Upgrades_CapturePoint);
+            Transform capturePointTransform = Instantiate(pfWindow_Upgrades_CapturePoint);
             capturePointTransform.name = "CapturePoint_" + index;
             capturePointTransform.SetParent(capturePointsContainer, false);
             // Rows are spaced 70 units downward. For example, index 2 sits at y = -140.
@@ -94,7 +93,6 @@ public class Window_Upgrades : MonoBehaviour {
 
             capturePointTransform.Find("Name").GetComponent<Text>().text = "Capture Point " + capturePoint.Name;
 
-            CapturePoint capturePointCopy = capturePoint;
             index++;
         }
     }
