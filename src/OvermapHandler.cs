@@ -17,11 +17,11 @@ public class OvermapHandler : MonoBehaviour
     private static List<OvermapNode> nodeList;
 
     // Client things
-    private List<global::OvermapHandler_Node> overmapHandlerNodeList;
-    private List<global::OvermapHandler_Roamer> overmapHandlerRoamerList;
-    private List<global::OvermapHandler_Convoy> overmapHandlerConvoyList;
-    private List<global::OvermapHandler_Hero> overmapHandlerHeroList;
-    private global::OvermapHandler_Player overmapHandlerPlayer;
+    private List<OvermapHandler_Node> overmapHandlerNodeList;
+    private List<OvermapHandler_Roamer> overmapHandlerRoamerList;
+    private List<OvermapHandler_Convoy> overmapHandlerConvoyList;
+    private List<OvermapHandler_Hero> overmapHandlerHeroList;
+    private OvermapHandler_Player overmapHandlerPlayer;
     public static MyUtils.DelVector3 GetCameraFollowPosition;
     private Transform mainCameraTrans;
 
@@ -44,22 +44,22 @@ public class OvermapHandler : MonoBehaviour
         mainCameraTrans = Camera.main.transform;
 
         // Init client things
-        overmapHandlerNodeList = new List<global::OvermapHandler_Node>();
+        overmapHandlerNodeList = new List<OvermapHandler_Node>();
         foreach (OvermapNode overmapNode in Overmap.nodeList)
         {
-            overmapHandlerNodeList.Add(global::OvermapHandler_Node.Spawn(overmapNode));
+            overmapHandlerNodeList.Add(OvermapHandler_Node.Spawn(overmapNode));
         }
-        overmapHandlerRoamerList = new List<global::OvermapHandler_Roamer>();
+        overmapHandlerRoamerList = new List<OvermapHandler_Roamer>();
         foreach (Overmap_Roamer overmapRoamer in Overmap.roamerList)
         {
-            overmapHandlerRoamerList.Add(global::OvermapHandler_Roamer.Spawn(overmapRoamer));
+            overmapHandlerRoamerList.Add(OvermapHandler_Roamer.Spawn(overmapRoamer));
         }
-        overmapHandlerConvoyList = new List<global::OvermapHandler_Convoy>();
+        overmapHandlerConvoyList = new List<OvermapHandler_Convoy>();
         foreach (Overmap_Convoy overmapConvoy in Overmap.convoyList)
         {
-            overmapHandlerConvoyList.Add(global::OvermapHandler_Convoy.Spawn(overmapConvoy));
+            overmapHandlerConvoyList.Add(OvermapHandler_Convoy.Spawn(overmapConvoy));
         }
-        overmapHandlerHeroList = new List<global::OvermapHandler_Hero>();
+        overmapHandlerHeroList = new List<OvermapHandler_Hero>();
         foreach (Overmap_Hero overmapHero in Overmap.heroList)
         {
             // The player's hero gets its own marker and is never added to overmapHandlerHeroList.
@@ -68,11 +68,11 @@ public class OvermapHandler : MonoBehaviour
             {
                 // Awake only assigns overmapHandlerPlayer when heroList contains the player hero.
                 // Update and the distance checks dereference it.
-                overmapHandlerPlayer = global::OvermapHandler_Player.Spawn(overmapHero);
+                overmapHandlerPlayer = OvermapHandler_Player.Spawn(overmapHero);
             }
             else
             {
-                overmapHandlerHeroList.Add(global::OvermapHandler_Hero.Spawn(overmapHero));
+                overmapHandlerHeroList.Add(OvermapHandler_Hero.Spawn(overmapHero));
             }
         }
 
@@ -144,19 +144,19 @@ public class OvermapHandler : MonoBehaviour
 
     private void Update()
     {
-        foreach (global::OvermapHandler_Node overmapHandlerNode in overmapHandlerNodeList)
+        foreach (OvermapHandler_Node overmapHandlerNode in overmapHandlerNodeList)
         {
             overmapHandlerNode.MyUpdate();
         }
-        foreach (global::OvermapHandler_Roamer overmapHandlerRoamer in overmapHandlerRoamerList)
+        foreach (OvermapHandler_Roamer overmapHandlerRoamer in overmapHandlerRoamerList)
         {
             overmapHandlerRoamer.MyUpdate();
         }
-        foreach (global::OvermapHandler_Convoy overmapHandlerConvoy in overmapHandlerConvoyList)
+        foreach (OvermapHandler_Convoy overmapHandlerConvoy in overmapHandlerConvoyList)
         {
             overmapHandlerConvoy.MyUpdate();
         }
-        foreach (global::OvermapHandler_Hero overmapHandlerHero in overmapHandlerHeroList)
+        foreach (OvermapHandler_Hero overmapHandlerHero in overmapHandlerHeroList)
         {
             overmapHandlerHero.MyUpdate();
         }
@@ -205,12 +205,12 @@ public class OvermapHandler : MonoBehaviour
 
     private static void AddOvermapHero(Overmap_Hero overmapHero)
     {
-        instance.overmapHandlerHeroList.Add(global::OvermapHandler_Hero.Spawn(overmapHero));
+        instance.overmapHandlerHeroList.Add(OvermapHandler_Hero.Spawn(overmapHero));
     }
 
     private static void AddOvermapRoamer(Overmap_Roamer overmapRoamer)
     {
-        instance.overmapHandlerRoamerList.Add(global::OvermapHandler_Roamer.Spawn(overmapRoamer));
+        instance.overmapHandlerRoamerList.Add(OvermapHandler_Roamer.Spawn(overmapRoamer));
     }
 
     private static void RemOvermapRoamer(Overmap_Roamer overmapRoamer)
@@ -222,7 +222,7 @@ public class OvermapHandler : MonoBehaviour
             return;
         }
 
-        foreach (global::OvermapHandler_Roamer client_roamer in instance.overmapHandlerRoamerList)
+        foreach (OvermapHandler_Roamer client_roamer in instance.overmapHandlerRoamerList)
         {
             if (client_roamer.overmapRoamer == overmapRoamer)
             {
@@ -237,12 +237,12 @@ public class OvermapHandler : MonoBehaviour
 
     private static void AddOvermapConvoy(Overmap_Convoy overmapConvoy)
     {
-        instance.overmapHandlerConvoyList.Add(global::OvermapHandler_Convoy.Spawn(overmapConvoy));
+        instance.overmapHandlerConvoyList.Add(OvermapHandler_Convoy.Spawn(overmapConvoy));
     }
 
     private static void RemOvermapConvoy(Overmap_Convoy overmapConvoy)
     {
-        foreach (global::OvermapHandler_Convoy client_convoy in instance.overmapHandlerConvoyList)
+        foreach (OvermapHandler_Convoy client_convoy in instance.overmapHandlerConvoyList)
         {
             if (client_convoy.overmapConvoy == overmapConvoy)
             {
@@ -268,7 +268,7 @@ public class OvermapHandler : MonoBehaviour
         // This must stay equal to maxDist in PlayerButtonPress_Instance or the two checks will
         // disagree.
         float maxDist = 20f;
-        foreach (global::OvermapHandler_Node overmapHandlerNode in overmapHandlerNodeList)
+        foreach (OvermapHandler_Node overmapHandlerNode in overmapHandlerNodeList)
         {
             // Friendly nodes count even when the player has zero soldiers.
             if (!overmapHandlerNode.overmapNode.IsEnemy())
@@ -304,7 +304,7 @@ public class OvermapHandler : MonoBehaviour
             return false;
         }
 
-        foreach (global::OvermapHandler_Roamer overmapHandlerRoamer in overmapHandlerRoamerList)
+        foreach (OvermapHandler_Roamer overmapHandlerRoamer in overmapHandlerRoamerList)
         {
             if (!overmapHandlerRoamer.overmapRoamer.IsEnemy())
             {
@@ -319,7 +319,7 @@ public class OvermapHandler : MonoBehaviour
             }
         }
 
-        foreach (global::OvermapHandler_Hero overmapHandlerHero in overmapHandlerHeroList)
+        foreach (OvermapHandler_Hero overmapHandlerHero in overmapHandlerHeroList)
         {
             // Heroes with no soldiers are skipped, as the A button ignores them.
             if (!overmapHandlerHero.overmapHero.IsEnemy() || overmapHandlerHero.GetArmy().soldierAmount <= 0)
@@ -335,7 +335,7 @@ public class OvermapHandler : MonoBehaviour
             }
         }
 
-        foreach (global::OvermapHandler_Convoy overmapHandlerConvoy in overmapHandlerConvoyList)
+        foreach (OvermapHandler_Convoy overmapHandlerConvoy in overmapHandlerConvoyList)
         {
             if (!overmapHandlerConvoy.overmapConvoy.IsEnemy())
             {
@@ -369,7 +369,7 @@ public class OvermapHandler : MonoBehaviour
                 {
                     // Ranges use the strict "<" test on 3D distance.
                     float maxDist = 20f;
-                    foreach (global::OvermapHandler_Node overmapHandlerNode in overmapHandlerNodeList)
+                    foreach (OvermapHandler_Node overmapHandlerNode in overmapHandlerNodeList)
                     {
                         if (!overmapHandlerNode.overmapNode.IsEnemy()) // Friendly node
                         {
@@ -466,7 +466,7 @@ public class OvermapHandler : MonoBehaviour
                         return;
                     }
 
-                    foreach (global::OvermapHandler_Roamer overmapHandlerRoamer in overmapHandlerRoamerList)
+                    foreach (OvermapHandler_Roamer overmapHandlerRoamer in overmapHandlerRoamerList)
                     {
                         if (!overmapHandlerRoamer.overmapRoamer.IsEnemy())
                         {
@@ -519,7 +519,7 @@ public class OvermapHandler : MonoBehaviour
                         }
                     }
 
-                    foreach (global::OvermapHandler_Hero overmapHandlerHero in overmapHandlerHeroList)
+                    foreach (OvermapHandler_Hero overmapHandlerHero in overmapHandlerHeroList)
                     {
                         // Enemy heroes with no soldiers are skipped, so they can't be attacked.
                         if (!overmapHandlerHero.overmapHero.IsEnemy() || overmapHandlerHero.GetArmy().soldierAmount <= 0)
@@ -573,7 +573,7 @@ public class OvermapHandler : MonoBehaviour
                         }
                     }
 
-                    foreach (global::OvermapHandler_Convoy overmapHandlerConvoy in overmapHandlerConvoyList)
+                    foreach (OvermapHandler_Convoy overmapHandlerConvoy in overmapHandlerConvoyList)
                     {
                         if (!overmapHandlerConvoy.overmapConvoy.IsEnemy())
                         {
@@ -633,9 +633,9 @@ public class OvermapHandler : MonoBehaviour
     /// <summary>
     /// This is a linear search by reference. It returns null when no marker wraps the given node.
     /// </summary>
-    public static global::OvermapHandler_Node GetOvermapHandlerNode(OvermapNode overmapNode)
+    public static OvermapHandler_Node GetOvermapHandlerNode(OvermapNode overmapNode)
     {
-        foreach (global::OvermapHandler_Node overmapHandlerNode in instance.overmapHandlerNodeList)
+        foreach (OvermapHandler_Node overmapHandlerNode in instance.overmapHandlerNodeList)
         {
             if (overmapHandlerNode.overmapNode == overmapNode)
             {

@@ -60,11 +60,11 @@ public class OvermapHandler_Convoy : MonoBehaviour
     /// The marker is parented under OvermapHandler.instance, so Spawn must only run after the
     /// handler's Awake has set instance.
     /// </summary>
-    public static global::OvermapHandler_Convoy Spawn(Overmap_Convoy overmapConvoy)
+    public static OvermapHandler_Convoy Spawn(Overmap_Convoy overmapConvoy)
     {
         Transform convoy_transform = UnityEngine.Object.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Convoy", null));
         convoy_transform.parent = OvermapHandler.instance.transform;
-        global::OvermapHandler_Convoy overmapHandlerConvoy = convoy_transform.GetComponent<global::OvermapHandler_Convoy>();
+        OvermapHandler_Convoy overmapHandlerConvoy = convoy_transform.GetComponent<OvermapHandler_Convoy>();
         overmapHandlerConvoy.Setup(overmapConvoy);
         return overmapHandlerConvoy;
     }

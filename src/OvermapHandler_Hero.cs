@@ -67,11 +67,11 @@ public class OvermapHandler_Hero : MonoBehaviour
     /// The marker is parented under OvermapHandler.instance, so Spawn must only run after the
     /// handler's Awake has set instance.
     /// </summary>
-    public static global::OvermapHandler_Hero Spawn(Overmap_Hero overmapHero)
+    public static OvermapHandler_Hero Spawn(Overmap_Hero overmapHero)
     {
         Transform hero_transform = UnityEngine.Object.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Hero", null));
         hero_transform.parent = OvermapHandler.instance.transform;
-        global::OvermapHandler_Hero overmapHandlerHero = hero_transform.GetComponent<global::OvermapHandler_Hero>();
+        OvermapHandler_Hero overmapHandlerHero = hero_transform.GetComponent<OvermapHandler_Hero>();
         overmapHandlerHero.Setup(overmapHero);
         return overmapHandlerHero;
     }

@@ -126,13 +126,13 @@ public class OvermapHandler_Node : MonoBehaviour
         return overmapNode.GetArmy();
     }
 
-    public static global::OvermapHandler_Node Spawn(OvermapNode overmapNode)
+    public static OvermapHandler_Node Spawn(OvermapNode overmapNode)
     {
         // The marker is parented under OvermapHandler.instance, so Spawn must only run after the
         // handler's Awake has set instance.
         Transform node_transform = UnityEngine.Object.Instantiate(Resource_Loader.Load("Overmap/pfOvermapHandler_Node", null));
         node_transform.parent = OvermapHandler.instance.transform;
-        global::OvermapHandler_Node overmapHandlerNode = node_transform.GetComponent<global::OvermapHandler_Node>();
+        OvermapHandler_Node overmapHandlerNode = node_transform.GetComponent<OvermapHandler_Node>();
         overmapHandlerNode.Setup(overmapNode);
         return overmapHandlerNode;
     }
