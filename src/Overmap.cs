@@ -159,7 +159,6 @@ public static class Overmap {
      * Build Overmap Map base on ID texture
      * */
     private static void BuildOvermap_Regions() {
-        Transform overmap_Map_Transform = SpriteHolder.instance.t_pfOvermap_Map;
         Texture2D tex_Lines = SpriteHolder.instance.tex_Regions_Lines;
         Texture2D tex_RegionColors = SpriteHolder.instance.tex_RegionsColorAreas;
 
@@ -206,7 +205,7 @@ public static class Overmap {
             region.regionLines = texLines;
             // The pivot is the bottom-left corner at 100 pixels per unit, matching the sprite
             // built in TintRegionColors.
-            region.regionLinesSprite = Sprite.Create(texLines, new Rect(0f, 0f, (float)texLines.width, (float)texLines.height), new Vector2(0f, 0f), 100f);
+            region.regionLinesSprite = Sprite.Create(texLines, new Rect(0f, 0f, texLines.width, texLines.height), new Vector2(0f, 0f), 100f);
         }
     }
 
@@ -257,7 +256,7 @@ public static class Overmap {
         }
         texRegionVisibleAreas.SetPixels(colorArray);
         texRegionVisibleAreas.Apply();
-        spriteRegionVisibleAreas = Sprite.Create(texRegionVisibleAreas, new Rect(0f, 0f, (float)texRegionVisibleAreas.width, (float)texRegionVisibleAreas.height), new Vector2(0f, 0f), 100f);
+        spriteRegionVisibleAreas = Sprite.Create(texRegionVisibleAreas, new Rect(0f, 0f, texRegionVisibleAreas.width, texRegionVisibleAreas.height), new Vector2(0f, 0f), 100f);
     }
 
     // Get The lower the faster the time needed to pass to gather information and receive reinforcements
@@ -317,23 +316,23 @@ public static class Overmap {
      * */
     public static void Update(float deltaTime) {
         Overmap.deltaTime = deltaTime;
-        foreach (OvermapNode j_overmapNode in nodeList) {
-            j_overmapNode.Update();
+        foreach (OvermapNode overmapNode in nodeList) {
+            overmapNode.Update();
         }
         // Iterates over a copy, because a roamer's Update or its death can remove entries from
         // roamerList during the loop.
-        foreach (Overmap_Roamer j_overmapRoamer in new List<Overmap_Roamer>(roamerList)) {
-            j_overmapRoamer.Update();
-            if (j_overmapRoamer.IsDead()) {
-                roamerList.Remove(j_overmapRoamer);
+        foreach (Overmap_Roamer overmapRoamer in new List<Overmap_Roamer>(roamerList)) {
+            overmapRoamer.Update();
+            if (overmapRoamer.IsDead()) {
+                roamerList.Remove(overmapRoamer);
             }
         }
         // Iterates over a copy for the same reason, since convoys can leave convoyList while
         // updating.
-        foreach (Overmap_Convoy j_overmapRoamer in new List<Overmap_Convoy>(convoyList)) {
-            j_overmapRoamer.Update();
-            if (j_overmapRoamer.IsDead()) {
-                convoyList.Remove(j_overmapRoamer);
+        foreach (Overmap_Convoy overmapConvoy in new List<Overmap_Convoy>(convoyList)) {
+            overmapConvoy.Update();
+            if (overmapConvoy.IsDead()) {
+                convoyList.Remove(overmapConvoy);
             }
         }
         // heroList is iterated directly, so a hero's Update must not add or remove heroes.
@@ -662,9 +661,9 @@ public static class Overmap {
                 // nearest remaining castle sits at i. The result is sorted nearest first, with
                 // O(n²) comparisons over at most nine castles.
                 if(Vector3.Distance(position, candidateList[j].GetPosition()) < Vector3.Distance(position, candidateList[i].GetPosition())) {
-                    OvermapNode safe = candidateList[i];
+                    OvermapNode swap = candidateList[i];
                     candidateList[i] = candidateList[j];
-                    candidateList[j] = safe;
+                    candidateList[j] = swap;
                 }
             }
         }
