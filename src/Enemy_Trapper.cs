@@ -98,7 +98,7 @@ public class Enemy_Trapper : Enemy {
 				if (vectorToTarget.magnitude > target.GetSize() + 60f) {
 					// Out of range still
 					visualUnit_Stopped.SetActive(false);
-					// Unlike the Stunner, chasing uses MoVeToDelay1s instead of MoveTo.
+					// Unlike the Stunner, chasing uses MoveToDelay1s instead of MoveTo.
 					unitWalker.MoveToDelay1s(target.GetPosition());
 					unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), UnitAnimType.Trapper_Walk);
 				} else {

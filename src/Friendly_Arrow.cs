@@ -38,7 +38,7 @@ public class Friendly_Arrow : Friendly {
         transform.Find("Attacking").gameObject.SetActive(false);
         transform.Find("Stunned").gameObject.SetActive(false);
 
-        transform.GetComponent<UnitAnimation_FArrow>().enemy = this;
+        transform.GetComponent<UnitAnimation_FArrow>().friendly = this;
 
         SetBaseSpeed(30f);
     }

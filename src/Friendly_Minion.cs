@@ -37,7 +37,7 @@ public class Friendly_Minion : Friendly {
         transform.Find("Attacking").gameObject.SetActive(false);
         transform.Find("Stunned").gameObject.SetActive(false);
 
-        transform.GetComponent<UnitAnimation_FMinion>().enemy = this;
+        transform.GetComponent<UnitAnimation_FMinion>().friendly = this;
 
         SetBaseSpeed(35f);
     }

@@ -52,7 +52,7 @@ public class Friendly_Shielder : Friendly {
 		state = State.Chasing;
 		transform.Find("Attacking").gameObject.SetActive(false);
 		transform.Find("Stunned").gameObject.SetActive(false);
-		transform.GetComponent<UnitAnimation_FShielder>().enemy = this;
+		transform.GetComponent<UnitAnimation_FShielder>().friendly = this;
 		SetBaseSpeed(28f);
 	}
 

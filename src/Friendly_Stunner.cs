@@ -39,7 +39,7 @@ public class Friendly_Stunner : Friendly {
 		state = State.Chasing;
 		transform.Find("Attacking").gameObject.SetActive(false);
 		transform.Find("Stunned").gameObject.SetActive(false);
-		transform.GetComponent<UnitAnimation_FStunner>().enemy = this;
+		transform.GetComponent<UnitAnimation_FStunner>().friendly = this;
 	}
 
 	protected override void Start() {

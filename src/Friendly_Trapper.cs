@@ -42,7 +42,7 @@ public class Friendly_Trapper : Friendly {
 		state = State.Chasing;
 		transform.Find("Attacking").gameObject.SetActive(false);
 		transform.Find("Stunned").gameObject.SetActive(false);
-		transform.GetComponent<UnitAnimation_FTrapper>().enemy = this;
+		transform.GetComponent<UnitAnimation_FTrapper>().friendly = this;
 		unitWalker.SetSpeed(35f);
 	}
 

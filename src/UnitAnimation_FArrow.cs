@@ -8,7 +8,7 @@ using myNameSpace;
 /// </summary>
 public class UnitAnimation_FArrow : UnitAnimation_Base
 {
-    public Friendly_Arrow enemy;
+    public Friendly_Arrow friendly;
 
 
     //****************************************************************
@@ -24,7 +24,7 @@ public class UnitAnimation_FArrow : UnitAnimation_Base
     {
         UnitAnimType animType = UnitAnimation_Base.ConvertUnitAnimToUnitAnimType(unitAnim);
 
-        enemy.OnAnimComplete(animType);
+        friendly.OnAnimComplete(animType);
 
         PlayIdleAfterAttack(animType);
     }
@@ -36,7 +36,7 @@ public class UnitAnimation_FArrow : UnitAnimation_Base
         // the event string in the clips exactly. Unknown triggers are ignored.
         switch(trigger)
         {
-            case "ATTACK_HIT": enemy.FireArrow(); break;
+            case "ATTACK_HIT": friendly.FireArrow(); break;
         }
     }
 }

@@ -8,7 +8,7 @@ using myNameSpace;
 /// </summary>
 public class UnitAnimation_FMinion : UnitAnimation_Base
 {
-    public Friendly_Minion enemy;
+    public Friendly_Minion friendly;
 
 
     //****************************************************************
@@ -24,7 +24,7 @@ public class UnitAnimation_FMinion : UnitAnimation_Base
     {
         UnitAnimType animType = UnitAnimation_Base.ConvertUnitAnimToUnitAnimType(unitAnim);
 
-        enemy.OnAnimComplete(animType);
+        friendly.OnAnimComplete(animType);
 
         PlayIdleAfterAttack(animType);
     }
@@ -36,7 +36,7 @@ public class UnitAnimation_FMinion : UnitAnimation_Base
         // string in the clips exactly. Unknown triggers are ignored.
         switch(trigger)
         {
-            case "ATTACK_HIT": enemy.Attack_Hit(); break;
+            case "ATTACK_HIT": friendly.Attack_Hit(); break;
         }
     }
 }

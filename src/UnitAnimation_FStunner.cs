@@ -8,7 +8,7 @@ using myNameSpace;
 /// </summary>
 public class UnitAnimation_FStunner : UnitAnimation_Base
 {
-    public Friendly_Stunner enemy;
+    public Friendly_Stunner friendly;
 
 
     //****************************************************************
@@ -24,7 +24,7 @@ public class UnitAnimation_FStunner : UnitAnimation_Base
     {
         UnitAnimType animType = UnitAnimation_Base.ConvertUnitAnimToUnitAnimType(unitAnim);
 
-        enemy.OnAnimComplete(animType);
+        friendly.OnAnimComplete(animType);
 
         PlayIdleAfterAttack(animType);
     }
