@@ -145,8 +145,8 @@ public class Enemy_Cart : Enemy {
     public override void GetCountered() {
         // Pushes the cart 20 units straight away from the player, with no collision check, before
         // stunning it.
-        Vector3 dirFromPlayer = Player.instance.GetPosition() - transform.position;
-        transform.position += -dirFromPlayer.normalized * 20f;
+        Vector3 dirToPlayer = Player.instance.GetPosition() - transform.position;
+        transform.position += -dirToPlayer.normalized * 20f;
         StunStart();
     }
 

@@ -205,8 +205,8 @@ public class Enemy_Stunner : Enemy {
 	public override void GetCountered() {
 		// Pushes the unit 20 units directly away from the player before starting the 4 second
 		// stun.
-		Vector3 dirFromPlayer = (Player.instance.transform.position - transform.position);
-		transform.position += -dirFromPlayer.normalized * 20f;
+		Vector3 dirToPlayer = (Player.instance.transform.position - transform.position);
+		transform.position += -dirToPlayer.normalized * 20f;
 		StunStart();
 	}
 

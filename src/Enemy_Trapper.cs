@@ -246,8 +246,8 @@ public class Enemy_Trapper : Enemy {
 		StunStart();
 	}
 	public override void GetCountered() {
-		Vector3 dirFromPlayer = (Player.instance.transform.position - transform.position);
-		transform.position += -dirFromPlayer.normalized * 20f;
+		Vector3 dirToPlayer = (Player.instance.transform.position - transform.position);
+		transform.position += -dirToPlayer.normalized * 20f;
 		StunStart();
 	}
 

@@ -293,9 +293,9 @@ public class Friendly_Arrow : Friendly {
             CancelAttack();
         }
         Sound_Manager.PlaySound(Sound.Countered, GetPosition());
-        Vector3 targetDir = Player.instance.transform.position - transform.position;
+        Vector3 dirToPlayer = Player.instance.transform.position - transform.position;
         // Pushes the unit 20 units directly away from the player before stunning it.
-        transform.position += -targetDir.normalized * 20f;
+        transform.position += -dirToPlayer.normalized * 20f;
         StunStart();
     }
 

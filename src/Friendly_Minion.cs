@@ -251,8 +251,8 @@ public class Friendly_Minion : Friendly {
             CancelAttack();
         }
         Sound_Manager.PlaySound(Sound.Countered, GetPosition());
-        Vector3 targetDir = Player.instance.transform.position - transform.position;
-        transform.position += -targetDir.normalized * 20f;
+        Vector3 dirToPlayer = Player.instance.transform.position - transform.position;
+        transform.position += -dirToPlayer.normalized * 20f;
         StunStart();
     }
 

@@ -329,8 +329,8 @@ public class Friendly_Shielder : Friendly {
 		Sound_Manager.PlaySound(Sound.Countered, GetPosition());
         // Pushes the unit 20 units directly away from the player before the 4-second stun; if the
         // two stand on the same point the direction is zero and there is no push.
-        Vector3 moveAwayDir = Player.instance.transform.position - transform.position;
-	    transform.position += -moveAwayDir.normalized * 20f;
+        Vector3 dirToPlayer = Player.instance.transform.position - transform.position;
+	    transform.position += -dirToPlayer.normalized * 20f;
         StunStart();
 	}
 

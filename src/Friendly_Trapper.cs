@@ -218,8 +218,8 @@ public class Friendly_Trapper : Friendly {
 		StunStart();
 	}
 	public override void GetCountered() {
-        Vector3 moveAwayDir = Player.instance.transform.position - transform.position;
-	    transform.position += -moveAwayDir.normalized * 20f;
+        Vector3 dirToPlayer = Player.instance.transform.position - transform.position;
+	    transform.position += -dirToPlayer.normalized * 20f;
         StunStart();
 	}
 
