@@ -210,7 +210,6 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
     /// new sequence also gets a new shield direction.
     /// </summary>
     private void SetupHeroHealth() {
-        int heroHealthSize = this.heroHealthSize;
         List<Player.GamepadButton> healthButtons = new List<Player.GamepadButton>();
         for (int i = 0; i < heroHealthSize; i++) {
             healthButtons.Add(UnityEngine.Random.Range(0, 2) == 0 ? Player.GamepadButton.X : Player.GamepadButton.Y);
@@ -223,9 +222,9 @@ public class Hero : MonoBehaviour, ICounterable, IFollowable, ITargetable {
     private void SetupHeroInvulnerableAngle() {
         // The direction comes from a random point in the unit square, not the unit circle, so
         // diagonal directions come up somewhat more often than axis-aligned ones.
-        int aimVector = MyUtils.GetAngleFromVector(new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f)));
+        int aimAngle = MyUtils.GetAngleFromVector(new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f)));
 
-        SetInvulnerableAngle(GetInvulnerableAngle(), aimVector);
+        SetInvulnerableAngle(GetInvulnerableAngle(), aimAngle);
     }
 
     private int GetInvulnerableAngle() {
