@@ -144,45 +144,45 @@ public class Enemy_Arrow : Enemy {
 
                 TryGetBetterTargetTimer(ref target);
 
-                Vector3 targetToVector = target.GetPosition() - transform.position;
-                Vector3 targetToDir = targetToVector.normalized;
+                Vector3 vectorToTarget = target.GetPosition() - transform.position;
+                Vector3 dirToTarget = vectorToTarget.normalized;
 
                 bool standingStill = false;
                 // Beyond size + 150 the unit just walks toward the target and skips the
                 // line-of-sight raycast.
-                if (targetToVector.magnitude > target.GetSize() + 150f) {
+                if (vectorToTarget.magnitude > target.GetSize() + 150f) {
                     //Far away - dont raycast
                     visualUnit_Stopped.SetActive(false);
                     unitWalker.MoveTo(target.GetPosition());
                     unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), myNameSpace.UnitAnimType.Arrow_Walk);
                 } else {
                     //Close enough - raycast
-                    RaycastHit2D raycastHit2D = Physics2D.Raycast(GetPosition(), targetToDir, targetToVector.magnitude, GameHandler.layerMaskObstacles);
+                    RaycastHit2D raycastHit2D = Physics2D.Raycast(GetPosition(), dirToTarget, vectorToTarget.magnitude, GameHandler.layerMaskObstacles);
                     // The ray may hit the target's own collider, which still counts as a clear
                     // line of sight.
                     if (raycastHit2D.collider == null || raycastHit2D.transform == target.GetTransform()) {
                         //Target is close without obstructions
 
-                        if (runawayTimer < 3f && targetToVector.magnitude < target.GetSize() + 40f) {
+                        if (runawayTimer < 3f && vectorToTarget.magnitude < target.GetSize() + 40f) {
                             //Too close! run away
                             visualUnit_Stopped.SetActive(false);
-                            unitWalker.MoveTo(target.GetPosition() + -targetToDir * 55f);
+                            unitWalker.MoveTo(target.GetPosition() + -dirToTarget * 55f);
                             unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), myNameSpace.UnitAnimType.Arrow_Walk);
                             runawayTimer += Time.deltaTime;
 
                             // Inside size + 20 the runaway is cut short by maxing the timer, so
                             // next frame it stands and attacks instead.
-                            if (targetToVector.magnitude < target.GetSize() + 20f) {
+                            if (vectorToTarget.magnitude < target.GetSize() + 20f) {
                                 //to prevent shenanigans with other stuff, instantly ends the runaway
                                 runawayTimer = 3f;
                             }
                         } else if (IsStopped()) {
                             //We are close enough to attack!
-                            unitAnimation.MovementDir(targetToDir, myNameSpace.UnitAnimType.Arrow_Idle);
+                            unitAnimation.MovementDir(dirToTarget, myNameSpace.UnitAnimType.Arrow_Idle);
                             standingStill = true;
                         } else if (TryStopMoving()) {
                             //We are close enough to attack!
-                            unitAnimation.MovementDir(targetToDir, myNameSpace.UnitAnimType.Arrow_Idle);
+                            unitAnimation.MovementDir(dirToTarget, myNameSpace.UnitAnimType.Arrow_Idle);
                             standingStill = true;
                         } else {
                             //If we cant stop, relocate around target
@@ -205,12 +205,12 @@ public class Enemy_Arrow : Enemy {
                 // Only fires while standing still within size + 160; Attacking then tolerates up
                 // to size + 180 before cancelling.
                 if (standingStill
-                    && targetToVector.magnitude < target.GetSize() + 160f
+                    && vectorToTarget.magnitude < target.GetSize() + 160f
                     && attackTimer <= 0f) {
                     //Attack
                     if (IsStopped()) {
                         Attack();
-                        unitAnimation.MovementDir(targetToDir, myNameSpace.UnitAnimType.Arrow_Attack);
+                        unitAnimation.MovementDir(dirToTarget, myNameSpace.UnitAnimType.Arrow_Attack);
                     } else {
                         if (!TryStopMoving()) {
                             //If we cant stop, relocate around target
@@ -218,7 +218,7 @@ public class Enemy_Arrow : Enemy {
                             break;
                         }
                         Attack();
-                        unitAnimation.MovementDir(targetToDir, myNameSpace.UnitAnimType.Arrow_Attack);
+                        unitAnimation.MovementDir(dirToTarget, myNameSpace.UnitAnimType.Arrow_Attack);
                     }
                 }
                 break;
@@ -245,9 +245,9 @@ public class Enemy_Arrow : Enemy {
                     RaycastHit2D raycastHit2D = Physics2D.Raycast(GetPosition(), target.GetPosition() - GetPosition(), Vector3.Distance(target.GetPosition(), GetPosition()), GameHandler.layerMaskObstacles);
                     if (raycastHit2D.collider == null || raycastHit2D.transform == target.GetTransform()) {
                         //Keep attacking target
-                        Vector3 attackTargetToVector = target.GetPosition() - transform.position;
-                        Vector3 attackTargetToDir = attackTargetToVector.normalized;
-                        unitAnimation.UpdateAnimDir(attackTargetToDir, myNameSpace.UnitAnimType.Arrow_Attack);
+                        Vector3 attackVectorToTarget = target.GetPosition() - transform.position;
+                        Vector3 attackDirToTarget = attackVectorToTarget.normalized;
+                        unitAnimation.UpdateAnimDir(attackDirToTarget, myNameSpace.UnitAnimType.Arrow_Attack);
                     } else {
                         //Target is behind an obstruction
                         CancelAttack();
@@ -282,9 +282,9 @@ public class Enemy_Arrow : Enemy {
             relocateDistance, 
             relocateDistance - 16f,
             relocateDistance - 32f, 
-        }, new int[] { 10, 20, 30, -10, -20, -30, }, out Vector3 newTarget)) { 
+        }, new int[] { 10, 20, 30, -10, -20, -30, }, out Vector3 relocatePosition)) { 
             // The state switches back to Chasing only when the immediate move completes.
-            unitWalker.MoveToImmediate(newTarget, () => {
+            unitWalker.MoveToImmediate(relocatePosition, () => {
                 state = State.Chasing;
             });
             state = State.RelocatingAroundTarget;
