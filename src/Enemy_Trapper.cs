@@ -98,7 +98,7 @@ public class Enemy_Trapper : Enemy {
 				if (vectorToTarget.magnitude > target.GetSize() + 60f) {
 					// Out of range still
 					visualUnit_Stopped.SetActive(false);
-					// Unlike the Stunner, chasing uses MoVeToDelay1s instead of MoveTo.
+					// Unlike the Stunner, chasing uses MoveToDelay1s instead of MoveTo.
 					unitWalker.MoveToDelay1s(target.GetPosition());
 					unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), UnitAnimType.Trapper_Walk);
 				} else {
@@ -246,8 +246,8 @@ public class Enemy_Trapper : Enemy {
 		StunStart();
 	}
 	public override void GetCountered() {
-		Vector3 dirFromPlayer = (Player.instance.transform.position - transform.position);
-		transform.position += -dirFromPlayer.normalized * 20f;
+		Vector3 dirToPlayer = (Player.instance.transform.position - transform.position);
+		transform.position += -dirToPlayer.normalized * 20f;
 		StunStart();
 	}
 

@@ -38,7 +38,7 @@ public class Friendly_Arrow : Friendly {
         transform.Find("Attacking").gameObject.SetActive(false);
         transform.Find("Stunned").gameObject.SetActive(false);
 
-        transform.GetComponent<UnitAnimation_FArrow>().enemy = this;
+        transform.GetComponent<UnitAnimation_FArrow>().friendly = this;
 
         SetBaseSpeed(30f);
     }
@@ -293,9 +293,9 @@ public class Friendly_Arrow : Friendly {
             CancelAttack();
         }
         Sound_Manager.PlaySound(Sound.Countered, GetPosition());
-        Vector3 targetDir = Player.instance.transform.position - transform.position;
+        Vector3 dirToPlayer = Player.instance.transform.position - transform.position;
         // Pushes the unit 20 units directly away from the player before stunning it.
-        transform.position += -targetDir.normalized * 20f;
+        transform.position += -dirToPlayer.normalized * 20f;
         StunStart();
     }
 

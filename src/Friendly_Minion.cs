@@ -37,7 +37,7 @@ public class Friendly_Minion : Friendly {
         transform.Find("Attacking").gameObject.SetActive(false);
         transform.Find("Stunned").gameObject.SetActive(false);
 
-        transform.GetComponent<UnitAnimation_FMinion>().enemy = this;
+        transform.GetComponent<UnitAnimation_FMinion>().friendly = this;
 
         SetBaseSpeed(35f);
     }
@@ -251,8 +251,8 @@ public class Friendly_Minion : Friendly {
             CancelAttack();
         }
         Sound_Manager.PlaySound(Sound.Countered, GetPosition());
-        Vector3 targetDir = Player.instance.transform.position - transform.position;
-        transform.position += -targetDir.normalized * 20f;
+        Vector3 dirToPlayer = Player.instance.transform.position - transform.position;
+        transform.position += -dirToPlayer.normalized * 20f;
         StunStart();
     }
 

@@ -39,7 +39,7 @@ public class Friendly_Stunner : Friendly {
 		state = State.Chasing;
 		transform.Find("Attacking").gameObject.SetActive(false);
 		transform.Find("Stunned").gameObject.SetActive(false);
-		transform.GetComponent<UnitAnimation_FStunner>().enemy = this;
+		transform.GetComponent<UnitAnimation_FStunner>().friendly = this;
 	}
 
 	protected override void Start() {
@@ -174,8 +174,8 @@ public class Friendly_Stunner : Friendly {
 	/// state directly.
 	/// </summary>
 	public override void GetCountered() {
-        Vector3 moveAwayDir = Player.instance.transform.position - transform.position;
-	    transform.position += -moveAwayDir.normalized * 20f;
+        Vector3 dirToPlayer = Player.instance.transform.position - transform.position;
+	    transform.position += -dirToPlayer.normalized * 20f;
         StunStart();
 	}
 

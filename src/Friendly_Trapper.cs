@@ -42,7 +42,7 @@ public class Friendly_Trapper : Friendly {
 		state = State.Chasing;
 		transform.Find("Attacking").gameObject.SetActive(false);
 		transform.Find("Stunned").gameObject.SetActive(false);
-		transform.GetComponent<UnitAnimation_FTrapper>().enemy = this;
+		transform.GetComponent<UnitAnimation_FTrapper>().friendly = this;
 		unitWalker.SetSpeed(35f);
 	}
 
@@ -218,8 +218,8 @@ public class Friendly_Trapper : Friendly {
 		StunStart();
 	}
 	public override void GetCountered() {
-        Vector3 moveAwayDir = Player.instance.transform.position - transform.position;
-	    transform.position += -moveAwayDir.normalized * 20f;
+        Vector3 dirToPlayer = Player.instance.transform.position - transform.position;
+	    transform.position += -dirToPlayer.normalized * 20f;
         StunStart();
 	}
 
