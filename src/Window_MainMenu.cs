@@ -16,12 +16,12 @@ public class Window_MainMenu : MonoBehaviour, IMainMenuWindow {
         cursorMenu.AddCursorAction(0, 4, 1, -1, -1,
                 SetBackgroundVisibility("Play", false),
                 SetBackgroundVisibility("Play", true),
-                new MyUtils.DelVoid(Click_Play)
+                Click_Play
             );
         cursorMenu.AddCursorAction(1, 0, 2, -1, -1,
                 SetBackgroundVisibility("Options", false),
                 SetBackgroundVisibility("Options", true),
-                new MyUtils.DelVoid(Click_Options)
+                Click_Options
             );
         // The Newsletter entry also toggles a second text object along with its background, so it
         // uses inline delegates instead of SetBackgroundVisibility.
@@ -34,17 +34,17 @@ public class Window_MainMenu : MonoBehaviour, IMainMenuWindow {
                     transform.Find("Newsletter").Find("Background").gameObject.SetActive(true);
                     transform.Find("Newsletter").Find("Text2").gameObject.SetActive(true);
                 },
-                new MyUtils.DelVoid(Click_Newsletter)
+                Click_Newsletter
             );
         cursorMenu.AddCursorAction(3, 2, 4, -1, -1,
                 SetBackgroundVisibility("Credits", false),
                 SetBackgroundVisibility("Credits", true),
-                new MyUtils.DelVoid(Click_Credits)
+                Click_Credits
             );
         cursorMenu.AddCursorAction(4, 3, 0, -1, -1,
                 SetBackgroundVisibility("Quit", false),
                 SetBackgroundVisibility("Quit", true),
-                new MyUtils.DelVoid(Click_Quit)
+                Click_Quit
             );
         cursorMenu.SetupDirections();
         cursorMenu.SelectFirstAction();
