@@ -592,7 +592,7 @@ public static class GameState {
 		public float GetExperienceBarSize() {
 			// This divides by the current level's threshold, so it is valid only while level is a
 			// valid index into experiencePerLevel.
-			return ((float)experience) / ((float)experiencePerLevel[level]);
+			return ((float)experience) / experiencePerLevel[level];
 		}
 		public int GetExperienceMax(int level) {
 			return experiencePerLevel[level];

@@ -25,8 +25,7 @@ public class UICanvas : MonoBehaviour {
     }
 
     public static Vector2 GetCenterPos() {
-        Vector2 ret = new Vector2(0, 0);
-        return ret;
+        return new Vector2(0, 0);
     }
 
     /// <summary>
